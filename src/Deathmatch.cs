@@ -1,0 +1,33 @@
+using UnityEngine;
+public class Deathmatch : GameModeType {
+	
+	public override void DoStart(){
+		RespawnTime = 3;
+		base.DoStart ();
+		StartGameMode ();
+	}
+	[PunRPC]
+	void NewTime(int t){
+		EndTime = t;
+	}
+	public void ShowWiners(int player){
+		Virtual.Winner.ShowDEATHMATCHWinner (5, player);
+	}
+	public override void EndGameMode(){
+		PlayerAInfo winner = null;
+		int Score = -1;
+		foreach (PlayerAInfo info in AllPlayers.AllPlayer) {
+			if (info.Score > Score) {
+				Score = info.Score;
+				winner = info;
+			}
+			AllPlayers.SetScore(info.ViewID, 0);
+		}
+		try{
+			ShowWiners(winner.ViewID);
+		}catch (System.Exception e){
+			UnityEngine.Debug.LogError("Error in Winner Show " + e);
+		}
+		base.EndGameMode ();
+	}
+}

@@ -1,0 +1,69 @@
+using Photon;
+using UnityEngine;
+
+public class DeathmatchControl : MonoBehaviour {
+	public DMHelper ReadyHelper;
+	public Transform ChildHere;
+	public System.Collections.Generic.List<DMHelper> Helpers = new System.Collections.Generic.List<DMHelper>();
+	AllPlayerInfo AllPlayers;
+	SaveController Save;
+	WaitForEndOfFrame endFrame = new WaitForEndOfFrame();
+	Vector3 zero = Vector3.zero;
+	Vector3 one = Vector3.one;
+	Quaternion identity = Quaternion.identity;
+	public GameObject Panel;
+	bool active;
+	void Awake(){ Panel.SetActive (false); }
+	System.Collections.IEnumerator Start(){
+		Save = Virtual.Save;
+		AllPlayers = Virtual.AllPlayers;
+		while (AllPlayers.AllPlayer.Count < 2) {
+			yield return endFrame;
+		}
+		AddHelper (AllPlayers.AllPlayer.Count + 2);
+		InvokeRepeating ("NoUpdate", 0.8f, 0.8f);
+	}
+	public void OpenInfo(){
+		active = !active;
+		NoUpdate ();
+	}
+	void NoUpdate(){
+		if (active != Panel.activeSelf) {
+			Panel.SetActive (active);
+		}
+		System.Collections.Generic.List<PlayerAInfo> Scores = new System.Collections.Generic.List<PlayerAInfo> ();
+		Scores.AddRange (AllPlayers.AllPlayer);
+		System.Collections.Generic.Comparer<PlayerAInfo> comp = System.Collections.Generic.Comparer<PlayerAInfo>.Default;
+		Scores.Sort (comp);
+		if (Helpers.Count < Scores.Count) {
+			AddHelper(Scores.Count - Helpers.Count);
+		}
+		for (int i = 0; i < Helpers.Count; i++) {
+			if (i < Scores.Count) {
+				if(!Helpers[i].Helper.activeSelf){ Helpers[i].Helper.SetActive (true); }
+				Helpers [i].PlayerName.text = Scores [i].Name;
+				Helpers [i].Score.text = ""+Scores[i].Score;
+				Helpers[i].Tank.color = Scores[i].TankColor;
+				Helpers[i].Weapon.color = Scores[i].WeaponColor;
+				Helpers [i].Tank.sprite = Save.NullTanks [Scores [i].TankID].TankSprite;
+				Helpers [i].Weapon.sprite = Save.Weapons [0].WeaponSprite;
+				Helpers [i].TankHead.sprite = Save.NullTanks [Scores [i].TankID].TankHeadSprite;
+				Helpers[i].TankHead.color = Scores[i].WeaponColor;
+			} else if(Helpers[i].Helper.activeSelf) {
+				Helpers [i].Helper.SetActive (false);
+			}
+		}
+	}
+	void AddHelper(int howMuch){
+		for (int i = 0; i < howMuch; i++) {
+			GameObject NewHelper = Instantiate (ReadyHelper.Helper) as GameObject;
+			Transform tr = NewHelper.transform;
+			tr.SetParent (ChildHere);
+			tr.localRotation = identity;
+			tr.localScale = one;
+			tr.position = zero;
+			tr.SetAsLastSibling ();
+			Helpers.Add (NewHelper.GetComponent<DMHelper> ());
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using System;
+using System.ComponentModel;
+
+public static class EventExtensions
+    {
+/// <summary>Raises the specified event on a separate thread.
+/// </summary>
+     public static void Raise(this MulticastDelegate thisEvent, object sender, EventArgs e)
+    {
+        foreach (Delegate d in thisEvent.GetInvocationList())
+        {
+            EventHandler synch = d as EventHandler;
+            if (synch != null)
+            {
+                ISynchronizeInvoke target = d.Target as ISynchronizeInvoke;
+                if (target != null)
+                {
+                    target.BeginInvoke(d, new[] { sender, e });
+                }
+                else
+                {
+                    synch.BeginInvoke(sender, e, EndAsynchronousEvent, synch);
+                }
+            }
+        }
+    }
+ 
+     private static void EndAsynchronousEvent(IAsyncResult result)
+     {
+         // EndInvoke finishes the async call and rethrows any exception the handler threw.
+         EventHandler d = ((EventHandler)result.AsyncState);
+         d.EndInvoke(result);
+     }
+    }

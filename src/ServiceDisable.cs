@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ServiceDisable : MonoBehaviour
+{
+    public bool DisableOnPC;
+    void Awake()
+    {
+    }
+}

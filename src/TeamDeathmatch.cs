@@ -1,0 +1,140 @@
+using UnityEngine;
+using Photon;
+
+public class TeamDeathmatch : GameModeType {
+	public int Red;
+	public int Blue;
+	public FlagsControl FlagMain;
+	public override PlayerTeam GetNewTeam(){
+		int R = CountTeam (PlayerTeam.Red);
+		int B = CountTeam (PlayerTeam.Blue);
+		if (R == B) {
+			return PlayerTeam.Red;
+		}
+		if (R > B) {
+			return PlayerTeam.Blue;
+		}
+		return PlayerTeam.Red;
+	}
+	public override Vector3 GetSpawnPoint(int PlayerID){
+		PlayerAInfo p = AllPlayers.GetPlayer (PlayerID);
+		if (p != null) {
+			if (p.Team == PlayerTeam.Red) {
+				return FlagMain.RedTeam.position;
+			} else {
+				return FlagMain.BlueTeam.position;
+			}
+		}
+		return Vector3.zero;
+	}
+	[PunRPC]
+	void UpdateWiners(int red, int blue){
+		Red = red;
+		Blue = blue;
+	}
+	public void AddKill(PlayerTeam Killer){
+		if (Killer == PlayerTeam.Red) {
+			Red++;
+		}else{
+			Blue++;
+		}
+		View.RPC ("UpdateWiners", PhotonTargets.AllBufferedViaServer, Red, Blue);
+	}
+	public override void DoStart(){
+		base.DoStart ();
+		UpdateWiners (0, 0);
+		if (isServer) {
+			InvokeRepeating ("NoUpdate", 2f, 2f);
+		}
+	}
+	PlayerAInfo[] Players;
+	int more;
+	int need;
+	PlayerTeam BadTeam;
+	void NoUpdate(){
+		bool upd = false;
+		int red = CountTeam (PlayerTeam.Red);
+		int blue = CountTeam (PlayerTeam.Blue);
+		float mod = (red + blue) % 2;
+		if (red != blue && mod % 2 == 0) {
+			int NeedStart = (red + blue) / 2;
+			if (red > NeedStart) {
+				Players = GetTeam (PlayerTeam.Red);
+				BadTeam = PlayerTeam.Blue;
+				more = red - NeedStart;
+			} else {
+				Players = GetTeam (PlayerTeam.Blue);
+				BadTeam = PlayerTeam.Red;
+				more = blue - NeedStart;
+			}
+			for (int i = 0; i < more; i++) {
+				if (Players [i] != null) {
+					AllPlayers.UpdateTeam (BadTeam, Players [i].ViewID);
+				}
+			}
+			upd = true;
+		} else if (mod != 0) {
+			bool ok = false;
+			need = (red + blue + 1) / 2;
+			if (red > blue) {
+				if (blue + 1 < red) {
+					Players = GetTeam (PlayerTeam.Red);
+					more = red - need;
+					ok = true;
+					BadTeam = PlayerTeam.Blue;
+				}
+			} else if(blue > red){
+				if (red+1 < blue) {
+					Players = GetTeam (PlayerTeam.Blue);
+					ok = true;
+					more = blue - need;
+					BadTeam = PlayerTeam.Red;
+				}
+			}
+			if (ok) {
+				for (int i = 0; i < more; i++) {
+					if (Players [i] != null) {
+						AllPlayers.UpdateTeam (BadTeam, Players [i].ViewID);
+					}
+				}
+				upd = true;
+			}
+		}
+		if (!GameModeReady && !upd) {
+			RespawnTime = 3;
+			StartGameMode ();
+		}
+	}
+	[PunRPC]
+	void NewTime(int t){
+		EndTime = t;
+	}
+	public void ShowWiners(PlayerTeam team){
+		if (team != PlayerTeam.None) {
+			Virtual.Winner.ShowFLAGWinner (5, team);
+		}
+	}
+	public override void EndGameMode(){
+		if (Red != Blue) {
+			if(Red > Blue){
+				ShowWiners(PlayerTeam.Red);
+			}else{
+				ShowWiners(PlayerTeam.Blue);
+			}
+		}
+		foreach (PlayerAInfo info in AllPlayers.AllPlayer) {
+			AllPlayers.SetScore (info.ViewID, 0);
+			if (info.Team == PlayerTeam.Red) {
+				Virtual.AllPlayers.UpdateTeam (PlayerTeam.Blue, info.ViewID);
+			} else {
+				Virtual.AllPlayers.UpdateTeam (PlayerTeam.Red, info.ViewID);
+			}
+		}
+		View.RPC ("RemoveCount", PhotonTargets.AllBufferedViaServer);
+		base.EndGameMode ();
+	}
+	[PunRPC]
+	void RemoveCount(){
+		Red = Blue = 0;
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ThePlayer : MonoBehaviour
+{
+    public Transform tr;
+    public TankController Tank;
+}
