@@ -123,6 +123,7 @@ public class Grid : MonoBehaviour
     /// </summary>
     void StartClient() {
         CheckOld();
+        LabirintMatrix = new int[(int)(GridSize.x * 2) + 1, (int)(GridSize.y * 2) + 1];
         CreateGrid();
         SetAdjacents(false);
         SetStart(0, 0);
@@ -342,6 +343,7 @@ public class Grid : MonoBehaviour
                 foreach (RaycastHit hit in hits) {
                     Destroy(hit.transform.gameObject);
                 }
+                LabirintMatrix[CurCell.Realy.x, CurCell.Realy.y] = LabirintMatrix[CurNewCell.Realy.x, CurNewCell.Realy.y] = LabirintMatrix[(CurCell.Realy.x + CurNewCell.Realy.x) / 2, (CurCell.Realy.y + CurNewCell.Realy.y) / 2] = 1;
 
                 Set.Insert(0, newCell);
                 foreach (Transform adj in CurNewCell.AllAdjacents)

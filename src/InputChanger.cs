@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
+using ProtoBuf;
 
 /// <summary>
 /// Options screen for rebinding keys: one row per KeyLister, and a new key is saved under its

@@ -404,7 +404,7 @@ public class MatchMaking : PageControl
         }
         Dictionary<string, object> Params = new Dictionary<string, object>();
         Params.Add("Name", ServerName.text);
-        Params.Add("GameMode", ServerName.text);
+        Params.Add("GameMode", ServerMode.ToString());
         Params.Add("UsePassword", UsePassword.isOn.ToString());
         Params.Add("Players", Mathf.Min(24, int.Parse(MaxPlayers.text)).ToString());
         TheAnalytics.LogEvent("CreateServer", Params);

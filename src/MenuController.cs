@@ -6,6 +6,8 @@ public class MenuController : MonoBehaviour
 {
     public menuPage curPage;
     public MenuPage[] Pages;
+    public DayGift Gift;
+    public HelpControl Help;
     private void Start()
     {
         // -1 means no input type has been chosen yet, so the input selection page opens first.
@@ -17,6 +19,8 @@ public class MenuController : MonoBehaviour
         {
             ChangePage(menuPage.Menu.ToString());
         }
+        if (Gift) Gift.DoStart();
+        if (Help) Help.DoStart();
     }
     IEnumerator Exit()
     {

@@ -81,7 +81,7 @@ public class PlayerOnServer : MonoBehaviour
     {
         if (!isAI && isMine)
         {
-            if (GameModeMain.GameMode == GameMode.FLAG)
+            if (GameModeMain.GameMode == GameMode.CaptureTheFlag)
             {
 				Virtual.Service.NewAchivement ("FLAGWin");
             }

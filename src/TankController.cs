@@ -9,6 +9,12 @@ public class Weapon
 	public GameObject All;
 	public GameObject SendHere;
 	public bool Pressed;
+	public WeaponType Type;
+	public GameObject Bullet;
+	public int Clips;
+	public float Timer;
+	public float AddTimer;
+	public bool NeedPress;
 }
 [Serializable]
 public class AddonBase

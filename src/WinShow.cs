@@ -32,7 +32,7 @@ public class WinShow : MonoBehaviour {
 		}
 		GameModeMain = Virtual.GameMode;
 		ShowGameMode (GameModeMain.GameMode);
-		if (GameModeMain.GameMode == GameMode.FlagMatch) {
+		if (GameModeMain.GameMode == GameMode.CaptureTheFlag) {
 			InvokeRepeating ("FlagUpdate", 0f, 2f);
 		} else if(GameModeMain.GameMode == GameMode.TDM){
 			InvokeRepeating ("TDMUpdate", 0f, 2f);
@@ -82,7 +82,7 @@ public class WinShow : MonoBehaviour {
 			Virtual.Save.Data.Profile.Progress += 10f;
 			DeathmatchWinnerAnimator.SetTrigger("Play");
 			Winner.Play();
-			if(GameModeMain.GameMode == GameMode.FlagMatch){
+			if(GameModeMain.GameMode == GameMode.CaptureTheFlag){
 				Virtual.Service.NewAchivement("FLAGWin");
 			}else{
 				Virtual.Service.NewAchivement("TDMWin");

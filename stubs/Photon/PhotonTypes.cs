@@ -1,0 +1,63 @@
+// Stand-in for Photon PUN (classic): players, rooms, options, enums, the PunRPC attribute and Photon.PunBehaviour.
+using System;
+
+public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
+public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+
+[AttributeUsage(AttributeTargets.Method)]
+public class PunRPC : Attribute { }
+
+public class PhotonPlayer
+{
+    public string name = "";
+    public readonly bool isLocal;
+    internal int id;
+    internal PhotonPlayer(bool isLocal, int id) { this.isLocal = isLocal; this.id = id; }
+    public int ID { get { return id; } }
+    public bool isMasterClient
+    {
+        get { var r = PhotonNetwork.room; return PhotonNetwork.offlineMode ? isLocal : r != null && r.masterClientId == id; }
+    }
+}
+
+public class RoomInfo
+{
+    public string name;
+    public int playerCount, maxPlayers;
+    public bool open = true, visible = true;
+    public string Name { get { return name; } }
+    public bool IsOpen { get { return open; } set { open = value; } }
+}
+
+public class Room : RoomInfo
+{
+    internal int masterClientId;
+}
+
+public class RoomOptions
+{
+    public byte MaxPlayers;
+    public bool IsVisible = true, IsOpen = true;
+}
+
+public class TypedLobby
+{
+    public static readonly TypedLobby Default = new TypedLobby();
+}
+
+namespace Photon
+{
+    /// <summary>Receives the PhotonNetwork callbacks, which are sent as messages to every MonoBehaviour.</summary>
+    public class PunBehaviour : UnityEngine.MonoBehaviour
+    {
+        public virtual void OnConnectedToMaster() { }
+        public virtual void OnJoinedLobby() { }
+        public virtual void OnDisconnectedFromPhoton() { }
+        public virtual void OnCreatedRoom() { }
+        public virtual void OnJoinedRoom() { }
+        public virtual void OnLeftRoom() { }
+        public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
+        public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
+        public virtual void OnMasterClientSwitched(PhotonPlayer newMasterClient) { }
+    }
+}
