@@ -19,8 +19,8 @@ public class MenuController : MonoBehaviour
         {
             ChangePage(menuPage.Menu.ToString());
         }
-        if (Gift) Gift.DoStart();
-        if (Help) Help.DoStart();
+        Gift.DoStart();
+        Help.DoStart();
     }
     IEnumerator Exit()
     {

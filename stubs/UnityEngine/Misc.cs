@@ -42,7 +42,12 @@ namespace UnityEngine
         /// <summary>Host-only: set once the game called Quit().</summary>
         public static bool IsQuitting;
         public static void OpenURL(string url) { lock (OpenedURLs) OpenedURLs.Add(url); Debug.Log("Application.OpenURL " + url); }
-        public static void Quit() { IsQuitting = true; Debug.Log("Application.Quit"); }
+        public static void Quit()
+        {
+            IsQuitting = true;
+            Debug.Log("Application.Quit");
+            foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>()) EngineLoop.Send(b, "OnApplicationQuit");
+        }
         public static bool isPlaying => true;
     }
 
