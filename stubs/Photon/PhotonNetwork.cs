@@ -40,6 +40,9 @@ public static class PhotonNetwork
         serverRooms.Add(new Room { name = name, playerCount = playerCount, maxPlayers = maxPlayers, masterClientId = 1 });
     }
 
+    /// <summary>Host-only: the stand-in server closes every room (a fresh server for a test).</summary>
+    public static void ClearServerRooms() { serverRooms.Clear(); }
+
     public static bool ConnectUsingSettings(string gameVersion)
     {
         if (online) { Debug.LogWarning("ConnectUsingSettings: already connected."); return false; }

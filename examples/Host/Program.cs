@@ -1,0 +1,119 @@
+// The start: from the menu, presses what a player presses to start an offline match with two bots and
+// runs frames until the first round ends, printing the maze, tanks, kills, scoreboard and the game's log.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string mode = args.Length > 0 ? args[0] : "Deathmatch";
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "tankmaze-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Application.persistentDataPath);
+        using (var daytime = new DaytimeServer())
+        {
+            Virtual.TimeServer = "127.0.0.1";
+            Virtual.TimePort = daytime.Port;
+            Scenes.RegisterAll();
+            SceneManager.LoadScene(Scenes.Menu);
+            EngineLoop.Run(3);
+
+            Say("choose PC input, open Multiplayer, play offline, create a " + mode + " game");
+            Object.FindObjectOfType<InputChanger>().ChangeInputType(0);
+            Object.FindObjectOfType<MenuController>().ChangePage("Multiplayer");
+            EngineLoop.Run(3);
+            var match = Object.FindObjectOfType<MatchMaking>();
+            match.OpenGameMode(true);
+            EngineLoop.Run(3);
+            match.SetTheGameMode(mode);
+            EngineLoop.Run(3);
+            Say("add two bots, get ready");
+            match.AddBot.DoAddBot();
+            match.AddBot.DoAddBot();
+            EngineLoop.Run(3);
+            Object.FindObjectsOfType<PlayerInLobby>().First(p => !(p is BotLobby)).ChangeState();
+            for (int f = 0; f < 1000 && SceneManager.GetActiveScene().name != Scenes.Game; f++)
+                EngineLoop.Frame();
+            if (SceneManager.GetActiveScene().name != Scenes.Game)
+                return Fail("the countdown did not load " + Scenes.Game);
+            Say("scene " + Scenes.Game + " loaded, round time " + Virtual.RoundTime + " s");
+            return PlayRound();
+        }
+    }
+
+    /// <summary>Runs frames until the first round ends (the clock restarts), with a frame cap.</summary>
+    static int PlayRound()
+    {
+        var tanks = new System.Collections.Generic.HashSet<TankController>();
+        bool mazeShown = false;
+        int kills = 0, clock = -1;
+        string board = null;
+        int cap = (int)((Virtual.RoundTime + 30) / Time.deltaTime);
+        for (int f = 0; f < cap; f++)
+        {
+            EngineLoop.Frame();
+            var grid = Virtual.Generator;
+            if (!mazeShown && grid != null && grid.CompletedSet.Count > 0)
+            {
+                mazeShown = true;
+                PrintMaze(grid);
+            }
+            foreach (var tank in Object.FindObjectsOfType<TankController>())
+                if (tanks.Add(tank))
+                    Say("tank spawned: " + (tank.MyPlayer != null ? tank.MyPlayer.Name : "?") + " at " + tank.transform.position);
+            if (Virtual.KillShow != null)
+            {
+                var feed = Virtual.KillShow.Ready.ChildHere.GetComponentsInChildren<Text>(true);
+                for (; 2 * kills + 1 < feed.Length; kills++)
+                    Say("kill: " + feed[2 * kills].text + " -> " + feed[2 * kills + 1].text);
+            }
+            var mode = Virtual.GameMode;
+            if (mode == null || !mode.GameModeReady)
+                continue;
+            if (clock >= 0 && mode.EndTime > clock)
+            {
+                Say("round over at " + Time.time.ToString("0.0") + " s");
+                Console.Write(board);
+                return 0;
+            }
+            clock = mode.EndTime;
+            board = Board(mode);
+        }
+        Console.Write(board);
+        return Fail("frame cap reached before the round ended");
+    }
+
+    static string Board(GameModeType mode)
+    {
+        var sb = new StringBuilder("[host] scoreboard (" + mode.GameMode + ", " + mode.EndTime + " s left):\n");
+        var players = Virtual.AllPlayers.AllPlayer.OrderByDescending(p => p.Score).ToList();
+        foreach (var p in players)
+            sb.AppendFormat("[host]   {0,-12} {1,-5} {2,4}\n", p.Name, p.Team, p.Score);
+        int red = mode.TDM ? mode.TDM.Red : mode.Flag ? mode.Flag.Red : 0, blue = mode.TDM ? mode.TDM.Blue : mode.Flag ? mode.Flag.Blue : 0;
+        if (mode.GameMode == GameMode.Deathmatch)
+            return sb + "[host] winner: " + (players.Count > 0 ? players[0].Name : "nobody") + "\n";
+        return sb + "[host] red " + red + " : blue " + blue + ", winner: " + (red > blue ? "Red" : blue > red ? "Blue" : "nobody (draw)") + "\n";
+    }
+
+    static void PrintMaze(Grid grid)
+    {
+        int[,] m = grid.LabirintMatrix;
+        Say("maze " + grid.GridSize.x + " x " + grid.GridSize.y + " (Grid.LabirintMatrix, # = wall):");
+        for (int z = m.GetLength(1) - 1; z >= 0; z--)
+        {
+            var line = new StringBuilder("[host]   ");
+            for (int x = 0; x < m.GetLength(0); x++)
+                line.Append(m[x, z] != 0 ? "  " : "##");
+            Console.WriteLine(line);
+        }
+    }
+
+    static void Say(string text) { Console.WriteLine("[host] " + text); }
+    static int Fail(string text) { Say("FAILED: " + text); return 1; }
+}
