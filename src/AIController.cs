@@ -421,15 +421,16 @@ public class AIController : MonoBehaviour
             myCell = maze.GetComponent<Cell>();
             myMaze = myCell.GlobalPosition;
 
-            // Counts as armed when the weapon's timer is due within 0.1 s. The state name NoAmmo
-            // then drives chasing an enemy, and HasAmmo drives picking up powerups.
+            // Counts as armed when the weapon's timer is due within 0.1 s. An armed tank takes the
+            // NoAmmo branches (chase and fire at an enemy), a reloading or unarmed one the HasAmmo
+            // branches (pick up powerups).
             if (MyGun.curWeapon.Timer < Time.time + 0.1f && MyGun.CurWeapon != WeaponType.NoWeapon)
             {
-                WeaponState = WeaponState.HasAmmo;
+                WeaponState = WeaponState.NoAmmo;
             }
             else
             {
-                WeaponState = WeaponState.NoAmmo;
+                WeaponState = WeaponState.HasAmmo;
             }
 
             // Any exception, such as a missing cell under a raycast or a null target, ends this

@@ -51,6 +51,12 @@ public class Gun_All : MonoBehaviour
 
     public void Fire(bool pressed)
     {
+        if (Tank.InBuffer != null)
+        {
+            // A held bomb is set off by the next fire (bots call Fire directly).
+            Tank.Fire();
+            return;
+        }
         if (Time.time < curWeapon.Timer || Time.time < LastFireTime || pressed != curWeapon.NeedPress || Type == WeaponType.NoWeapon || RocketInFlight)
             return;
         curWeapon.Timer = Time.time + curWeapon.AddTimer;

@@ -1,4 +1,4 @@
-// The host's builders: GameObjects, colliders, UI widgets and blank art, in a line each.
+// The host's builders: GameObjects, colliders, UI widgets and blank art.
 using UnityEngine;
 using UnityEngine.UI;
 

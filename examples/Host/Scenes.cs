@@ -96,7 +96,7 @@ public static class Scenes
             re.Bullet = b; re.PView = view;
         }
         if (w != WeaponType.MegaLaser && w != WeaponType.Bomb) // rockets and mines touch as triggers
-            Ball(g, w == WeaponType.Mine ? .3f : .1f, w != WeaponType.Gun && w != WeaponType.FireBall);
+            Ball(g, w == WeaponType.Mine ? .3f : .05f, w != WeaponType.Gun && w != WeaponType.FireBall);
         b.tr = g.transform; b.PView = view; b.Layers = WallMask;
         b.Explosions = new[] { explosion };
         b.Damage = Damage[(int)w];
@@ -134,7 +134,7 @@ public static class Scenes
         var tc = g.AddComponent<TankController>();
         var view = tc.PView = View(tc);
         tc.TankRig = g.AddComponent<Rigidbody>();
-        Box(g, new Vector3(0, .65f, 0), new Vector3(.6f, 1.2f, .8f)); // taller than wide, turned too: overlaps push sideways
+        Box(g, new Vector3(0, .65f, 0), new Vector3(.5f, 1.2f, .6f)); // taller than its turned bounds: overlaps push sideways
         var gun = tc.AllGuns = g.AddComponent<Gun_All>();
         var me = tc.Player = g.AddComponent<ThePlayer>();
         me.tr = t; me.Tank = tc;
@@ -150,7 +150,7 @@ public static class Scenes
         tc.TankToColor = Mesh(t, "Body"); tc.Weapon = Go("Turret", t, true, new Vector3(0, .3f, 0)).transform;
         tc.TankHead = Mesh(tc.Weapon, "Head");
         tc.WeaponToColor = new[] { Mesh(tc.Weapon, "Barrel") };
-        var muzzle = Go("Muzzle", tc.Weapon, true, new Vector3(0, 0, .6f));
+        var muzzle = Go("Muzzle", tc.Weapon, true, new Vector3(0, 0, .65f));
         tc.DamageSmoke = Go("Smoke", t, false); tc.DamageFire = Go("Fire", t, false);
         gun.isAI = ai;
         gun.Weapons = Array.ConvertAll((WeaponType[])Enum.GetValues(typeof(WeaponType)), k => new Weapon

@@ -216,7 +216,7 @@ namespace UnityEngine
                     bool da = !rb[i].isKinematic, db = rb[j] != null && !rb[j].isKinematic;
                     if (!da && !db) continue;
                     Vector3 d = bb[i].center - bb[j].center, pen = bb[i].extents + bb[j].extents - new Vector3(Math.Abs(d.x), Math.Abs(d.y), Math.Abs(d.z));
-                    int k = pen.x <= pen.y && pen.x <= pen.z ? 0 : pen.y <= pen.z ? 1 : 2;
+                    int k = pen.x <= pen.z ? 0 : 2; // pushed apart on the ground plane only (no gravity here)
                     var normal = Vector3.zero;
                     normal[k] = d[k] < 0 ? -1 : 1;
                     var point = (Vector3.Max(bb[i].min, bb[j].min) + Vector3.Min(bb[i].max, bb[j].max)) * 0.5f;
