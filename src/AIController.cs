@@ -246,7 +246,8 @@ public class AIController : MonoBehaviour
     }
 
     /// <summary>
-    /// The first AI takes a new slot. Its Used flag is left false and id keeps its default of 0.
+    /// The first AI takes a new slot with id 0; later ones a free slot or a new one. The slot taken
+    /// is marked Used so no other AI shares it.
     /// </summary>
     void AddMe()
     {
@@ -275,6 +276,7 @@ public class AIController : MonoBehaviour
                 Paths.Add(new PathByID());
             }
         }
+        Paths[id].Used = true;
     }
 
     Thread lastThread;

@@ -40,6 +40,7 @@ public class FlagsControl : MonoBehaviour {
 			float newDist = dist;
 			Cell MyCell = null;
 			foreach (var item in Flags) {
+				newDist = Mathf.Infinity;
 				foreach (var item2 in cells) {
 					dist = Vector3.Distance (item.position, item2.position);
 					if (dist < newDist) {

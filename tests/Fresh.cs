@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using UnityEngine.SceneManagement;
 using UnityEngine;
 using Xunit;
 
@@ -26,5 +28,47 @@ public abstract class Fresh
         T c = null;
         EngineLoop.Build(() => { c = new GameObject(typeof(T).Name).AddComponent<T>(); wire?.Invoke(c); });
         return c;
+    }
+
+    /// <summary>The host's scenes and prefabs, with the menu loaded and the input type chosen.</summary>
+    protected static void Menu()
+    {
+        Scenes.RegisterAll();
+        SceneManager.LoadScene(Scenes.Menu);
+        EngineLoop.Run(2);
+        Object.FindObjectOfType<InputChanger>().ChangeInputType(0);
+        EngineLoop.Frame();
+    }
+
+    /// <summary>From the menu: an offline room of the given mode, in its lobby.</summary>
+    protected static MatchMaking OfflineLobby(string mode)
+    {
+        Menu();
+        Object.FindObjectOfType<MenuController>().ChangePage("Multiplayer");
+        EngineLoop.Frame();
+        MatchMaking match = Virtual.MatchControl;
+        match.OpenGameMode(true);
+        match.SetTheGameMode(mode);
+        EngineLoop.Run(2);
+        return match;
+    }
+
+    /// <summary>The lobby row of the local player.</summary>
+    protected static PlayerInLobby MyRow()
+    {
+        return Object.FindObjectsOfType<PlayerInLobby>().First(p => !(p is BotLobby));
+    }
+
+    /// <summary>An offline match with bots, run until every tank is in the maze.</summary>
+    protected static void Match(string mode, int bots)
+    {
+        MatchMaking match = OfflineLobby(mode);
+        for (int i = 0; i < bots; i++)
+            match.AddBot.DoAddBot();
+        EngineLoop.Frame();
+        MyRow().ChangeState();
+        for (int f = 0; f < 1000 && Object.FindObjectsOfType<TankController>().Length < bots + 1; f++)
+            EngineLoop.Frame();
+        Assert.Equal(bots + 1, Object.FindObjectsOfType<TankController>().Length);
     }
 }

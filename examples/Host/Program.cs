@@ -1,6 +1,7 @@
 // The start: from the menu, presses what a player presses to start an offline match with two bots and
 // runs frames until the first round ends, printing the maze, tanks, kills, scoreboard and the game's log.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -33,10 +34,14 @@ public static class Program
             EngineLoop.Run(3);
             match.SetTheGameMode(mode);
             EngineLoop.Run(3);
-            Say("add two bots, get ready");
+            Say("add two bots");
             match.AddBot.DoAddBot();
             match.AddBot.DoAddBot();
             EngineLoop.Run(3);
+            Say("set the round time to 150 s, get ready");
+            var round = Object.FindObjectOfType<RoundTime>();
+            round.TimeSlider.value = 5;
+            round.OnChange(5);
             Object.FindObjectsOfType<PlayerInLobby>().First(p => !(p is BotLobby)).ChangeState();
             for (int f = 0; f < 1000 && SceneManager.GetActiveScene().name != Scenes.Game; f++)
                 EngineLoop.Frame();
@@ -47,16 +52,22 @@ public static class Program
         }
     }
 
-    /// <summary>Runs frames until the first round ends (the clock restarts), with a frame cap.</summary>
+    /// <summary>Runs frames until the first round ends (the clock restarts), with a frame cap, while the
+    /// player's tank is driven by keys: forward for a while, turning now and then, firing.</summary>
     static int PlayRound()
     {
-        var tanks = new System.Collections.Generic.HashSet<TankController>();
+        var tanks = new HashSet<TankController>();
+        var shots = new HashSet<BulletType>();
+        var fired = new Dictionary<string, int>();
         bool mazeShown = false;
-        int kills = 0, clock = -1;
+        int kills = 0, clock = -1, coins = Virtual.Save.Data.Profile.Coins;
         string board = null;
         int cap = (int)((Virtual.RoundTime + 30) / Time.deltaTime);
         for (int f = 0; f < cap; f++)
         {
+            Input.SetKey(KeyCode.W, f < 250);
+            Input.SetKey(KeyCode.A, f % 150 < 20);
+            Input.SetKey(KeyCode.Space, f % 25 == 0);
             EngineLoop.Frame();
             var grid = Virtual.Generator;
             if (!mazeShown && grid != null && grid.CompletedSet.Count > 0)
@@ -67,6 +78,14 @@ public static class Program
             foreach (var tank in Object.FindObjectsOfType<TankController>())
                 if (tanks.Add(tank))
                     Say("tank spawned: " + (tank.MyPlayer != null ? tank.MyPlayer.Name : "?") + " at " + tank.transform.position);
+            foreach (var shot in Object.FindObjectsOfType<BulletType>())
+                if (shots.Add(shot) && shot.Tank != null && shot.Tank.MyPlayer != null)
+                {
+                    string key = shot.Tank.MyPlayer.Name + " " + shot.Weapon;
+                    fired[key] = fired.TryGetValue(key, out int n) ? n + 1 : 1;
+                }
+            if (f % 500 == 0 && fired.Count > 0)
+                Say("shots so far: " + string.Join(", ", fired.Select(p => p.Key + " x" + p.Value)));
             if (Virtual.KillShow != null)
             {
                 var feed = Virtual.KillShow.Ready.ChildHere.GetComponentsInChildren<Text>(true);
@@ -78,8 +97,11 @@ public static class Program
                 continue;
             if (clock >= 0 && mode.EndTime > clock)
             {
-                Say("round over at " + Time.time.ToString("0.0") + " s");
+                Say("round over at " + Time.time.ToString("0.0") + " s; shots: " + string.Join(", ", fired.Select(p => p.Key + " x" + p.Value)));
                 Console.Write(board);
+                var win = Virtual.Winner;
+                string verdict = win.DeathmatchWinnerAnimator.Triggers.Count > 0 ? "won" : win.DeathmatchLoserAnimator.Triggers.Count > 0 ? "lost" : "no winner shown";
+                Say("the game's verdict for " + Virtual.MyPlayer.Name + ": " + verdict + ", coins " + coins + " -> " + Virtual.Save.Data.Profile.Coins);
                 return 0;
             }
             clock = mode.EndTime;
@@ -89,16 +111,20 @@ public static class Program
         return Fail("frame cap reached before the round ended");
     }
 
+    /// <summary>The game's scoreboard rows (DeathmatchControl, sorted by score) and team counters.</summary>
     static string Board(GameModeType mode)
     {
         var sb = new StringBuilder("[host] scoreboard (" + mode.GameMode + ", " + mode.EndTime + " s left):\n");
-        var players = Virtual.AllPlayers.AllPlayer.OrderByDescending(p => p.Score).ToList();
-        foreach (var p in players)
-            sb.AppendFormat("[host]   {0,-12} {1,-5} {2,4}\n", p.Name, p.Team, p.Score);
-        int red = mode.TDM ? mode.TDM.Red : mode.Flag ? mode.Flag.Red : 0, blue = mode.TDM ? mode.TDM.Blue : mode.Flag ? mode.Flag.Blue : 0;
-        if (mode.GameMode == GameMode.Deathmatch)
-            return sb + "[host] winner: " + (players.Count > 0 ? players[0].Name : "nobody") + "\n";
-        return sb + "[host] red " + red + " : blue " + blue + ", winner: " + (red > blue ? "Red" : blue > red ? "Blue" : "nobody (draw)") + "\n";
+        foreach (var row in Object.FindObjectOfType<DeathmatchControl>().Helpers.Where(h => h.Helper.activeSelf))
+        {
+            var info = Virtual.AllPlayers.AllPlayer.FirstOrDefault(p => p.Name == row.PlayerName.text);
+            sb.AppendFormat("[host]   {0,-12} {1,-5} {2,4}\n", row.PlayerName.text, info != null ? info.Team.ToString() : "", row.Score.text);
+        }
+        if (mode.TDM)
+            sb.AppendFormat("[host] kills red {0} : blue {1}\n", mode.TDM.Red, mode.TDM.Blue);
+        if (mode.Flag)
+            sb.AppendFormat("[host] captures red {0} : blue {1}\n", mode.Flag.Red, mode.Flag.Blue);
+        return sb.ToString();
     }
 
     static void PrintMaze(Grid grid)
