@@ -67,7 +67,7 @@ public class ChangeWeapon : MonoGarage
         SaveWeapon weapon = SelectedWeapon;
         int level = Save.Data.Profile.Level;
         if (weapon.isBuyed)
-            Control.SetActiveUpgrade(info.Price / 2 + 100, info.GunNAME.LastText, level, info.NeedLevel, weapon.MaxLevel, weapon.Level, info.Damage, false);
+            Control.SetActiveUpgrade(info.Price / 2 + 100, info.GunNAME.LastText, level, info.NeedLevel, weapon.MaxLevel, weapon.Level + 1, info.Damage, false);
         else
             Control.SetActive(true, false, info.Price, info.GunNAME.LastText, level, info.NeedLevel, info.Damage, false);
     }
@@ -77,7 +77,7 @@ public class ChangeWeapon : MonoGarage
         SaveWeapon weapon = SelectedWeapon;
         ProfileSave profile = Save.Data.Profile;
         int price = weapon.isBuyed ? info.Price / 2 + 100 : info.Price;
-        if (profile.Coins < price || profile.Level < info.NeedLevel || weapon.isBuyed && weapon.Level >= weapon.MaxLevel)
+        if (profile.Coins < price || profile.Level < info.NeedLevel || weapon.isBuyed && weapon.Level + 1 >= weapon.MaxLevel)
             return;
         profile.Coins -= price;
         if (weapon.isBuyed)

@@ -18,7 +18,7 @@ public class PlayerShow : MonoBehaviour {
 		if (Save.Data.Profile.Coins < LastCoins) {
 			LastCoins = Save.Data.Profile.Coins;
 		}
-		Coins.text = ""+(int)LastCoins;
+		Coins.text = ""+Mathf.RoundToInt(LastCoins);
 	}
 	void NoUpdate(){
 		Players.text = "" + PhotonNetwork.room.playerCount + "/" + PhotonNetwork.room.maxPlayers;

@@ -20,6 +20,18 @@ public abstract class Fresh
         InputPortable.Exists = false;
         AIController.Paths.Clear();
         Virtual.WeaponOnServer = new WeaponBan[0];
+        Virtual.TimeServer = "127.0.0.1";
+        Virtual.TimePort = ClosedPort();
+    }
+
+    /// <summary>A loopback port nothing listens on: no network time.</summary>
+    protected static int ClosedPort()
+    {
+        var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
     }
 
     /// <summary>A scene object with one component, awake once the build returns.</summary>
