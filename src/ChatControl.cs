@@ -80,11 +80,11 @@ public class ChatControl : PunBehaviour {
 	}
 	[PunRPC]
 	void ShowConnected(string p){
-		AddMessage(p + " " + Connected.LastText);
+		NewMessage(p + " " + Connected.LastText);
 	}
 	[PunRPC]
 	void ShowDisconnected(string p){
-		AddMessage(p + " " + Disconnected.LastText);
+		NewMessage(p + " " + Disconnected.LastText);
 	}
 	void AddMessage(string msg){
 		for (int i = 0; i < Helpers.Count; i++) {
