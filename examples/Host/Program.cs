@@ -53,20 +53,21 @@ public static class Program
     }
 
     /// <summary>Runs frames until the first round ends (the clock restarts), with a frame cap, while the
-    /// player's tank is driven by keys: forward for a while, turning now and then, firing.</summary>
+    /// player's tank is driven by keys along the maze's passages (Route, Steer), firing.</summary>
     static int PlayRound()
     {
         var tanks = new HashSet<TankController>();
         var shots = new HashSet<BulletType>();
         var fired = new Dictionary<string, int>();
         bool mazeShown = false;
-        int kills = 0, clock = -1, coins = Virtual.Save.Data.Profile.Coins;
+        int kills = 0, captures = 0, clock = -1, coins = Virtual.Save.Data.Profile.Coins;
         string board = null;
         int cap = (int)((Virtual.RoundTime + 30) / Time.deltaTime);
         for (int f = 0; f < cap; f++)
         {
-            Input.SetKey(KeyCode.W, f < 250);
-            Input.SetKey(KeyCode.A, f % 150 < 20);
+            if (f % 50 == 0)
+                route = Route();
+            Steer();
             Input.SetKey(KeyCode.Space, f % 25 == 0);
             EngineLoop.Frame();
             var grid = Virtual.Generator;
@@ -95,6 +96,11 @@ public static class Program
             var mode = Virtual.GameMode;
             if (mode == null || !mode.GameModeReady)
                 continue;
+            if (mode.Flag && mode.Flag.Red + mode.Flag.Blue > captures)
+            {
+                captures = mode.Flag.Red + mode.Flag.Blue;
+                Say("flag captured: red " + mode.Flag.Red + " : blue " + mode.Flag.Blue);
+            }
             if (clock >= 0 && mode.EndTime > clock)
             {
                 Say("round over at " + Time.time.ToString("0.0") + " s; shots: " + string.Join(", ", fired.Select(p => p.Key + " x" + p.Value)));
@@ -110,6 +116,53 @@ public static class Program
         Console.Write(board);
         return Fail("frame cap reached before the round ended");
     }
+
+    static List<Vector3> route = new List<Vector3>();
+
+    /// <summary>The way a player would take along the maze's passages: to the enemy flag and home
+    /// again in capture the flag, else to the nearest other tank (the maze's own path search).</summary>
+    static List<Vector3> Route()
+    {
+        var me = Virtual.Tank;
+        var grid = Virtual.Generator;
+        if (me == null || me.MyPlayer == null || grid.LabirintMatrix == null)
+            return new List<Vector3>();
+        Vector3 goal;
+        if (Virtual.GameMode.Flag)
+        {
+            bool red = me.MyPlayer.Team == PlayerTeam.Red, carrying = me.FlagController.FlagTeam != PlayerTeam.None;
+            goal = (red == carrying ? Virtual.FlagsMain.RedTeam : Virtual.FlagsMain.BlueTeam).tr.position;
+        }
+        else
+        {
+            var others = Object.FindObjectsOfType<TankController>().Where(t => t != me).ToList();
+            if (others.Count == 0)
+                return new List<Vector3>();
+            goal = others.OrderBy(t => (t.transform.position - me.transform.position).sqrMagnitude).First().transform.position;
+        }
+        Vector3[] found = new Vector3[0];
+        int Index(float v) { return 2 * Mathf.RoundToInt(v / grid.Buffer) + 1; }
+        Vector3 at = me.transform.position;
+        new WorkPath(Index(at.x), Index(at.z), Index(goal.x), Index(goal.z), grid.LabirintMatrix, (p, id) => found = p, 0,
+            grid.LabirintMatrix.GetLength(0), grid.LabirintMatrix.GetLength(1)).Work();
+        return found.ToList();
+    }
+
+    /// <summary>Holds W and turns with A/D toward the next point of the route.</summary>
+    static void Steer()
+    {
+        var me = Virtual.Tank;
+        while (me != null && route.Count > 0 && Vector3.Distance(Flat(route[0]), Flat(me.transform.position)) < 0.3f)
+            route.RemoveAt(0);
+        bool go = me != null && route.Count > 0;
+        Vector3 to = go ? Flat(route[0]) - Flat(me.transform.position) : Vector3.zero;
+        float side = go ? Vector3.Cross(me.transform.forward, to).y : 0, angle = go ? Vector3.Angle(me.transform.forward, to) : 0;
+        Input.SetKey(KeyCode.W, go && angle < 60);
+        Input.SetKey(KeyCode.D, go && angle > 8 && side > 0);
+        Input.SetKey(KeyCode.A, go && angle > 8 && side < 0);
+    }
+
+    static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0, v.z); }
 
     /// <summary>The game's scoreboard rows (DeathmatchControl, sorted by score) and team counters.</summary>
     static string Board(GameModeType mode)
