@@ -191,9 +191,12 @@ public class AIController : MonoBehaviour
 
     void UpdatePath(int xPos, int zPos, int xEnemy, int zEnemy, int[,] cMap)
     {
-        // Cleared first. Every branch below ends in UpdateThePath, either now or from the worker,
-        // which sets it again.
-        Paths[id].HasPath = false;
+        // A path the worker delivered after this frame's Update read the slot is left for the
+        // next frame, so the handback below cannot overwrite it.
+        if (Paths[id].HasPath)
+        {
+            return;
+        }
 
         Vector3[] PathList;
         bool result = CheckPathOptimization(out PathList);
@@ -221,6 +224,8 @@ public class AIController : MonoBehaviour
 
                 var treath = new WorkPath(xPos, zPos, xEnemy, zEnemy, cMap, UpdateThePath, id, xLabirint, yLabirint);
 
+                // Until the worker calls back, the slot is busy: no new search and no handback.
+                WorkingInThread = true;
                 AIThreading.instance.RegisterThread(treath.Work);
             }
             else
@@ -230,7 +235,7 @@ public class AIController : MonoBehaviour
                 UpdateThePath(Path, id);
             }
         }
-        else
+        else if (result)
         {
             UpdateThePath(PathList, id);
         }

@@ -83,14 +83,14 @@ public class RocketAI : BulletType
         // 12-unit leg gives 6/12 = 0.5.
         NewFlyedDistance = FlyedDistance / FlyDistance;
 
+        tr.position = Vector3.Lerp(StartPosition, LerpTarget, NewFlyedDistance);
+
         // An unchanged position means the rocket is stuck, so it is destroyed. Lerp clamps at 1,
         // so this also fires once a leg ends without a new bounce.
         if (LastPos == tr.position)
             Death();
 
         LastPos = tr.position;
-
-        tr.position = Vector3.Lerp(StartPosition, LerpTarget, NewFlyedDistance);
 
 
         // Within 0.1 units of the target, the direction is reflected off the previous hit's

@@ -385,10 +385,7 @@ public class TankController : MonoBehaviour
 					{
 						if(ban.Weapon == Save.Data.CurTank.CurWeaponType)
 						{
-							if(ban.Enabled)
-							{
-								this.AllGuns.CurWeapon = Save.Data.CurTank.CurWeaponType;
-							}
+							this.AllGuns.CurWeapon = ban.Enabled ? Save.Data.CurTank.CurWeaponType : this.UsedWeaponType;
 							break;
 						}
 					}
