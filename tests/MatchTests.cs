@@ -220,6 +220,7 @@ public class MatchTests : Fresh
         EngineLoop.Frame();
         Input.SetKey(KeyCode.Escape, true);
         EngineLoop.Frame();
+        Input.SetKey(KeyCode.Escape, false);
         Assert.Equal((false, true), (pause.All.activeSelf, pause.Game.activeSelf));
     }
 

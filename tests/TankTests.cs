@@ -281,7 +281,7 @@ public class TankTests : Fresh
         Assert.Equal((0, mine - 60, its - 60), (Count("ShotMine"), me.Health, bot.Health));
     }
 
-    /// <summary>G4: the guided rocket turns with the turret and holds the tank's fire until it ends.</summary>
+    /// <summary>G4: the guided rocket turns with the turret and holds the tank's fire until it ends; the homing one flies.</summary>
     [Fact]
     public void GuidedRocketTurnsWithTheTurretAndHoldsFireUntilItEnds()
     {
@@ -304,6 +304,13 @@ public class TankTests : Fresh
         Assert.Equal((0, its - 50), (Count("ShotRocketControl"), bot.Health));
         Hold(KeyCode.Space, 1);
         Assert.Equal(2, Fires);
+        Target(Away);
+        Arm(me, WeaponType.Rocket);
+        Hold(KeyCode.Space, 1);
+        Transform homing = Object.FindObjectOfType<RocketAI>().transform;
+        Vector3 from = homing.position;
+        EngineLoop.Run(2);
+        Assert.True(homing && Vector3.Distance(from, homing.position) > .01f);
     }
 
     static TankController BanAllButMine() => Play(m =>

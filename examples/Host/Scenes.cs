@@ -148,9 +148,11 @@ public static class Scenes
         tc.Explosion = new[] { explosion };
         tc.SpeedModifer = 1.5f; tc.Multiplay = 180; tc.RedTeam = Color.red; tc.BlueTeam = Color.blue;
         tc.TankToColor = Mesh(t, "Body"); tc.Weapon = Go("Turret", t, true, new Vector3(0, .3f, 0)).transform;
+        tc.Weapon.localRotation = Quaternion.Euler(90, 0, 0); // the turret's rest pose: TankController turns it about x = 90
         tc.TankHead = Mesh(tc.Weapon, "Head");
         tc.WeaponToColor = new[] { Mesh(tc.Weapon, "Barrel") };
-        var muzzle = Go("Muzzle", tc.Weapon, true, new Vector3(0, 0, .65f));
+        var muzzle = Go("Muzzle", tc.Weapon, true, new Vector3(0, .65f, 0));
+        muzzle.transform.localRotation = Quaternion.Euler(-90, 0, 0);
         tc.DamageSmoke = Go("Smoke", t, false); tc.DamageFire = Go("Fire", t, false);
         gun.isAI = ai;
         gun.Weapons = Array.ConvertAll((WeaponType[])Enum.GetValues(typeof(WeaponType)), k => new Weapon
