@@ -25,7 +25,6 @@ namespace UnityEngine
         public override int GetHashCode() => id;
 
         public static void Destroy(Object obj, float t = 0) { if (obj) EngineLoop.doomed.Add((obj, EngineLoop.time + t)); }
-        public static void DestroyImmediate(Object obj) => Kill(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -186,7 +185,6 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) { foreach (var g in Live()) if (g.name == name) return g; return null; }
-        public static GameObject FindWithTag(string tag) { foreach (var g in Live()) if (g.tag == tag) return g; return null; }
         public static GameObject[] FindGameObjectsWithTag(string tag) { var l = new List<GameObject>(); foreach (var g in Live()) if (g.tag == tag) l.Add(g); return l.ToArray(); }
     }
 
@@ -210,7 +208,6 @@ namespace UnityEngine
     {
         internal bool en = true;
         public bool enabled { get => en; set { if (en == value) return; en = value; if (this is MonoBehaviour m) EngineLoop.Refresh(m); } }
-        public bool isActiveAndEnabled => en && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -48,7 +48,6 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 v) { v = lp + lr * Vector3.Scale(ls, v); return p == null ? v : p.TransformPoint(v); }
         public Vector3 TransformVector(Vector3 v) { v = lr * Vector3.Scale(ls, v); return p == null ? v : p.TransformVector(v); }
-        public Vector3 TransformDirection(Vector3 v) => rotation * v;
         public Vector3 InverseTransformPoint(Vector3 v)
         {
             if (p != null) v = p.InverseTransformPoint(v);
@@ -75,7 +74,6 @@ namespace UnityEngine
             p.kids.Remove(this);
             p.kids.Insert(Math.Max(0, Math.Min(index, p.kids.Count)), this);
         }
-        public int GetSiblingIndex() => p == null ? 0 : p.kids.IndexOf(this);
         public Transform Find(string name)
         {
             var t = this;

@@ -90,10 +90,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { lock (held) return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { lock (held) return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { lock (held) return up.Contains(key); }
-        public static bool anyKey { get { lock (held) return held.Count > 0; } }
         public static bool anyKeyDown { get { lock (held) return down.Count > 0; } }
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
     }
 }

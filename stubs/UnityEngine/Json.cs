@@ -31,10 +31,6 @@ namespace UnityEngine
             object obj = Activator.CreateInstance(type, true);
             return Fill(obj, Parse(json));
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (!string.IsNullOrEmpty(json)) Fill(objectToOverwrite, Parse(json));
-        }
 
         static IEnumerable<FieldInfo> Fields(Type t)
         {

@@ -82,14 +82,6 @@ namespace UnityEngine
         {
             get { while (true) { var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); if (v.sqrMagnitude <= 1) return v; } }
         }
-        public static Vector3 onUnitSphere
-        {
-            get { while (true) { var v = insideUnitSphere; if (v.sqrMagnitude > 1e-4f) return v.normalized; } }
-        }
-        public static Vector2 insideUnitCircle
-        {
-            get { while (true) { var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); if (v.sqrMagnitude <= 1) return v; } }
-        }
     }
 
     /// <summary>Kept in memory and written through to playerprefs.txt in Application.persistentDataPath.</summary>
@@ -131,13 +123,9 @@ namespace UnityEngine
         static T Get<T>(string key, T def) { lock (values) return Data.TryGetValue(key, out var v) && v is T t ? t : def; }
         static void Set(string key, object v) { lock (values) { Data[key] = v; Save(); } }
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static bool HasKey(string key) { lock (values) return Data.ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (values) { Data.Remove(key); Save(); } }
         public static void DeleteAll() { lock (values) { Data.Clear(); Save(); } }
         public static void Save()
         {
@@ -154,11 +142,8 @@ namespace UnityEngine
 
     // Attributes (markers only, except SerializeField which the engine's copy reads).
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type t) { m_Type0 = t; } }
 
     // Assets.
     public class Texture : Object

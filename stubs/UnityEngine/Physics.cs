@@ -13,24 +13,15 @@ namespace UnityEngine
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
         public bool Contains(Vector3 p) => Math.Abs(p.x - center.x) <= extents.x && Math.Abs(p.y - center.y) <= extents.y && Math.Abs(p.z - center.z) <= extents.z;
-        public bool Intersects(Bounds b) => Touch(b, 0);
         internal bool Touch(Bounds b, float eps) => Math.Abs(center.x - b.center.x) <= extents.x + b.extents.x + eps
             && Math.Abs(center.y - b.center.y) <= extents.y + b.extents.y + eps && Math.Abs(center.z - b.center.z) <= extents.z + b.extents.z + eps;
     }
 
     public struct LayerMask
     {
-        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public struct RaycastHit
@@ -59,7 +50,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public bool isKinematic, useGravity = true;
+        public bool isKinematic;
         public Vector3 position { get => transform.position; set => transform.position = value; }
     }
 

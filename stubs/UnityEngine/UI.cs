@@ -21,8 +21,6 @@ namespace UnityEngine.EventSystems
             get { systems.RemoveAll(s => s == null); return systems.Count > 0 ? systems[0] : null; }
         }
         GameObject selected;
-        public GameObject currentSelectedGameObject => selected;
-        public void SetSelectedGameObject(GameObject selected) => this.selected = selected;
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => this.selected = selected;
         void OnEnable() { if (!systems.Contains(this)) systems.Add(this); }
         void OnDisable() => systems.Remove(this);
@@ -46,10 +44,9 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
+        public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject, null);
     }
 
-    public class Button : Selectable { }
 
     /// <summary>value stays in [minValue, maxValue] (rounded when wholeNumbers); changing a bound re-clamps it.</summary>
     public class Slider : Selectable
@@ -81,9 +78,7 @@ namespace UnityEngine.UI
         public string text = "";
         public Text textComponent;
         bool focused;
-        public bool isFocused => focused;
         public void ActivateInputField() => focused = interactable;
-        public void DeactivateInputField() => focused = false;
     }
 
     public class LayoutElement : UIBehaviour
