@@ -16,12 +16,11 @@ namespace UnityEngine
     {
         static readonly CultureInfo IC = CultureInfo.InvariantCulture;
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             var b = new StringBuilder();
-            WriteObject(b, obj, prettyPrint, 0);
+            WriteObject(b, obj);
             return b.ToString();
         }
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
@@ -50,8 +49,7 @@ namespace UnityEngine
             return !inList && e != null && Supported(e, true);
         }
 
-        static void Indent(StringBuilder b, bool pretty, int depth) { if (pretty) b.Append('\n').Append(' ', depth * 4); }
-        static void WriteObject(StringBuilder b, object o, bool pretty, int depth)
+        static void WriteObject(StringBuilder b, object o)
         {
             b.Append('{');
             bool first = true;
@@ -59,15 +57,13 @@ namespace UnityEngine
             {
                 if (!first) b.Append(',');
                 first = false;
-                Indent(b, pretty, depth + 1);
                 WriteString(b, f.Name);
-                b.Append(pretty ? ": " : ":");
-                WriteValue(b, f.GetValue(o), f.FieldType, pretty, depth + 1);
+                b.Append(':');
+                WriteValue(b, f.GetValue(o), f.FieldType);
             }
-            if (!first) Indent(b, pretty, depth);
             b.Append('}');
         }
-        static void WriteValue(StringBuilder b, object v, Type t, bool pretty, int depth)
+        static void WriteValue(StringBuilder b, object v, Type t)
         {
             if (t == typeof(string)) WriteString(b, (string)v ?? "");
             else if (t == typeof(bool)) b.Append((bool)v ? "true" : "false");
@@ -83,13 +79,11 @@ namespace UnityEngine
                 if (v != null) foreach (var item in (IEnumerable)v)
                     {
                         if (n++ > 0) b.Append(',');
-                        Indent(b, pretty, depth + 1);
-                        WriteValue(b, item, e, pretty, depth + 1);
+                        WriteValue(b, item, e);
                     }
-                if (n > 0) Indent(b, pretty, depth);
                 b.Append(']');
             }
-            else WriteObject(b, v ?? Activator.CreateInstance(t, true), pretty, depth);
+            else WriteObject(b, v ?? Activator.CreateInstance(t, true));
         }
         static void WriteString(StringBuilder b, string s)
         {
