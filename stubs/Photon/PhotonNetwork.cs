@@ -1,7 +1,6 @@
 // Stand-in for Photon PUN (classic): PhotonNetwork, the client and the cloud server in one process with one local peer.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -190,15 +189,8 @@ public static class PhotonNetwork
                 foreach (var m in PhotonView.Methods(mb.GetType(), name))
                 {
                     int n = m.GetParameters().Length;
-                    if (n == 0) Call(mb, m, null);
-                    else if (n == args.Length) Call(mb, m, args);
+                    if (n == 0) EngineLoop.Invoke(mb, m, null);
+                    else if (n == args.Length) EngineLoop.Invoke(mb, m, args);
                 }
-    }
-
-    internal static void Call(MonoBehaviour target, MethodInfo m, object[] args)
-    {
-        try { m.Invoke(target, args); }
-        catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-        catch (Exception e) { Debug.LogException(e); }
     }
 }

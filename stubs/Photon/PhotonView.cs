@@ -83,7 +83,7 @@ public class PhotonView : MonoBehaviour
             }
             if (pick == null) continue;
             found = true;
-            PhotonNetwork.Call(mb, pick, args);
+            EngineLoop.Invoke(mb, pick, args);
         }
         if (!found) Debug.LogError("PhotonView with ID " + viewID + " has no [PunRPC] method \"" + name + "\" that takes " + args.Length + " argument(s).");
     }

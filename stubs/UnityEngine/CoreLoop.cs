@@ -136,8 +136,13 @@ namespace UnityEngine
         internal static object Call(MonoBehaviour b, string name, object arg)
         {
             var m = Method(b.GetType(), name);
-            if (m.m == null) return null;
-            try { return m.m.Invoke(b, m.arg ? new[] { arg } : null); }
+            return m.m == null ? null : Invoke(b, m.m, m.arg ? new[] { arg } : null);
+        }
+
+        /// <summary>Calls a script method like the engine does: an exception it throws is logged, not passed on.</summary>
+        internal static object Invoke(object target, MethodInfo m, object[] args)
+        {
+            try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             catch (Exception e) { Debug.LogException(e); }
             return null;

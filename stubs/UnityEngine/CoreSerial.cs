@@ -20,12 +20,15 @@ namespace UnityEngine
             for (var b = t; b != null && b != typeof(object) && b != typeof(Object) && b != typeof(Component) && b != typeof(Behaviour)
                 && b != typeof(MonoBehaviour) && b != typeof(Transform); b = b.BaseType)
                 foreach (var f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Can(f.FieldType)) l.Add(f);
+                    if (Kept(f) && Can(f.FieldType)) l.Add(f);
             return fields[t] = l.ToArray();
         }
 
+        /// <summary>A field Unity's serializer keeps: public or [SerializeField], not readonly nor [NonSerialized].</summary>
+        internal static bool Kept(FieldInfo f) => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
-        static Type Elem(Type t) => t.IsArray ? t.GetElementType() : IsList(t) ? t.GetGenericArguments()[0] : null;
+        internal static Type Elem(Type t) => t.IsArray ? t.GetElementType() : IsList(t) ? t.GetGenericArguments()[0] : null;
         static bool Can(Type t) => t.IsArray ? t.GetArrayRank() == 1 && Leaf(Elem(t)) : IsList(t) ? Leaf(Elem(t)) : Leaf(t);
         static bool Leaf(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
             || t.IsValueType && t.Namespace == "UnityEngine" || Plain(t);

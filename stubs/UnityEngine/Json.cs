@@ -36,16 +36,14 @@ namespace UnityEngine
             var chain = new List<Type>();
             for (; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType) chain.Insert(0, t);
             return chain.SelectMany(c => c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Where(f => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Supported(f.FieldType));
+                .Where(f => Serial.Kept(f) && Supported(f.FieldType));
         }
-        static Type Element(Type t) => t.IsArray ? t.GetElementType()
-            : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
         static bool Composite(Type t) => !typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !t.IsGenericType
             && (t.IsSerializable || t.IsValueType && t.Namespace == "UnityEngine");
         static bool Supported(Type t, bool inList = false)
         {
             if (t.IsPrimitive || t == typeof(string) || t.IsEnum || Composite(t)) return true;
-            var e = Element(t);
+            var e = Serial.Elem(t);
             return !inList && e != null && Supported(e, true);
         }
 
@@ -72,7 +70,7 @@ namespace UnityEngine
             else if (t == typeof(float)) b.Append(((float)v).ToString("R", IC));
             else if (t == typeof(double)) b.Append(((double)v).ToString("R", IC));
             else if (t.IsPrimitive) b.Append(Convert.ToString(v, IC));
-            else if (Element(t) is Type e)
+            else if (Serial.Elem(t) is Type e)
             {
                 b.Append('[');
                 int n = 0;
@@ -125,7 +123,7 @@ namespace UnityEngine
                 if (u == typeof(char)) x = (char)(ushort)x;
                 return t.IsEnum ? Enum.ToObject(t, x) : x;
             }
-            if (Element(t) is Type e)
+            if (Serial.Elem(t) is Type e)
             {
                 var items = (v as List<object> ?? new List<object>()).Select(i => ToValue(i, e, null)).ToList();
                 if (t.IsArray) { var a = Array.CreateInstance(e, items.Count); for (int i = 0; i < a.Length; i++) a.SetValue(items[i], i); return a; }
