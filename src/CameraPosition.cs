@@ -36,7 +36,7 @@ public class CameraPosition : MonoBehaviour
     public float CurZoom = 7f;
     /// <summary>
     /// With camera lock enabled, the lower bound becomes the larger grid dimension, so the whole
-    /// maze fits in view. It is used only in DoStart.
+    /// maze fits in view.
     /// </summary>
     private float MinZoom
     {
@@ -82,10 +82,10 @@ public class CameraPosition : MonoBehaviour
 
     private void LateUpdate()
     {
-        // Maps the 0..1 slider value linearly onto minZoom..MaxZoom, for example 0.5 with 2..12
+        // Maps the 0..1 slider value linearly onto MinZoom..MaxZoom, for example 0.5 with 2..12
         // gives 7.
-        float need = ZoomScroll.value * (MaxZoom - minZoom) + minZoom;
-        CurZoom = Mathf.Clamp(need, minZoom, MaxZoom);
+        float need = ZoomScroll.value * (MaxZoom - MinZoom) + MinZoom;
+        CurZoom = Mathf.Clamp(need, MinZoom, MaxZoom);
         cam.orthographicSize = CurZoom;
         VirtualCam.orthographicSize = CurZoom;
 

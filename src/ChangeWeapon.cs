@@ -49,7 +49,8 @@ public class ChangeWeapon : MonoGarage
             Cards.Add(card);
             go.SetActive(true);
         }
-        UpdatePage();
+        // After SelectedControl.Start has its save, so the panel's price colour uses the coins.
+        Invoke("UpdatePage", 0f);
     }
     SaveWeapon SelectedWeapon { get { return Save.Data.CurTank.Weapons[Cards[Selected].GlobalID]; } }
     public void Select(int id)

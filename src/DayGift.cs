@@ -45,7 +45,7 @@ public class DayGift : MonoBehaviour
 		if (this.DateNaw != DateTime.MinValue)
 		{
 			double totalDays = (this.DateNaw - this.save.Data.LastGiftTime).TotalDays;
-			if (totalDays > 0.0 && totalDays < 2.0 && this.save.Data.GiftDay < 4)
+			if (totalDays > 0.0 && totalDays < 2.0 && this.save.Data.GiftDay < 5)
 			{
 				flag = false;
 			}

@@ -132,7 +132,7 @@ public class WeaponTank : MonoBehaviour
                 }
             }
         }
-        if (Money >= MyWeapon.Price) this.Price.color = Color.yellow;
+        if (Money >= (isBuyed ? MyWeapon.Price / 2 + 100 : MyWeapon.Price)) this.Price.color = Color.yellow;
         else this.Price.color = Color.red;
     }
     public void Select()

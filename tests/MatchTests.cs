@@ -277,6 +277,7 @@ public class MatchTests : Fresh
         rig.ZoomScroll.value = 0;
         Virtual.Save.Data.CameraLock = true;
         rig.DoStart();
+        EngineLoop.Frame();
         Assert.Equal(Mathf.Max(size.x, size.y), rig.cam.orthographicSize);
 
         Virtual.Shake.PlayShake();

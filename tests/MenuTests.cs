@@ -304,11 +304,20 @@ public class MenuTests : Fresh
             Assert.True(gift.All.activeSelf);
             Assert.True(gift.Gifts[0].Geted.enabled);
             Assert.True(gift.Gifts[1].CurrentGift.enabled);
+            Virtual.TimePort = ClosedPort();
+            Reload();
+            Assert.False(Find<DayGift>().All.activeSelf);
+            Assert.Equal(2, Virtual.Save.Data.GiftDay);
+
+            Virtual.TimePort = server.Port;
+            for (int d = 2; d < 5; d++)
+            {
+                server.Time = day.AddHours(25 * d);
+                Reload();
+                Assert.True(Find<DayGift>().Gifts[d].CurrentGift.enabled);
+            }
+            Assert.Equal(0, Virtual.Save.Data.GiftDay);
         }
-        Virtual.TimePort = ClosedPort();
-        Reload();
-        Assert.False(Find<DayGift>().All.activeSelf);
-        Assert.Equal(2, Virtual.Save.Data.GiftDay);
     }
 
     /// <summary>M7: help shows until closed once; OpenLink and HelpControl.OpenPage open their URLs.</summary>
@@ -332,14 +341,17 @@ public class MenuTests : Fresh
     {
         Menu();
         var menu = Find<MenuController>();
+        var profile = Virtual.Save.Data.Profile;
+        profile.Coins = 100;
         menu.ChangePage("Garage");
         EngineLoop.Frame();
         var garage = Find<ChangeWeapon>();
         var panel = garage.Control;
         var cards = garage.Parent.GetComponentsInChildren<WeaponTank>();
-        var profile = Virtual.Save.Data.Profile;
         var tank = Virtual.Save.Data.CurTank;
         Assert.Equal(7, cards.Length);
+        Assert.Equal("100", panel.Price.text);
+        Assert.Equal(Color.yellow, panel.Price.color);
         cards[1].Select();
         Assert.Equal(WeaponType.Gun, tank.CurWeaponType);
         Assert.True(panel.BuyKey.activeSelf);
@@ -361,6 +373,9 @@ public class MenuTests : Fresh
         garage.TryBuy();
         Assert.Equal(450, profile.Coins);
         Assert.Equal(new[] { Color.yellow, Color.yellow, Color.black }, cards[1].Levels.Select(l => l.color));
+        profile.Coins = 270;
+        garage.UpdatePage();
+        Assert.Equal(Color.yellow, cards[1].Price.color);
         menu.ChangePage("Menu");
         EngineLoop.Frame();
         var shown = Find<ShowCurrentTankColor>();

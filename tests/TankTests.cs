@@ -400,6 +400,9 @@ public class TankTests : Fresh
             (cell, last) = (CellOf(bot), bot);
         }
         Assert.NotEqual(0, moves);
+        for (int f = 0; f < 400 && Tanks.Length < 2; f++)
+            EngineLoop.Frame();
+        last = Bot;
         Arm(last, WeaponType.MegaLaser);
         Tanks.First(t => !t.AllGuns.isAI).transform.position = Virtual.Generator.Vector3s.First(v => Vector3.Distance(v, last.transform.position) > 3);
         bool fired = false;
