@@ -170,7 +170,8 @@ public class MenuTests : Fresh
         Menu();
         Find<MenuController>().ChangePage("Options");
         var rows = Find<InputChanger>().ChildHere.GetComponentsInChildren<InputHelper>();
-        Assert.Equal(new[] { "W", "S", "A", "D", "Space" }, rows.Select(r => r.Key.text));
+        Assert.Equal(new[] { "W", "S", "A", "D", "Mouse0" }, rows.Select(r => r.Key.text));
+        Assert.Equal(5, Object.FindObjectsOfType<InputHelper>().Length);
         rows[1].StartChange();
         rows[1].StartChange();
         Assert.Equal("S", rows[1].Key.text);
@@ -281,7 +282,7 @@ public class MenuTests : Fresh
             Menu();
             var gift = Find<DayGift>();
             Assert.True(gift.All.activeSelf);
-            Assert.True(gift.Gifts[0].CurrentGift.enabled);
+            Assert.Equal(new[] { true, false, false, false, false }, gift.Gifts.Select(g => g.CurrentGift.enabled));
             Assert.False(gift.Gifts[0].Geted.enabled);
             gift.TakeGift();
             int coins = Virtual.Save.Data.Profile.Coins;
@@ -396,7 +397,7 @@ public class MenuTests : Fresh
         var shop = Find<ShopMain>();
         var billing = AndroidInAppPurchaseManager.Instance;
         var data = Virtual.Save.Data;
-        Assert.Equal(new[] { "500 coins", "One level" }, shop.Helpers.Select(h => h.Name.text));
+        Assert.Equal(new[] { "500 coins", "One level" }, Object.FindObjectsOfType<ShopHelper>().Select(h => h.Name.text));
         Assert.Equal(new[] { "coins_500 Coins 500x", "level_1 Level 1x" }, billing.Products.Select(p => p.SKU + " " + p.Title));
         shop.Helpers[0].Buy();
         Assert.Equal(0, data.Profile.Coins);
@@ -456,7 +457,7 @@ public class MenuTests : Fresh
         var data = Virtual.Save.Data;
         Assert.Equal(321, data.Profile.Coins);
         Input.SetKey(KeyCode.LeftControl, true);
-        Assert.True(InputPortable.GetKey(KeyCode.Space));
+        Assert.True(InputPortable.GetKey(KeyCode.Mouse0));
         Input.SetKey(KeyCode.LeftControl, false);
         var rocket = data.CurTank.Weapons[3];
         Assert.True(rocket.isBuyed && rocket.Level == 2);

@@ -181,6 +181,10 @@ public class TankTests : Fresh
         EngineLoop.RunSeconds(.5f);
         Hold(KeyCode.Space, 1);
         Assert.Equal(2, Fires);
+        Virtual.Save.Data.Input.AddKey("Fire", KeyCode.F);
+        EngineLoop.RunSeconds(1f);
+        Hold(KeyCode.F, 1);
+        Assert.Equal(3, Fires);
     }
 
     /// <summary>G4: the mega laser fires while held, hits every enemy on its ray through walls, and its clips give the gun back.</summary>

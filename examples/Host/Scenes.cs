@@ -224,7 +224,10 @@ public static class Scenes
         var a = gift.All.transform;
         gift.Gifts = new DayGiftClass[5];
         for (int i = 0; i < 5; i++)
+        {
             gift.Gifts[i] = new DayGiftClass { IMG = Img(a, "Day" + (i + 1)), Geted = Img(a, "Taken" + (i + 1)), CurrentGift = Img(a, "Today" + (i + 1)) };
+            gift.Gifts[i].CurrentGift.enabled = false;
+        }
         gift.GiftImage = Img(a, "Present"); gift.GetedGift = Go("GiftTaken", ui, false);
         gift.GetGiftAlpha = new[] { Img(gift.GetedGift.transform, "Coin") };
         gift.CoinsGeted = Txt(gift.GetedGift.transform, "Coins");
@@ -255,8 +258,9 @@ public static class Scenes
         keys.Element.minHeight = 40; keys.Scroll = Add<Scrollbar>("Scroll", o);
         var words = Go("Words", o).transform;
         keys.Keys = new[] { Key(words, "Up", "Forward", KeyCode.W), Key(words, "Down", "Back", KeyCode.S), Key(words, "Left", "Turn left", KeyCode.A),
-            Key(words, "Right", "Turn right", KeyCode.D), Key(words, "Fire", "Fire", KeyCode.Space) };
-        var row = keys.Helper = Add<InputHelper>("KeyRow", o);
+            Key(words, "Right", "Turn right", KeyCode.D), Key(words, "Fire", "Fire", KeyCode.Mouse0) };
+        // Row templates sit under a hidden holder: the clones are active, the template never shows.
+        var row = keys.Helper = Add<InputHelper>("KeyRow", Go("Templates", o, false).transform);
         row.All = row.gameObject; row.Changer = keys; row.myTranslator = keys.Keys[0].Name; row.Name = Txt(row.transform, "Name");
         row.Key = Txt(row.transform, "Key"); row.KeyShow = Go("KeyShow", row.transform);
         row.KeyChange = Img(row.transform, "Background");
@@ -284,7 +288,7 @@ public static class Scenes
         shop.Items = new[] {
             new ShopItem { Name = "500 coins", Key = new ItemKey { Keys = new[] { "coins_500" } }, Icon = Art("Coins"), Coins = 500 },
             new ShopItem { Name = "One level", Key = new ItemKey { Keys = new[] { "level_1" } }, Icon = Art("Level"), Level = 1 } };
-        var item = shop.Helper = Add<ShopHelper>("Item", shopPage);
+        var item = shop.Helper = Add<ShopHelper>("Item", Go("Templates", shopPage, false).transform);
         item.Shop = shop; item.Name = Txt(item.transform, "Name"); item.Icon = Img(item.transform, "Icon");
         shop.All = item.gameObject;
 
@@ -347,7 +351,6 @@ public static class Scenes
         banRow.BanIt = Img(banRow.transform, "Cross"); banRow.Active = Color.white; banRow.Disactive = Color.gray;
         var show = Add<PlayerShow>("PlayerShow", lobby);
         show.Players = Txt(show.transform, "Players"); show.Coins = Txt(show.transform, "Coins");
-        Chat(lobby);
         mm.Pages = matchPages.ToArray();
     }
 
