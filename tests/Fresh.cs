@@ -16,13 +16,15 @@ public abstract class Fresh
         PhotonNetwork.ClearServerRooms();
         EngineLoop.Reset();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "tankmaze-test-" + Path.GetRandomFileName());
-        PlayerPrefs.DeleteAll();
         InputPortable.Exists = false;
         AIController.Paths.Clear();
         Virtual.WeaponOnServer = new WeaponBan[0];
         Virtual.TimeServer = "127.0.0.1";
         Virtual.TimePort = ClosedPort();
     }
+
+    /// <summary>Runs the frames of that many seconds.</summary>
+    protected static void RunSeconds(float seconds) => EngineLoop.Run((int)System.Math.Ceiling(seconds / EngineLoop.DeltaTime - 1e-4));
 
     /// <summary>A loopback port nothing listens on: no network time.</summary>
     protected static int ClosedPort()

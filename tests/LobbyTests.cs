@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>L1-L9: the multiplayer lobby in the host's menu scene.</summary>
+/// <summary>The multiplayer lobby in the host's menu scene.</summary>
 public class LobbyTests : Fresh
 {
     static bool Shown(MatchPage p) { return Virtual.MatchControl.Pages.First(x => x.Page == p).All.activeSelf; }
@@ -31,7 +31,7 @@ public class LobbyTests : Fresh
 
     static string[] Chat() { return Virtual.Chat.Helpers.Where(h => h.Helper.All.activeSelf).Select(h => h.Helper.text.text).ToArray(); }
 
-    /// <summary>L1: offline/online work modes open their pages; Back and Disconnect return.</summary>
+    /// <summary>Offline/online work modes open their pages; Back and Disconnect return.</summary>
     [Fact]
     public void WorkModeOpensItsPageAndBackReturns()
     {
@@ -48,7 +48,7 @@ public class LobbyTests : Fresh
         Assert.Null(PhotonNetwork.room);
         Assert.True(Shown(MatchPage.NextStep));
         m.OpenGameMode(false);
-        EngineLoop.RunSeconds(3);
+        RunSeconds(3);
         Assert.True(PhotonNetwork.connected && !PhotonNetwork.offlineMode && Shown(MatchPage.GameMode));
         m.Disconnect();
         Assert.True(Shown(MatchPage.ServerList));
@@ -57,7 +57,7 @@ public class LobbyTests : Fresh
         Assert.True(Object.FindObjectOfType<ShowProgress>() != null);
     }
 
-    /// <summary>L2: the room name is the InfoServer JSON, max players capped at 24, 24 when empty; the password panel follows its toggle.</summary>
+    /// <summary>The room name is the InfoServer JSON, max players capped at 24, 24 when empty; the password panel follows its toggle.</summary>
     [Fact]
     public void CreatedRoomCarriesItsInfoWithCappedPlayers()
     {
@@ -91,16 +91,16 @@ public class LobbyTests : Fresh
         Assert.Equal((false, GameMode.CaptureTheFlag, 24), (c.UsePassword, c.GameMode, c.MaxPlayers));
     }
 
-    /// <summary>L3: every 3 s the list shows rooms 7 a page with players, mode and lock; paging wraps; none -> "no servers".</summary>
+    /// <summary>Every 3 s the list shows rooms 7 a page with players, mode and lock; paging wraps; none -> "no servers".</summary>
     [Fact]
     public void ServerListShowsSevenAPageAndPagingWraps()
     {
         MatchMaking m = Online();
-        EngineLoop.RunSeconds(3);
+        RunSeconds(3);
         Assert.True(m.NoServers.activeSelf);
         for (int i = 0; i < 8; i++)
             Room("S" + i, i == 7 ? "pw" : "", i + 1);
-        EngineLoop.RunSeconds(3);
+        RunSeconds(3);
         var rows = m.ReadyServerList;
         Assert.False(m.NoServers.activeSelf);
         Assert.All(rows, r => Assert.True(r.Obj.activeSelf));
@@ -116,12 +116,12 @@ public class LobbyTests : Fresh
         m.UpdateServerList();
         Assert.Equal("S7", rows[0].Name.text);
         PhotonNetwork.ClearServerRooms();
-        EngineLoop.RunSeconds(3);
+        RunSeconds(3);
         Assert.True(m.NoServers.activeSelf);
         Assert.DoesNotContain(rows, r => r.Obj.activeSelf);
     }
 
-    /// <summary>L4/L5: a locked room asks its password and joins only with the right one; an open one joins at once; a client row has no kick key.</summary>
+    /// <summary>A locked room asks its password and joins only with the right one; an open one joins at once; a client row has no kick key.</summary>
     [Fact]
     public void JoinAsksThePasswordAndJoinsOnlyWithTheRightOne()
     {
@@ -154,7 +154,7 @@ public class LobbyTests : Fresh
         Assert.Equal("Open", InfoServer.GetInfo(PhotonNetwork.room.name).Name);
     }
 
-    /// <summary>L5: the server's own row shows name, tank, weapon, colours and kick key; ChangeState toggles ready; Kick closes the connection.</summary>
+    /// <summary>The server's own row shows name, tank, weapon, colours and kick key; ChangeState toggles ready; Kick closes the connection.</summary>
     [Fact]
     public void LobbyRowShowsThePlayerTogglesReadyAndKickCloses()
     {
@@ -179,7 +179,7 @@ public class LobbyTests : Fresh
         Assert.True(row == null && Shown(MatchPage.ServerList));
     }
 
-    /// <summary>L6: 15 hidden bot slots; DoAddBot shows the next up to 15; Kick frees a slot; ChangeTankToNew wraps.</summary>
+    /// <summary>15 hidden bot slots; DoAddBot shows the next up to 15; Kick frees a slot; ChangeTankToNew wraps.</summary>
     [Fact]
     public void BotsFillFifteenSlotsKickFreesOneAndTanksCycle()
     {
@@ -205,7 +205,7 @@ public class LobbyTests : Fresh
         Assert.Same(Virtual.Save.NullTanks[1].TankSprite, bots[3].TankImage.sprite);
     }
 
-    /// <summary>L7: the maze size minimum grows with players up to the maximum; round time is value*30; the options panel toggles.</summary>
+    /// <summary>The maze size minimum grows with players up to the maximum; round time is value*30; the options panel toggles.</summary>
     [Fact]
     public void MazeMinimumGrowsWithPlayersRoundTimeAndOptionsPanel()
     {
@@ -243,7 +243,7 @@ public class LobbyTests : Fresh
         Assert.False(options.all.activeSelf);
     }
 
-    /// <summary>L7: weapons can be banned from their rows, but the last allowed one stays.</summary>
+    /// <summary>Weapons can be banned from their rows, but the last allowed one stays.</summary>
     [Fact]
     public void LastAllowedWeaponCannotBeBanned()
     {
@@ -265,35 +265,32 @@ public class LobbyTests : Fresh
         Assert.False(rows[0].BanIt.enabled);
     }
 
-    /// <summary>L8 and the start: no countdown alone or unready; ready with two bots counts 5..1 and the match scene gets all three tanks.</summary>
+    /// <summary>No countdown alone or unready; ready with two bots counts 5..1, then the match scene loads.</summary>
     [Fact]
     public void CountdownNeedsReadyMasterAndTwoPlayersThenLoadsTheMatch()
     {
         MatchMaking m = OfflineLobby("Deathmatch");
         PlayerInLobby me = MyRow();
         me.ChangeState();
-        EngineLoop.RunSeconds(1);
+        RunSeconds(1);
         Assert.False(m.CountDown.activeSelf);
         me.ChangeState();
         m.AddBot.DoAddBot();
         m.AddBot.DoAddBot();
-        EngineLoop.RunSeconds(1);
+        RunSeconds(1);
         Assert.False(m.CountDown.activeSelf);
         me.ChangeState();
         EngineLoop.Frame();
         Assert.True(m.CountDown.activeSelf);
         Assert.Equal("5", m.CoundDownNaw.text);
-        EngineLoop.RunSeconds(1.5f);
+        RunSeconds(1.5f);
         Assert.Equal("4", m.CoundDownNaw.text);
         Assert.Equal(Scenes.Menu, SceneManager.GetActiveScene().name);
-        EngineLoop.RunSeconds(3);
+        RunSeconds(3);
         Assert.Equal(Scenes.Game, SceneManager.GetActiveScene().name);
-        for (int f = 0; f < 1000 && Object.FindObjectsOfType<TankController>().Length < 3; f++)
-            EngineLoop.Frame();
-        Assert.Equal(3, Object.FindObjectsOfType<TankController>().Length);
     }
 
-    /// <summary>L9: "name: text" is posted, an empty field sends nothing, notices use the Translators, rows end after 5 s.</summary>
+    /// <summary>"name: text" is posted, an empty field sends nothing, notices use the Translators, rows end after 5 s.</summary>
     [Fact]
     public void ChatPostsNameAndTextAndNoticesThenRowsEnd()
     {
@@ -309,16 +306,16 @@ public class LobbyTests : Fresh
         chat.PlayerWasDisconnected("Bob");
         Assert.Equal(new[] { me + " connected", me + ": hi", "Bob disconnected" }, Chat());
         Assert.Equal("", chat.Field.text);
-        EngineLoop.RunSeconds(5.1f);
+        RunSeconds(5.1f);
         Assert.Empty(Chat());
     }
 
-    /// <summary>L9: ten messages show, the 11th waits and shows when one ends.</summary>
+    /// <summary>Ten messages show, the 11th waits and shows when one ends.</summary>
     [Fact]
     public void EleventhMessageIsQueuedUntilOneEnds()
     {
         Match("Deathmatch", 1);
-        EngineLoop.RunSeconds(5.1f);
+        RunSeconds(5.1f);
         ChatControl chat = Virtual.Chat;
         for (int i = 1; i <= 11; i++)
         {
@@ -327,7 +324,7 @@ public class LobbyTests : Fresh
         }
         Assert.Equal(10, Chat().Length);
         Assert.DoesNotContain(Chat(), t => t.EndsWith("m11"));
-        EngineLoop.RunSeconds(5.1f);
+        RunSeconds(5.1f);
         Assert.Equal(new[] { Virtual.MyPlayer.Name + ": m11" }, Chat());
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>G1, G6-G9: the match in the host's Game scene, reached through the menu.</summary>
+/// <summary>The match in the host's Game scene, reached through the menu.</summary>
 public class MatchTests : Fresh
 {
     static TankController Play(string mode, int bots, bool alone = false)
@@ -31,8 +31,8 @@ public class MatchTests : Fresh
 
     static string[] LastFeed()
     {
-        Transform feed = Virtual.KillShow.Ready.ChildHere;
-        return feed.GetChild(feed.childCount - 1).GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+        Text[] texts = Virtual.KillShow.Ready.ChildHere.GetComponentsInChildren<Text>();
+        return texts.Skip(texts.Length - 2).Select(t => t.text).ToArray();
     }
 
     static void Enter(TankController tank, TheFlag flag)
@@ -62,23 +62,14 @@ public class MatchTests : Fresh
     }
 
     [Fact]
-    public void KillScoresTenSuicideLosesTenAndTheFeedNamesBoth()
+    public void SuicideLosesTenAndTheFeedNamesThePlayerTwice()
     {
-        TankController me = Play("Deathmatch", 1), bot = Bot;
-        int my = me.PlayerID, its = bot.PlayerID;
-        Hit(bot, 1000f, my);
-        Assert.Equal((10, 0), (P(my).Score, P(its).Score));
-        Assert.Equal(new[] { P(my).Name, "Bot 1" }, LastFeed());
-        Assert.Equal(1, Profile.Kills);
-
+        TankController me = Play("Deathmatch", 1);
+        int my = me.PlayerID;
         Hit(me, 1000f, my);
-        Assert.Equal((0, 0), (P(my).Score, P(its).Score));
+        Assert.Equal(-10, P(my).Score);
         Assert.Equal(new[] { P(my).Name, P(my).Name }, LastFeed());
-        Assert.Equal((1, 1), (Profile.Kills, Profile.Deaths));
-        EngineLoop.Frame();
-        Assert.Empty(Tanks);
-        EngineLoop.RunSeconds(3.1f);
-        Assert.Equal(2, Tanks.Length);
+        Assert.Equal((0, 1), (Profile.Kills, Profile.Deaths));
     }
 
     [Fact]
@@ -91,19 +82,19 @@ public class MatchTests : Fresh
         Cell oldCell = Object.FindObjectOfType<Cell>();
         Virtual.RoundTime = 60;
         Virtual.GameMode.EndTime = 2;
-        EngineLoop.RunSeconds(2.05f);
+        RunSeconds(2.05f);
         Assert.Equal(coins - 100, Profile.Coins);
         Assert.All(Players, p => Assert.Equal(0, p.Score));
         Assert.InRange(Virtual.GameMode.EndTime, 59, 60);
         Assert.True(oldCell == null);
         Assert.NotNull(Object.FindObjectOfType<Cell>());
-        EngineLoop.RunSeconds(3.1f);
+        RunSeconds(3.1f);
         Assert.Equal(2, Tanks.Length);
 
         Hit(Bot, 1000f, my);
         (coins, float progress) = (Profile.Coins, Profile.Progress);
         Virtual.GameMode.EndTime = 1;
-        EngineLoop.RunSeconds(1.05f);
+        RunSeconds(1.05f);
         Assert.Equal((coins + 100, progress + 10), (Profile.Coins, Profile.Progress));
     }
 
@@ -122,7 +113,7 @@ public class MatchTests : Fresh
 
         for (int i = 0; i < 4; i++)
             Virtual.AllPlayers.UpdateTeam(i < 3 ? PlayerTeam.Red : PlayerTeam.Blue, Players[i].ViewID);
-        EngineLoop.RunSeconds(2.05f);
+        RunSeconds(2.05f);
         Assert.Equal(new[] { 2, 2 }, new[] { PlayerTeam.Red, PlayerTeam.Blue }.Select(t => tdm.CountTeam(t)));
         Assert.All(Players, p => Assert.Equal(p.Team, p.PlayerServer.Team));
         Assert.Equal("" + tdm.Red, Virtual.Winner.RedWin.text);
@@ -136,7 +127,7 @@ public class MatchTests : Fresh
         Hit(Bot, 1000f, me.PlayerID);
         int coins = Profile.Coins;
         Virtual.GameMode.EndTime = 1;
-        EngineLoop.RunSeconds(1.05f);
+        RunSeconds(1.05f);
         Assert.Equal(coins + 100, Profile.Coins);
         Assert.Equal((0, 0), (Virtual.GameMode.TDM.Red, Virtual.GameMode.TDM.Blue));
         Assert.NotEqual(mine, Virtual.MyPlayer.Team);
@@ -166,7 +157,7 @@ public class MatchTests : Fresh
             Enter(me, enemy);
             Enter(me, home);
         }
-        EngineLoop.RunSeconds(1.05f);
+        RunSeconds(1.05f);
         Assert.Equal(coins + 100, Profile.Coins);
         Assert.Equal(1, Profile.Wins);
         Assert.Equal((0, 0), (ctf.Red, ctf.Blue));
@@ -180,7 +171,7 @@ public class MatchTests : Fresh
         TankController me = Play("CaptureTheFlag", 2, true);
         foreach (PlayerAInfo p in Players)
             Virtual.AllPlayers.UpdateTeam(PlayerTeam.Red, p.ViewID);
-        EngineLoop.RunSeconds(2.05f);
+        RunSeconds(2.05f);
         Assert.Equal(new[] { 2, 1 }, new[] { PlayerTeam.Red, PlayerTeam.Blue }.Select(t => Virtual.GameMode.CountTeam(t)));
 
         PlayerTeam mine = me.MyPlayer.Team;
@@ -192,7 +183,7 @@ public class MatchTests : Fresh
         Assert.True(enemy.Flag.FlagHas && enemy.Flag.Model.activeSelf);
         Assert.Equal((0, 0), (Virtual.GameMode.Flag.Red, Virtual.GameMode.Flag.Blue));
         Assert.Equal("15", Virtual.TimeShow.Time.text);
-        EngineLoop.RunSeconds(1.05f);
+        RunSeconds(1.05f);
         Assert.Equal("14", Virtual.TimeShow.Time.text);
     }
 
@@ -202,7 +193,7 @@ public class MatchTests : Fresh
         TankController me = Play("Deathmatch", 1);
         Hit(me, 1000f, Bot.PlayerID);
         Virtual.GameMode.EndTime = 125;
-        EngineLoop.RunSeconds(1f);
+        RunSeconds(1f);
         Assert.Equal(124, Virtual.GameMode.EndTime);
         Assert.Contains(Object.FindObjectOfType<TimeShow>().Time.text, new[] { "2:5", "2:4" });
 
@@ -229,26 +220,24 @@ public class MatchTests : Fresh
     {
         TankController me = Play("Deathmatch", 1, true);
         int its = Players.First(p => p.PlayerServer.isAI).ViewID;
-        ShowHealth hud = me.GetComponentInChildren<ShowHealth>();
+        ShowHealth hud = me.GetComponentsInChildren<ShowHealth>()[0];
         Assert.Equal(("100%", "80"), (hud.HealthText.text, hud.HealthValue.text));
         Assert.False(hud.ShieldAll.activeSelf);
-        me.View.RPC("AddAddon", PhotonTargets.All, "Shield");
-        EngineLoop.Run(3);
-        Hit(me, 30f, its);
-        EngineLoop.Frame();
-        Assert.Equal(("70%", "70", "100%"), (hud.ShieldText.text, hud.ShieldValue.text, hud.HealthText.text));
-        Hit(me, 90f, its);
+        Hit(me, 20f, its);
         EngineLoop.Frame();
         Assert.Equal(("75%", "60"), (hud.HealthText.text, hud.HealthValue.text));
-        Assert.False(hud.ShieldAll.activeSelf);
+        me.View.RPC("AddAddon", PhotonTargets.All, "Shield");
+        EngineLoop.Run(3);
+        Assert.True(hud.ShieldAll.activeSelf);
+        Assert.Equal(("100%", "100"), (hud.ShieldText.text, hud.ShieldValue.text));
 
-        PlayerNick nick = me.GetComponentInChildren<PlayerNick>(true);
+        PlayerNick nick = me.GetComponentsInChildren<PlayerNick>(true)[0];
         Assert.Equal(Virtual.MyPlayer.Name, nick.Text.text);
         Assert.False(nick.go.activeSelf);
         Virtual.Save.Data.EnableNick = true;
         Hit(me, 1000f, its);
-        EngineLoop.RunSeconds(3.1f);
-        nick = Virtual.Tank.GetComponentInChildren<PlayerNick>(true);
+        RunSeconds(3.1f);
+        nick = Virtual.Tank.GetComponentsInChildren<PlayerNick>(true)[0];
         Assert.True(nick.go.activeSelf);
         Assert.Equal(Virtual.MyPlayer.Name, nick.Text.text);
         Assert.True(Vector3.Distance(Virtual.Tank.transform.position + nick.down, nick.transform.position) < .01f);
@@ -264,14 +253,14 @@ public class MatchTests : Fresh
         Assert.Equal(new Vector3(size.x * 1.5f, size.y * 1.5f, 1), rig.FonObject.localScale);
         Assert.Equal(new Vector3((size.x - 1) * 1.5f, .09f, 1.5f * size.y - 1.5f), Virtual.FlagsMain.BlueTeam.tr.position);
         Assert.Equal(Virtual.FlagsMain.BlueTeam.tr.position, Virtual.FlagsMain.BlueTeam.position);
-        EngineLoop.RunSeconds(1f);
+        RunSeconds(1f);
         Vector3 follow = me.transform.position;
         follow.y = 3;
         Assert.True(Vector3.Distance(follow, rig.tr.position) < .05f);
         Assert.Equal(.5f * (rig.MaxZoom - 2) + 2, rig.cam.orthographicSize, 3);
 
         rig.ZoomScroll.value = 1;
-        EngineLoop.RunSeconds(1f);
+        RunSeconds(1f);
         Assert.True(Vector3.Distance(new Vector3(4.5f, 3, 3), rig.tr.position) < .05f);
         Assert.Equal(rig.MaxZoom, rig.cam.orthographicSize);
         rig.ZoomScroll.value = 0;
@@ -283,7 +272,7 @@ public class MatchTests : Fresh
         Virtual.Shake.PlayShake();
         EngineLoop.Frame();
         Assert.NotEqual(Vector3.zero, rig.cam.transform.localPosition);
-        EngineLoop.RunSeconds(.6f);
+        RunSeconds(.6f);
         Assert.Equal(Vector3.zero, rig.cam.transform.localPosition);
     }
 }

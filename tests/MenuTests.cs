@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>M1-M10: the menu scene's jobs.</summary>
+/// <summary>The menu scene's jobs.</summary>
 public class MenuTests : Fresh
 {
     public MenuTests()
@@ -34,27 +34,27 @@ public class MenuTests : Fresh
         Reload();
     }
 
-    /// <summary>M1: the logo fades in, holds, fades out, then the menu loads.</summary>
+    /// <summary>The logo fades in, holds, fades out, then the menu loads.</summary>
     [Fact]
     public void SplashFadesInHoldsFadesOutThenLoadsMenu()
     {
         Scenes.RegisterAll();
         SceneManager.LoadScene(Scenes.Logo);
-        EngineLoop.RunSeconds(.5f);
+        RunSeconds(.5f);
         var logo = Find<LogoStart>();
         Assert.InRange(logo.Image.color.a, .3f, .7f);
         Assert.Equal(logo.Image.color.a, logo.Image2.color.a);
-        EngineLoop.RunSeconds(1);
+        RunSeconds(1);
         Assert.InRange(logo.Image.color.a, .98f, 1.02f);
-        EngineLoop.RunSeconds(1);
+        RunSeconds(1);
         Assert.InRange(logo.Image.color.a, .1f, .9f);
         Assert.Equal(Scenes.Logo, SceneManager.GetActiveScene().name);
-        EngineLoop.RunSeconds(1);
+        RunSeconds(1);
         Assert.Equal(Scenes.Menu, SceneManager.GetActiveScene().name);
         Assert.False(logo);
     }
 
-    /// <summary>M2: first start opens SelectInput ; the stored choice opens Menu.</summary>
+    /// <summary>First start opens SelectInput ; the stored choice opens Menu.</summary>
     [Fact]
     public void FirstStartAsksForInputTypeThenOpensMenu()
     {
@@ -73,7 +73,7 @@ public class MenuTests : Fresh
         Assert.Equal(menuPage.Menu, Find<MenuController>().curPage);
     }
 
-    /// <summary>M2: ChangePage shows the named page, calls its PageControl, same page twice goes back.</summary>
+    /// <summary>ChangePage shows the named page, calls its PageControl, same page twice goes back.</summary>
     [Fact]
     public void ChangePageShowsTheNamedPageAndTheSamePageTwiceGoesBack()
     {
@@ -92,7 +92,7 @@ public class MenuTests : Fresh
         Assert.Throws<ArgumentException>(() => menu.ChangePage("Nowhere"));
     }
 
-    /// <summary>M2: Exit disconnects at once, quits a frame later; the quit saves and logs.</summary>
+    /// <summary>Exit disconnects at once, quits a frame later; the quit saves and logs.</summary>
     [Fact]
     public void ExitDisconnectsThenQuitsAndTheQuitSavesAndLogs()
     {
@@ -109,7 +109,7 @@ public class MenuTests : Fresh
         Assert.Equal(77, Virtual.Save.Data.Profile.Coins);
     }
 
-    /// <summary>M3: the options page shows stored values and shows the changes when opened again.</summary>
+    /// <summary>The options page shows stored values and shows the changes when opened again.</summary>
     [Fact]
     public void OptionsShowStoredValuesAndStoreChanges()
     {
@@ -133,7 +133,7 @@ public class MenuTests : Fresh
         Assert.True(o.CameraLock.isOn && o.ShowNick.isOn);
     }
 
-    /// <summary>M3: the shadow toggle stores its pref and the light follows it; the input pref picks the layout.</summary>
+    /// <summary>The shadow toggle stores its pref and the light follows it; the input pref picks the layout.</summary>
     [Fact]
     public void ShadowToggleAndInputPrefDecideLightAndLayout()
     {
@@ -163,7 +163,7 @@ public class MenuTests : Fresh
         }
     }
 
-    /// <summary>M4: a row captures a pressed key into the save; InputPortable answers for the new key, not the old.</summary>
+    /// <summary>A row captures a pressed key into the save; InputPortable answers for the new key, not the old.</summary>
     [Fact]
     public void RebindCapturesAKeyAndInputPortableAnswersForTheNewKeyOnly()
     {
@@ -200,7 +200,7 @@ public class MenuTests : Fresh
         EngineLoop.Frame();
     }
 
-    /// <summary>M5: music plays its clips in turn, one copy survives a load, and fades out and in with the option.</summary>
+    /// <summary>Music plays its clips in turn, one copy survives a load, and fades out and in with the option.</summary>
     [Fact]
     public void MusicPlaysClipsInTurnSurvivesLoadsAndFadesWhenSwitched()
     {
@@ -208,7 +208,7 @@ public class MenuTests : Fresh
         var music = Find<SoundControl>();
         var first = music.Source.clip;
         Assert.True(music.Source.isPlaying);
-        EngineLoop.RunSeconds(first.length + 1.1f);
+        RunSeconds(first.length + 1.1f);
         Assert.NotSame(first, music.Source.clip);
         Assert.True(music.Source.isPlaying);
         Reload();
@@ -216,16 +216,16 @@ public class MenuTests : Fresh
         Find<MenuController>().ChangePage("Options");
         var o = Find<MenuOptions>();
         o.ChangeMusic(false);
-        EngineLoop.RunSeconds(.5f);
+        RunSeconds(.5f);
         Assert.InRange(music.Source.volume, .3f, .7f);
-        EngineLoop.RunSeconds(.6f);
+        RunSeconds(.6f);
         Assert.True(music.Source.volume <= 0);
         o.ChangeMusic(true);
-        EngineLoop.RunSeconds(1.1f);
+        RunSeconds(1.1f);
         Assert.True(music.Source.volume >= 1);
     }
 
-    /// <summary>M6: experience adds progress and coins, levels up at 150 with achievement and event; ShowProgress shows it.</summary>
+    /// <summary>Experience adds progress and coins, levels up at 150 with achievement and event; ShowProgress shows it.</summary>
     [Fact]
     public void ExperienceAddsCoinsAndLevelsUpAt150()
     {
@@ -242,13 +242,13 @@ public class MenuTests : Fresh
         Assert.Equal(10, profile.Progress, 3);
         Assert.Contains("id_Level", GooglePlayManager.Instance.UnlockedAchievements);
         Assert.True(Logged("LevelUp"));
-        EngineLoop.RunSeconds(1);
+        RunSeconds(1);
         var show = Find<ShowProgress>();
         Assert.Equal("1", show.Level.text);
         Assert.Equal(10 / 150f, show.Progress.fillAmount, 3);
     }
 
-    /// <summary>M6/M8: the lobby counts coins up to the total (down at once), shows room players and the lobby tank's health.</summary>
+    /// <summary>The lobby counts coins up to the total (down at once), shows room players and the lobby tank's health.</summary>
     [Fact]
     public void LobbyCountsCoinsUpToTheTotalShowsRoomPlayersAndTankHealth()
     {
@@ -257,7 +257,7 @@ public class MenuTests : Fresh
         Virtual.Save.Data.Profile.Coins = 1000;
         EngineLoop.Run(3);
         Assert.InRange(int.Parse(show.Coins.text), 1, 900);
-        EngineLoop.RunSeconds(2);
+        RunSeconds(2);
         Assert.Equal("1000", show.Coins.text);
         Assert.Equal("1/24", show.Players.text);
         Virtual.Save.Data.Profile.Coins = 10;
@@ -271,7 +271,7 @@ public class MenuTests : Fresh
         Assert.Equal("140", health.Health.text);
     }
 
-    /// <summary>M7: the gift shows on a new day with the day's progress, not later that day nor without network time.</summary>
+    /// <summary>The gift shows on a new day with the day's progress, not later that day nor without network time.</summary>
     [Fact]
     public void GiftOnANewDayOnlyWithNetworkTimeAndTheSaveKeepsTheDay()
     {
@@ -288,10 +288,10 @@ public class MenuTests : Fresh
             int coins = Virtual.Save.Data.Profile.Coins;
             Assert.InRange(coins, 25, 149);
             Assert.False(gift.All.activeSelf);
-            EngineLoop.RunSeconds(.5f);
+            RunSeconds(.5f);
             Assert.True(gift.GetedGift.activeSelf);
             Assert.InRange(gift.CoinsGeted.color.a, .3f, .7f);
-            EngineLoop.RunSeconds(4);
+            RunSeconds(4);
             Assert.False(gift.GetedGift.activeSelf);
 
             server.Time = day.AddHours(3);
@@ -321,7 +321,7 @@ public class MenuTests : Fresh
         }
     }
 
-    /// <summary>M7: help shows until closed once; OpenLink and HelpControl.OpenPage open their URLs.</summary>
+    /// <summary>Help shows until closed once; OpenLink and HelpControl.OpenPage open their URLs.</summary>
     [Fact]
     public void HelpShowsUntilClosedOnceAndLinksOpenTheirUrls()
     {
@@ -336,7 +336,7 @@ public class MenuTests : Fresh
         Assert.False(Find<HelpControl>().All.activeSelf);
     }
 
-    /// <summary>M8: buying needs coins and level, upgrades cost Price/2+100, both are saved; the menu shows the current weapon.</summary>
+    /// <summary>Buying needs coins and level, upgrades cost Price/2+100, both are saved; the menu shows the current weapon.</summary>
     [Fact]
     public void GarageBuysOnlyWithCoinsAndLevelUpgradesAndSaves()
     {
@@ -387,7 +387,7 @@ public class MenuTests : Fresh
         Assert.Equal(1, Virtual.Save.Data.CurTank.Weapons[1].Level);
     }
 
-    /// <summary>M9: the shop registers its products; an unpaid purchase adds nothing, a paid one adds once and disables ads.</summary>
+    /// <summary>The shop registers its products; an unpaid purchase adds nothing, a paid one adds once and disables ads.</summary>
     [Fact]
     public void ShopRegistersProductsAndOnlyAPaidPurchaseAdds()
     {
@@ -416,7 +416,7 @@ public class MenuTests : Fresh
         Assert.Equal(1000, data.Profile.Coins);
     }
 
-    /// <summary>M10: achievements and scores by name, service screens, analytics events.</summary>
+    /// <summary>Achievements and scores by name, service screens, analytics events.</summary>
     [Fact]
     public void ServicesUnlockAndSubmitByNameOpenScreensAndLogEvents()
     {

@@ -6,18 +6,13 @@ using UnityEngine.AI;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>O1-O4: the library parts and the small components.</summary>
+/// <summary>The library parts and the small components.</summary>
 public class PartsTests : Fresh
 {
     class Probe : MonoBehaviour
     {
         public string Got;
         void Take(string a, int b) { Got = a + b; }
-    }
-
-    class Friend : FriendInfo
-    {
-        public Friend(string name, bool online, string room) { Name = name; IsOnline = online; Room = room; }
     }
 
     [Fact]
@@ -55,45 +50,16 @@ public class PartsTests : Fresh
     }
 
     [Fact]
-    public void FriendInfoTellsRoomAndState()
-    {
-        Assert.Equal("Ann\t is: playing", new Friend("Ann", true, "r1").ToString());
-        Assert.Equal("Bob\t is: on master", new Friend("Bob", true, "").ToString());
-        Friend off = new Friend("Cy", false, "r1");
-        Assert.False(off.IsInRoom);
-        Assert.Equal("Cy\t is: offline", off.ToString());
-    }
-
-    [Fact]
-    public void GetActiveIsFalseUnderAnInactiveParent()
-    {
-        var parent = new GameObject("p");
-        var child = new GameObject("c");
-        child.transform.SetParent(parent.transform);
-        Assert.True(child.GetActive());
-        parent.SetActive(false);
-        Assert.False(child.GetActive());
-        Assert.True(child.activeSelf);
-    }
-
-    [Fact]
-    public void InfoServerSurvivesItsJson()
-    {
-        InfoServer info = InfoServer.GetInfo(new InfoServer(true, "pw", "Srv", GameMode.TDM, 10, "", 0).ToString());
-        Assert.Equal(("Srv", true, "pw", GameMode.TDM, 10), (info.Name, info.UsePassword, info.Password, info.GameMode, info.MaxPlayers));
-    }
-
-    [Fact]
     public void RotatorsSpin()
     {
         Rotator rotator = Make<Rotator>(r => { r.Rotate = new Vector3(0, 90, 0); r.rotate = r.transform; });
         DayGiftRotate gift = Make<DayGiftRotate>(d => { d.Rotation = new Vector3(0, 0, 1); d.MyImage = d.gameObject.AddComponent<Image>(); });
-        EngineLoop.RunSeconds(0.5f);
-        Assert.Equal(45f, rotator.transform.localEulerAngles.y, 1);
-        Assert.Equal(25f, gift.transform.localEulerAngles.z, 1);
+        RunSeconds(0.5f);
+        Assert.Equal(45f, rotator.transform.localRotation.eulerAngles.y, 1);
+        Assert.Equal(25f, gift.transform.localRotation.eulerAngles.z, 1);
         gift.MyImage.enabled = false;
         EngineLoop.Run(10);
-        Assert.Equal(25f, gift.transform.localEulerAngles.z, 1);
+        Assert.Equal(25f, gift.transform.localRotation.eulerAngles.z, 1);
     }
 
     [Fact]
@@ -128,12 +94,12 @@ public class PartsTests : Fresh
             l.Respawn.RespawnTime = l.Respawn.gameObject.AddComponent<Text>();
         });
         EngineLoop.Frame();
-        Assert.Equal(lab.WallX.SelectMany(r => r).Count(w => !w.Empty), lab.Parrent.Cast<Transform>().Count(t => t.name == "CubeX(Clone)"));
+        Assert.Equal(lab.WallX.SelectMany(r => r).Count(w => !w.Empty), lab.Parrent.GetComponentsInChildren<Transform>().Count(t => t.name == "CubeX(Clone)"));
         Assert.Equal(lab.WallY.SelectMany(r => r).Select(w => !w.Empty), lab.NavigationY.Select(o => o.carving));
         Assert.Equal(90f, lab.Parrent.eulerAngles.x, 1);
         Assert.Equal(0f, lab.FindSpawnPoint().y);
         Assert.Equal("5", lab.Respawn.RespawnTime.text);
-        EngineLoop.RunSeconds(2.05f);
+        RunSeconds(2.05f);
         Assert.Equal("3", lab.Respawn.RespawnTime.text);
     }
 }

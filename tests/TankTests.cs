@@ -3,10 +3,11 @@ using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>G2-G5, G10: maze, tanks, weapons, bots and sync helpers in the host's Game scene.</summary>
+/// <summary>Maze, tanks, weapons, bots and sync helpers in the host's Game scene.</summary>
 public class TankTests : Fresh
 {
     class Tap : MonoBehaviour
@@ -31,7 +32,7 @@ public class TankTests : Fresh
         for (int f = 0; f < 1000 && Tanks.Length <= bots; f++)
             EngineLoop.Frame();
         if (!pickups)
-            Virtual.Generator.CancelInvoke();
+            Virtual.Generator.CancelInvoke("DoPowerups");
         EngineLoop.Run(3);
         return Tanks.First(t => !t.AllGuns.isAI);
     }
@@ -72,13 +73,13 @@ public class TankTests : Fresh
         return string.Concat(Object.FindObjectsOfType<Cell>().OrderBy(c => c.Position.x * 99 + c.Position.z).SelectMany(c =>
             new[] { Vector3.right, Vector3.forward }.Where(d => c.Position.x + d.x < grid.GridSize.x && c.Position.z + d.z < grid.GridSize.y).Select(d =>
             {
-                bool wall = Physics.Raycast(c.transform.position + Vector3.up, d, 1.5f, 1 << 8);
+                bool wall = Physics.Raycast(c.transform.position + Vector3.up, d, out _, 1.5f, 1 << 8);
                 Assert.NotEqual(wall, m[c.Realy.x + (int)d.x, c.Realy.y + (int)d.z] == 1);
                 return wall ? "W" : "o";
             })));
     }
 
-    /// <summary>G2: a 5x4 maze is a spanning tree matching its walls; a client rebuilds it from the sent data only.</summary>
+    /// <summary>A 5x4 maze is a spanning tree matching its walls; a client rebuilds it from the sent data only.</summary>
     [Fact]
     public void MazeIsASpanningTreeAndAClientRebuildsItFromValidDataOnly()
     {
@@ -129,7 +130,7 @@ public class TankTests : Fresh
         Assert.Contains(Virtual.Generator.FindSpawnPoint(), Object.FindObjectsOfType<Cell>().Select(c => c.transform.position));
     }
 
-    /// <summary>G3: W/S drive along the tank's facing, A/D turn it, and a rebound key replaces its default.</summary>
+    /// <summary>W/S drive along the tank's facing, A/D turn it, and a rebound key replaces its default.</summary>
     [Fact]
     public void KeysAndReboundKeysMoveAndTurnTheTank()
     {
@@ -165,7 +166,7 @@ public class TankTests : Fresh
         Near(me.Tank.forward * 1.5f, me.TankRig.velocity);
     }
 
-    /// <summary>G3/G4: the gun fires once per press, never before its timer, and never for a held key.</summary>
+    /// <summary>The gun fires once per press, never before its timer, and never for a held key.</summary>
     [Fact]
     public void GunFiresOncePerPressAndNeverBeforeItsTimer()
     {
@@ -178,16 +179,16 @@ public class TankTests : Fresh
         Assert.Equal(1, Fires);
         Hold(KeyCode.Space, 1);
         Assert.Equal(1, Fires);
-        EngineLoop.RunSeconds(.5f);
+        RunSeconds(.5f);
         Hold(KeyCode.Space, 1);
         Assert.Equal(2, Fires);
         Virtual.Save.Data.Input.AddKey("Fire", KeyCode.F);
-        EngineLoop.RunSeconds(1f);
+        RunSeconds(1f);
         Hold(KeyCode.F, 1);
         Assert.Equal(3, Fires);
     }
 
-    /// <summary>G4: the mega laser fires while held, hits every enemy on its ray through walls, and its clips give the gun back.</summary>
+    /// <summary>The mega laser fires while held, hits every enemy on its ray through walls, and its clips give the gun back.</summary>
     [Fact]
     public void LaserFiresWhileHeldHitsAlongItsRayAndRunsOutToTheGun()
     {
@@ -206,7 +207,7 @@ public class TankTests : Fresh
         Assert.Equal(health - 60, bot.Health);
     }
 
-    /// <summary>G3/G5: a shot lowers health after the shield, smoke then fire show, zero health kills once and the bot's path slot is reused.</summary>
+    /// <summary>A shot lowers health after the shield, smoke then fire show, zero health kills once and the bot's path slot is reused.</summary>
     [Fact]
     public void ShotsHurtShieldFirstAndZeroHealthKillsOnce()
     {
@@ -216,7 +217,7 @@ public class TankTests : Fresh
         Hold(KeyCode.Space, 2);
         Assert.Equal(full - 25, bot.Health);
         bot.View.RPC("AddAddon", PhotonTargets.All, "Shield");
-        EngineLoop.RunSeconds(1);
+        RunSeconds(1);
         Hold(KeyCode.Space, 2);
         Assert.Equal((75, full - 25), (bot.Shield.ShieldHealth, bot.Health));
         Assert.True(bot.DamageSmoke.activeSelf);
@@ -225,20 +226,20 @@ public class TankTests : Fresh
         Assert.Equal((0, full - 45), (bot.Shield.ShieldHealth, bot.Health));
         Assert.Equal((false, true), (bot.DamageSmoke.activeSelf, bot.DamageFire.activeSelf));
 
-        int booms = Count("Explosion"), feed = Virtual.KillShow.Ready.ChildHere.childCount;
+        int booms = Count("Explosion"), feed = Virtual.KillShow.Ready.ChildHere.GetComponentsInChildren<Text>().Length;
         Hit(bot, 1000, me);
         Hit(bot, 1000, me);
         EngineLoop.Frame();
-        Assert.Equal((booms + 1, feed + 1), (Count("Explosion"), Virtual.KillShow.Ready.ChildHere.childCount));
+        Assert.Equal((booms + 1, feed + 2), (Count("Explosion"), Virtual.KillShow.Ready.ChildHere.GetComponentsInChildren<Text>().Length));
         Assert.Equal((1, 10), (Virtual.Save.Data.Profile.Kills, Virtual.AllPlayers.GetPlayer(me.PlayerID).Score));
         Assert.Single(Tanks);
         Assert.False(AIController.Paths[0].Used);
-        EngineLoop.RunSeconds(3.1f);
+        RunSeconds(3.1f);
         Assert.Equal(2, Tanks.Length);
         Assert.True(AIController.Paths.Single().Used);
     }
 
-    /// <summary>G4: a power-up arms only a tank holding its default; the bomb is held until the next fire sets it off.</summary>
+    /// <summary>A power-up arms only a tank holding its default; the bomb is held until the next fire sets it off.</summary>
     [Fact]
     public void PickupArmsTheDefaultHolderAndTheBombWaitsForTheNextFire()
     {
@@ -254,18 +255,18 @@ public class TankTests : Fresh
 
         float mine = me.Health, its = bot.Health;
         Hold(KeyCode.Space, 1);
-        EngineLoop.RunSeconds(1);
+        RunSeconds(1);
         Assert.Equal((1, 1, WeaponType.Bomb), (Count("ShotBomb"), Fires, me.AllGuns.CurWeapon));
         Assert.Equal((mine, its), (me.Health, bot.Health));
         Hold(KeyCode.Space, 1);
         Assert.Equal((0, 1, WeaponType.Gun), (Count("ShotBomb"), Fires, me.AllGuns.CurWeapon));
         Assert.Equal((mine - 70, its - 70), (me.Health, bot.Health));
-        EngineLoop.RunSeconds(.2f);
+        RunSeconds(.2f);
         Hold(KeyCode.Space, 1);
         Assert.Equal(2, Fires);
     }
 
-    /// <summary>G4: a mine arms after fading and then hurts every tank in its radius.</summary>
+    /// <summary>A mine arms after fading and then hurts every tank in its radius.</summary>
     [Fact]
     public void MineArmsAfterItsFadeAndHurtsTanksAround()
     {
@@ -278,14 +279,14 @@ public class TankTests : Fresh
         float mine = me.Health, its = bot.Health;
         EngineLoop.Run(5);
         bot.transform.position = Vector3.down * 9;
-        EngineLoop.RunSeconds(1.1f);
+        RunSeconds(1.1f);
         Assert.Equal((1, mine, its), (Count("ShotMine"), me.Health, bot.Health));
         bot.transform.position = new Vector3(at.x, 0, at.z);
         EngineLoop.Run(2);
         Assert.Equal((0, mine - 60, its - 60), (Count("ShotMine"), me.Health, bot.Health));
     }
 
-    /// <summary>G4: the guided rocket turns with the turret and holds the tank's fire until it ends; the homing one flies.</summary>
+    /// <summary>The guided rocket turns with the turret and holds the tank's fire until it ends; the homing one flies.</summary>
     [Fact]
     public void GuidedRocketTurnsWithTheTurretAndHoldsFireUntilItEnds()
     {
@@ -299,7 +300,7 @@ public class TankTests : Fresh
         me.RotateWeapon(.5f);
         EngineLoop.Run(10);
         Assert.Equal(20, Mathf.DeltaAngle(yaw, guided.eulerAngles.y), 1);
-        EngineLoop.RunSeconds(1);
+        RunSeconds(1);
         Hold(KeyCode.Space, 1);
         Assert.Equal(1, Fires);
         TankController bot = Target(guided.position);
@@ -325,7 +326,7 @@ public class TankTests : Fresh
                 ban.ChangeActivate(i);
     }, 1, true);
 
-    /// <summary>G2/G4: power-ups of banned weapons never spawn, they stand on maze points, and a bot spawns without the banned gun.</summary>
+    /// <summary>Power-ups of banned weapons never spawn, they stand on maze points, and a bot spawns without the banned gun.</summary>
     [Fact]
     public void OnlyAllowedPowerupsSpawnAndBotsSpawnUnarmed()
     {
@@ -333,14 +334,14 @@ public class TankTests : Fresh
         Assert.Equal(WeaponType.NoWeapon, Bot.UsedWeaponType);
         Assert.NotEqual(WeaponType.Gun, Bot.AllGuns.CurWeapon);
         Bot.MyAi.enabled = false;
-        EngineLoop.RunSeconds(16);
+        RunSeconds(16);
         Powerups[] spawned = Object.FindObjectsOfType<Powerups>();
         Assert.NotEmpty(spawned);
         Assert.All(spawned, p => Assert.Equal(WeaponType.Mine, p.Weapon));
         Assert.All(spawned, p => Assert.Contains(p.transform.position, Virtual.Generator.Vector3s));
     }
 
-    /// <summary>G4: with the gun and the player's weapon banned the player holds no weapon and can pick one up.</summary>
+    /// <summary>With the gun and the player's weapon banned the player holds no weapon and can pick one up.</summary>
     [Fact]
     public void PlayerSpawnsUnarmedWhenItsWeaponIsBanned()
     {
@@ -351,7 +352,7 @@ public class TankTests : Fresh
         Assert.Equal(WeaponType.Mine, me.AllGuns.CurWeapon);
     }
 
-    /// <summary>G5: WorkPath finds the shortest open path off the main thread, none through walls, and reports to UpdateThePath.</summary>
+    /// <summary>WorkPath finds the shortest open path off the main thread, none through walls, and reports to UpdateThePath.</summary>
     [Fact]
     public void WorkPathFindsTheShortestOpenPathAndNoneThroughWalls()
     {
@@ -376,14 +377,14 @@ public class TankTests : Fresh
         Assert.Empty(Search());
     }
 
-    static Vector2 CellOf(Component c) => new Vector2(Mathf.Round(c.transform.position.x / 1.5f), Mathf.Round(c.transform.position.z / 1.5f));
+    static Vector2 CellOf(Component c) => new Vector2(Mathf.RoundToInt(c.transform.position.x / 1.5f), Mathf.RoundToInt(c.transform.position.z / 1.5f));
 
-    /// <summary>G5: a bot adopts the paths its searches deliver, drives through open joints only, and aims and fires a laser.</summary>
+    /// <summary>A bot adopts the paths its searches deliver, drives through open joints only, and aims and fires a laser.</summary>
     [Fact]
     public void BotsAdoptTheirPathsDriveThroughOpenJointsAndFire()
     {
         TankController me = Play();
-        if (CellOf(me) == CellOf(Bot))
+        if (CellOf(me).Equals(CellOf(Bot)))
             me.transform.position = Virtual.Generator.Vector3s.First(v => Vector3.Distance(v, me.transform.position) > 2);
         int moves = 0;
         Vector2 cell = Vector2.zero;
@@ -394,14 +395,15 @@ public class TankTests : Fresh
             TankController bot = Tanks.FirstOrDefault(t => t.AllGuns.isAI);
             if (bot == null)
                 continue;
-            Vector2 step = CellOf(bot) - cell;
-            if (bot == last && step != Vector2.zero)
+            Vector2 now = CellOf(bot);
+            float dx = now.x - cell.x, dz = now.y - cell.y;
+            if (bot == last && (dx != 0 || dz != 0))
             {
                 moves++;
-                Assert.Equal(1, Mathf.Abs(step.x) + Mathf.Abs(step.y));
-                Assert.Equal(1, Virtual.Generator.LabirintMatrix[(int)(cell.x * 2 + 1 + step.x), (int)(cell.y * 2 + 1 + step.y)]);
+                Assert.Equal(1, Math.Abs(dx) + Math.Abs(dz));
+                Assert.Equal(1, Virtual.Generator.LabirintMatrix[(int)(cell.x * 2 + 1 + dx), (int)(cell.y * 2 + 1 + dz)]);
             }
-            (cell, last) = (CellOf(bot), bot);
+            (cell, last) = (now, bot);
         }
         Assert.NotEqual(0, moves);
         for (int f = 0; f < 400 && Tanks.Length < 2; f++)
@@ -415,7 +417,7 @@ public class TankTests : Fresh
         Assert.True(fired);
     }
 
-    /// <summary>G10: LerpSync glides a remote copy to the sent place; DisableOn hides by ownership.</summary>
+    /// <summary>LerpSync glides a remote copy to the sent place; DisableOn hides by ownership.</summary>
     [Fact]
     public void LerpSyncGlidesARemoteCopyAndDisableOnHidesByOwner()
     {

@@ -25,7 +25,6 @@ public static class PhotonNetwork
             offline = value;
             room = null;
             player.id = -1;
-            if (value) Send("OnConnectedToMaster");
         }
     }
 
@@ -33,13 +32,13 @@ public static class PhotonNetwork
     public static ConnectionState connectionState { get { return connected ? ConnectionState.Connected : ConnectionState.Disconnected; } }
     public static bool isMasterClient { get { return offline || room != null && room.masterClientId == player.ID; } }
 
-    /// <summary>Host-only: a room some other player opened on the stand-in server.</summary>
+    /// <summary>Tests: a room some other player opened on the stand-in server.</summary>
     public static void AddServerRoom(string name, int playerCount, int maxPlayers)
     {
         serverRooms.Add(new Room { name = name, playerCount = playerCount, maxPlayers = maxPlayers, masterClientId = 1 });
     }
 
-    /// <summary>Host-only: the stand-in server closes every room (a fresh server for a test).</summary>
+    /// <summary>Tests: the stand-in server closes every room (a fresh server for a test).</summary>
     public static void ClearServerRooms() { serverRooms.Clear(); }
 
     public static bool ConnectUsingSettings(string gameVersion)
@@ -47,8 +46,6 @@ public static class PhotonNetwork
         if (online) { Debug.LogWarning("ConnectUsingSettings: already connected."); return false; }
         if (offline) { offlineMode = false; Debug.LogWarning("ConnectUsingSettings() disabled the offline mode."); }
         online = true;
-        Send("OnConnectedToMaster");
-        Send("OnJoinedLobby");
         return true;
     }
 
@@ -57,7 +54,6 @@ public static class PhotonNetwork
         if (!connected) return;
         if (room != null) LeaveRoom();
         offline = online = false;
-        Send("OnDisconnectedFromPhoton");
     }
 
     public static RoomInfo[] GetRoomList()
@@ -77,15 +73,10 @@ public static class PhotonNetwork
             open = options.IsOpen, visible = options.IsVisible, masterClientId = 1 };
         if (online)
         {
-            if (serverRooms.Exists(x => x.name == r.name))
-            {
-                Send("OnPhotonCreateRoomFailed", (object)new object[] { (short)32766, "A game with the specified id already exist." });
-                return false;
-            }
+            if (serverRooms.Exists(x => x.name == r.name)) return false;
             serverRooms.Add(r);
         }
         Enter(r, 1);
-        Send("OnCreatedRoom");
         Send("OnJoinedRoom");
         return true;
     }
@@ -95,12 +86,7 @@ public static class PhotonNetwork
         if (!connected || room != null) { Debug.LogError("JoinRoom: not connected or already in a room."); return false; }
         if (offline) return CreateRoom(roomName, null, null);
         var r = serverRooms.Find(x => x.name == roomName);
-        string error = r == null ? "Game does not exist" : !r.open ? "Game closed" : r.maxPlayers > 0 && r.playerCount >= r.maxPlayers ? "Game full" : null;
-        if (error != null)
-        {
-            Send("OnPhotonJoinRoomFailed", (object)new object[] { (short)(r == null ? 32758 : r.open ? 32765 : 32764), error });
-            return false;
-        }
+        if (r == null || !r.open || r.maxPlayers > 0 && r.playerCount >= r.maxPlayers) return false;
         r.playerCount++;
         Enter(r, r.playerCount);
         Send("OnJoinedRoom");
@@ -182,15 +168,11 @@ public static class PhotonNetwork
     public static void LoadLevel(string levelName) { SceneManager.LoadScene(levelName); }
 
     /// <summary>Sends a callback as a message to every active MonoBehaviour, private methods too.</summary>
-    static void Send(string name, params object[] args)
+    static void Send(string name)
     {
         foreach (var mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
             if (mb)
                 foreach (var m in PhotonView.Methods(mb.GetType(), name))
-                {
-                    int n = m.GetParameters().Length;
-                    if (n == 0) EngineLoop.Invoke(mb, m, null);
-                    else if (n == args.Length) EngineLoop.Invoke(mb, m, args);
-                }
+                    if (m.GetParameters().Length == 0) EngineLoop.Invoke(mb, m, null);
     }
 }

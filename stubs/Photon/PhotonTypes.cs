@@ -26,7 +26,6 @@ public class RoomInfo
     public int playerCount, maxPlayers;
     public bool open = true, visible = true;
     public string Name { get { return name; } }
-    public bool IsOpen { get { return open; } set { open = value; } }
 }
 
 public class Room : RoomInfo
@@ -50,14 +49,7 @@ namespace Photon
     /// <summary>Receives the PhotonNetwork callbacks, which are sent as messages to every MonoBehaviour.</summary>
     public class PunBehaviour : UnityEngine.MonoBehaviour
     {
-        public virtual void OnConnectedToMaster() { }
-        public virtual void OnJoinedLobby() { }
-        public virtual void OnDisconnectedFromPhoton() { }
-        public virtual void OnCreatedRoom() { }
         public virtual void OnJoinedRoom() { }
         public virtual void OnLeftRoom() { }
-        public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
-        public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
-        public virtual void OnMasterClientSwitched(PhotonPlayer newMasterClient) { }
     }
 }

@@ -35,7 +35,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => Clone(original, null, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Clone(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Clone(original, position, rotation, parent);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, null, null, parent);
 
         static T Clone<T>(T orig, Vector3? pos, Quaternion? rot, Transform parent) where T : Object
         {
@@ -153,7 +152,6 @@ namespace UnityEngine
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.p == null || transform.p.gameObject.activeInHierarchy);
         public void SetActive(bool value) { if (active == value) return; active = value; EngineLoop.RefreshTree(this); }
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -169,7 +167,6 @@ namespace UnityEngine
         public T GetComponent<T>() { foreach (var c in comps) if (c is T t) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
         public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in comps) if (c is T t) l.Add(t); return l.ToArray(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default; }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(l, includeInactive); return l.ToArray(); }
         void Collect<T>(List<T> l, bool inactive)
         {
@@ -184,7 +181,6 @@ namespace UnityEngine
             return default;
         }
 
-        public static GameObject Find(string name) { foreach (var g in Live()) if (g.name == name) return g; return null; }
         public static GameObject[] FindGameObjectsWithTag(string tag) { var l = new List<GameObject>(); foreach (var g in Live()) if (g.tag == tag) l.Add(g); return l.ToArray(); }
     }
 
@@ -194,12 +190,10 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
+        public string tag => go.tag;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
@@ -217,14 +211,11 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0);
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             EngineLoop.invokes.Add(new EngineLoop.Inv { mb = this, name = methodName, due = EngineLoop.time + time, rate = repeatRate });
-        public void CancelInvoke() => CancelInvoke(null);
         public void CancelInvoke(string methodName)
         {
-            foreach (var i in EngineLoop.invokes) if (ReferenceEquals(i.mb, this) && (methodName == null || i.name == methodName)) i.gone = true;
+            foreach (var i in EngineLoop.invokes) if (ReferenceEquals(i.mb, this) && i.name == methodName) i.gone = true;
             EngineLoop.invokes.RemoveAll(i => i.gone);
         }
-        public bool IsInvoking() => IsInvoking(null);
-        public bool IsInvoking(string methodName) => EngineLoop.invokes.Exists(i => !i.gone && ReferenceEquals(i.mb, this) && (methodName == null || i.name == methodName));
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCo(this, routine, null);
         public Coroutine StartCoroutine(string methodName)
@@ -233,14 +224,10 @@ namespace UnityEngine
             return EngineLoop.StartCo(this, EngineLoop.Call(this, methodName, null) as IEnumerator, methodName);
         }
         public void StopCoroutine(string methodName) => Stop(c => c.name == methodName);
-        public void StopCoroutine(IEnumerator routine) => Stop(c => c.root == routine);
-        public void StopCoroutine(Coroutine routine) => Stop(c => c == routine);
         public void StopAllCoroutines() => Stop(c => true);
         internal void Stop(Predicate<Coroutine> which)
         {
             foreach (var c in EngineLoop.routines) if (ReferenceEquals(c.mb, this) && which(c)) c.done = true;
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's player loop: messages by reflection, the frame loop (host-only
-// EngineLoop), Time, coroutines and their yield instructions, Invoke, Resources and SceneManager.
+// Stand-in for the Unity engine's player loop: messages by reflection, the frame loop (EngineLoop,
+// driven by the host and the tests), Time, coroutines and their yield instructions, Invoke, Resources and SceneManager.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    /// <summary>Host-only: drives the frames the engine would run.</summary>
+    /// <summary>Host and tests: drive the frames the engine would run.</summary>
     public static class EngineLoop
     {
         public static float DeltaTime = 0.02f;
@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> loads = new List<(string, LoadSceneMode, AsyncOperation)>();
         internal class Inv { public MonoBehaviour mb; public string name; public double due; public float rate; public bool gone; }
 
-        /// <summary>Runs the builder like a scene load: Awake/OnEnable of what it creates come after it returns.</summary>
+        /// <summary>Tests: runs the builder like a scene load: Awake/OnEnable of what it creates come after it returns.</summary>
         public static void Build(Action build)
         {
             building++;
@@ -43,7 +43,6 @@ namespace UnityEngine
         }
 
         public static void Run(int frames) { for (int i = 0; i < frames; i++) Frame(); }
-        public static void RunSeconds(float seconds) => Run((int)Math.Ceiling(seconds / DeltaTime - 1e-4));
 
         public static void Frame()
         {
@@ -72,10 +71,10 @@ namespace UnityEngine
             if (dirty) { dirty = false; gos.RemoveAll(g => g.dead); comps.RemoveAll(c => c.dead); }
             foreach (var l in loads.ToArray())
             {
-                if (l.op != null && !l.op.allowSceneActivation) { l.op.progress = 0.9f; continue; }
+                if (l.op != null && !l.op.allowSceneActivation) continue;
                 loads.Remove(l);
                 SceneManager.Load(l.name, l.mode);
-                if (l.op != null) { l.op.isDone = true; l.op.progress = 1; }
+                if (l.op != null) l.op.isDone = true;
             }
             Input.EndFrame();
         }
@@ -162,7 +161,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { mb = mb, root = e, name = name };
+            var c = new Coroutine { mb = mb, name = name };
             c.stack.Push(e);
             routines.Add(c);
             Step(c);
@@ -229,7 +228,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour mb;
         internal string name;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal bool done;
@@ -240,7 +238,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
     }
 
@@ -248,7 +245,7 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, Object> items = new Dictionary<string, Object>();
 
-        /// <summary>Host-only: a new prefab (an asset: no messages, not found, kept across scenes) loadable by name.</summary>
+        /// <summary>Host and tests: a new prefab (an asset: no messages, not found, kept across scenes) loadable by name.</summary>
         public static GameObject NewPrefab(string name)
         {
             var g = new GameObject(name) { asset = true };

@@ -1,19 +1,17 @@
 // Stand-in for the Unity engine: Transform (hierarchy, local and world position/rotation/scale) and
 // RectTransform (its size and anchored position as plain values, no layout).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 lp, ls = Vector3.one;
         internal Quaternion lr = Quaternion.identity;
         internal Transform p;
         internal readonly List<Transform> kids = new List<Transform>();
 
-        public Transform parent { get => p; set => SetParent(value); }
         public void SetParent(Transform parent, bool worldPositionStays = true)
         {
             Reparent(parent, worldPositionStays);
@@ -40,8 +38,7 @@ namespace UnityEngine
         public Vector3 position { get => p == null ? lp : p.TransformPoint(lp); set => lp = p == null ? value : p.InverseTransformPoint(value); }
         public Quaternion rotation { get => p == null ? lr : p.rotation * lr; set => lr = p == null ? value : Quaternion.Inverse(p.rotation) * value; }
         public Vector3 lossyScale => p == null ? ls : Vector3.Scale(p.lossyScale, ls);
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
@@ -55,16 +52,12 @@ namespace UnityEngine
         }
 
         public void Rotate(Vector3 eulers) => lr = (lr * Quaternion.Euler(eulers)).normalized;
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
-        public void LookAt(Transform target) => LookAt(target.position);
         public void LookAt(Vector3 worldPosition)
         {
             var d = worldPosition - position;
             if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d);
         }
 
-        public int childCount => kids.Count;
-        public Transform GetChild(int index) => kids[index];
         public Transform root { get { var t = this; while (t.p != null) t = t.p; return t; } }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
@@ -74,13 +67,6 @@ namespace UnityEngine
             p.kids.Remove(this);
             p.kids.Insert(Math.Max(0, Math.Min(index, p.kids.Count)), this);
         }
-        public Transform Find(string name)
-        {
-            var t = this;
-            foreach (var part in name.Split('/')) if ((t = t.kids.Find(k => k.name == part)) == null) return null;
-            return t;
-        }
-        public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
     }
 
     public class RectTransform : Transform

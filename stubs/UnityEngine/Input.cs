@@ -73,23 +73,23 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        /// <summary>Host-settable (Unity: read-only): the mouse position in screen pixels.</summary>
-        public static Vector3 mousePosition { get; set; }
-        /// <summary>Host-only: press (down = true) or release a key or mouse button (Mouse0..Mouse6).
-        /// GetKeyDown/GetKeyUp then hold until the end of the frame that runs next (EndFrame).</summary>
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+        /// <summary>No pointer here: the screen's bottom-left corner.</summary>
+        public static Vector3 mousePosition => Vector3.zero;
+        /// <summary>Host and tests: press (down = true) or release a key or mouse button (Mouse0..Mouse6).
+        /// GetKeyDown then holds until the end of the frame that runs next (EndFrame).</summary>
         public static void SetKey(KeyCode key, bool isDown)
         {
             lock (held)
             {
-                if (isDown ? held.Add(key) : held.Remove(key)) (isDown ? down : up).Add(key);
+                if (!isDown) held.Remove(key);
+                else if (held.Add(key)) down.Add(key);
             }
         }
         /// <summary>Called by the frame loop at the end of every frame.</summary>
-        internal static void EndFrame() { lock (held) { down.Clear(); up.Clear(); } }
+        internal static void EndFrame() { lock (held) down.Clear(); }
         public static bool GetKey(KeyCode key) { lock (held) return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { lock (held) return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { lock (held) return up.Contains(key); }
         public static bool anyKeyDown { get { lock (held) return down.Count > 0; } }
     }
 }

@@ -21,25 +21,20 @@ namespace UnityEngine
         static void Write(LogType type, string text, string stack = null)
         {
             Console.WriteLine(type == LogType.Log ? text : type + ": " + text + (stack != null ? "\n" + stack : ""));
-            if (Application.Listening) Application.Raise(text, stack ?? new System.Diagnostics.StackTrace(2, true).ToString(), type);
         }
     }
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived;
-        internal static bool Listening => logMessageReceived != null;
-        internal static void Raise(string c, string s, LogType t) => logMessageReceived?.Invoke(c, s, t);
         static string dataPath = Path.Combine(Path.GetTempPath(), "TankMaze");
         public static string persistentDataPath
         {
             get { try { Directory.CreateDirectory(dataPath); } catch (IOException) { } return dataPath; }
             set => dataPath = value;
         }
-        /// <summary>Host-only: every URL the game opened.</summary>
+        /// <summary>Tests: every URL the game handed to the browser.</summary>
         public static readonly List<string> OpenedURLs = new List<string>();
-        /// <summary>Host-only: set once the game called Quit().</summary>
+        /// <summary>Tests: set once the game called Quit().</summary>
         public static bool IsQuitting;
         public static void OpenURL(string url) { lock (OpenedURLs) OpenedURLs.Add(url); Debug.Log("Application.OpenURL " + url); }
         public static void Quit()
@@ -48,7 +43,6 @@ namespace UnityEngine
             Debug.Log("Application.Quit");
             foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>()) EngineLoop.Send(b, "OnApplicationQuit");
         }
-        public static bool isPlaying => true;
     }
 
     public static class Screen
@@ -126,7 +120,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static void DeleteAll() { lock (values) { Data.Clear(); Save(); } }
         public static void Save()
         {
             lock (values)
@@ -157,10 +150,8 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+            new Sprite { texture = texture, name = texture != null ? texture.name : "" };
     }
 
     public class Material : Object
@@ -175,17 +166,15 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length => frequency > 0 ? samples / (float)frequency : 0;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
     }
 
     // Leaf components.
     public class Renderer : Component
     {
-        public bool enabled = true;
         /// <summary>Like Unity: the first read of material makes this renderer its own copy of the shared one.</summary>
         public Material sharedMaterial;
         Material own;
@@ -196,7 +185,6 @@ namespace UnityEngine
                 if (own == null) sharedMaterial = own = sharedMaterial != null ? new Material(sharedMaterial) : new Material();
                 return own;
             }
-            set => sharedMaterial = own = value;
         }
     }
     public class MeshRenderer : Renderer { }
@@ -204,7 +192,6 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
     }
 
     public enum LightShadows { None, Hard, Soft }
@@ -216,19 +203,17 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1;
-        public bool loop;
         [SerializeField] bool playing;
         [SerializeField] float startedAt;
-        /// <summary>Playing from Play() until Stop()/Pause() or, unless looping, the clip's length has passed.</summary>
-        public bool isPlaying => playing && (loop || clip == null || Time.time - startedAt < clip.length);
+        /// <summary>Playing from Play() until Stop() or the clip's length has passed.</summary>
+        public bool isPlaying => playing && (clip == null || Time.time - startedAt < clip.length);
         public void Play() { playing = true; startedAt = Time.time; }
         public void Stop() => playing = false;
-        public void Pause() => playing = false;
     }
 
     public class Animator : Behaviour
     {
-        /// <summary>Host-only: the triggers set, in order.</summary>
+        /// <summary>Host: the triggers set, in order.</summary>
         public List<string> Triggers = new List<string>();
         public void SetTrigger(string name) => Triggers.Add(name);
     }
@@ -240,14 +225,12 @@ namespace UnityEngine
         public string text;
         public bool done => true;
         public bool wasCanceled => true;
-        public bool active { get => false; set { } }
         TouchScreenKeyboard(string t) { text = t; }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default) => new TouchScreenKeyboard(text);
     }
 
     public static class Gizmos
     {
-        public static Color color { get; set; } = Color.white;
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 }
@@ -258,7 +241,6 @@ namespace UnityEngine.AI
     {
         public Vector3 position { get; set; }
         public bool hit { get; set; }
-        public float distance { get; set; }
     }
 
     /// <summary>A flat navmesh: the ground plane y = 0 everywhere.</summary>
@@ -268,7 +250,7 @@ namespace UnityEngine.AI
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             float d = Math.Abs(sourcePosition.y);
-            hit = d <= maxDistance ? new NavMeshHit { position = new Vector3(sourcePosition.x, 0, sourcePosition.z), hit = true, distance = d } : default;
+            hit = d <= maxDistance ? new NavMeshHit { position = new Vector3(sourcePosition.x, 0, sourcePosition.z), hit = true } : default;
             return hit.hit;
         }
     }
@@ -276,7 +258,5 @@ namespace UnityEngine.AI
     public class NavMeshObstacle : Behaviour
     {
         public bool carving;
-        public Vector3 size = Vector3.one;
-        public Vector3 center;
     }
 }

@@ -9,10 +9,8 @@ namespace UnityEngine
     {
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
-        public bool Contains(Vector3 p) => Math.Abs(p.x - center.x) <= extents.x && Math.Abs(p.y - center.y) <= extents.y && Math.Abs(p.z - center.z) <= extents.z;
         internal bool Touch(Bounds b, float eps) => Math.Abs(center.x - b.center.x) <= extents.x + b.extents.x + eps
             && Math.Abs(center.y - b.center.y) <= extents.y + b.extents.y + eps && Math.Abs(center.z - b.center.z) <= extents.z + b.extents.z + eps;
     }
@@ -31,27 +29,21 @@ namespace UnityEngine
         public float distance;
         public Collider collider => c;
         public Transform transform => c != null ? c.transform : null;
-        public Rigidbody rigidbody => c != null ? c.attachedRigidbody : null;
     }
 
     public struct ContactPoint { public Vector3 point, normal; }
 
     public class Collision
     {
-        internal Collision(Collider c, ContactPoint p, Vector3 v) { collider = c; contacts = new[] { p }; relativeVelocity = v; }
+        internal Collision(Collider c, ContactPoint p) { collider = c; contacts = new[] { p }; }
         public Collider collider { get; }
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
         public ContactPoint[] contacts { get; }
-        public Vector3 relativeVelocity { get; }
     }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity;
         public bool isKinematic;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
     }
 
     public class Collider : Component
@@ -157,14 +149,10 @@ namespace UnityEngine
             foreach (var h in Cast(origin, direction, maxDistance, layerMask)) if (!any || h.distance < hitInfo.distance) { hitInfo = h; any = true; }
             return any;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Cast(origin, direction, maxDistance, layerMask).Count > 0;
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Cast(origin, direction, maxDistance, layerMask).ToArray();
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
         {
@@ -211,7 +199,6 @@ namespace UnityEngine
                     var normal = Vector3.zero;
                     normal[k] = d[k] < 0 ? -1 : 1;
                     var point = (Vector3.Max(bb[i].min, bb[j].min) + Vector3.Min(bb[i].max, bb[j].max)) * 0.5f;
-                    Vector3 va = rb[i].velocity, vb = rb[j] != null ? rb[j].velocity : Vector3.zero;
                     if (pen[k] > 0)
                     {
                         float share = da && db ? 0.5f : 1;
@@ -219,8 +206,8 @@ namespace UnityEngine
                         if (db) Push(rb[j], normal * (-pen[k] * share), cs, rb, bb);
                     }
                     string msg = fresh ? "OnCollisionEnter" : "OnCollisionStay";
-                    Send(a, msg, new Collision(b, new ContactPoint { point = point, normal = normal }, vb - va));
-                    Send(b, msg, new Collision(a, new ContactPoint { point = point, normal = -normal }, va - vb));
+                    Send(a, msg, new Collision(b, new ContactPoint { point = point, normal = normal }));
+                    Send(b, msg, new Collision(a, new ContactPoint { point = point, normal = -normal }));
                 }
             }
             pairs = now;

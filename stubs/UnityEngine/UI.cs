@@ -7,10 +7,7 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour { }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
+    public class BaseEventData { }
 
     public class EventSystem : UIBehaviour
     {
@@ -48,28 +45,18 @@ namespace UnityEngine.UI
     }
 
 
-    /// <summary>value stays in [minValue, maxValue] (rounded when wholeNumbers); changing a bound re-clamps it.</summary>
+    /// <summary>value stays in [minValue, maxValue]; changing a bound re-clamps it.</summary>
     public class Slider : Selectable
     {
         [SerializeField] float m_MinValue, m_MaxValue = 1, m_Value;
-        [SerializeField] bool m_WholeNumbers;
         public float minValue { get => m_MinValue; set { m_MinValue = value; this.value = m_Value; } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; this.value = m_Value; } }
-        public float value
-        {
-            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
-            set { float v = Mathf.Clamp(value, m_MinValue, m_MaxValue); m_Value = m_WholeNumbers ? Mathf.Round(v) : v; }
-        }
+        public float value { get => m_Value; set => m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); }
     }
 
     public class Toggle : Selectable { public bool isOn; }
 
-    public class Scrollbar : Selectable
-    {
-        [SerializeField] float m_Value;
-        public float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }
-    }
+    public class Scrollbar : Selectable { }
 
     public class Dropdown : Selectable { public int value; }
 
@@ -83,6 +70,6 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
-        public float minHeight = -1, preferredHeight = -1, minWidth = -1, preferredWidth = -1;
+        public float minHeight = -1;
     }
 }
