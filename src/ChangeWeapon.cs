@@ -14,6 +14,8 @@ public class WeaponInGarage
     public Translator GunNAME;
     public int NeedLevel;
     public int Damage;
+    /// <summary>What buying costs or, once bought, what the next upgrade costs: half the price plus 100.</summary>
+    public int NextPrice(bool bought) { return bought ? Price / 2 + 100 : Price; }
 }
 
 /// <summary>
@@ -68,7 +70,7 @@ public class ChangeWeapon : MonoGarage
         SaveWeapon weapon = SelectedWeapon;
         int level = Save.Data.Profile.Level;
         if (weapon.isBuyed)
-            Control.SetActiveUpgrade(info.Price / 2 + 100, info.GunNAME.LastText, level, info.NeedLevel, weapon.MaxLevel, weapon.Level + 1, info.Damage, false);
+            Control.SetActiveUpgrade(info.NextPrice(true), info.GunNAME.LastText, level, info.NeedLevel, weapon.MaxLevel, weapon.Level + 1, info.Damage, false);
         else
             Control.SetActive(true, false, info.Price, info.GunNAME.LastText, level, info.NeedLevel, info.Damage, false);
     }
@@ -77,7 +79,7 @@ public class ChangeWeapon : MonoGarage
         WeaponInGarage info = Weapons[Selected];
         SaveWeapon weapon = SelectedWeapon;
         ProfileSave profile = Save.Data.Profile;
-        int price = weapon.isBuyed ? info.Price / 2 + 100 : info.Price;
+        int price = info.NextPrice(weapon.isBuyed);
         if (profile.Coins < price || profile.Level < info.NeedLevel || weapon.isBuyed && weapon.Level + 1 >= weapon.MaxLevel)
             return;
         profile.Coins -= price;

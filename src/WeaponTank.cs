@@ -106,7 +106,7 @@ public class WeaponTank : MonoBehaviour
             {
             // The upgrade price is half the buy price plus 100. For example, a price of 600 gives
             // 400.
-            this.Price.text = "" + ((MyWeapon.Price / 2) + 100);
+            this.Price.text = "" + MyWeapon.NextPrice(true);
             }
             for (int i = 0; i < this.Levels.Length; i++)
             {
@@ -132,7 +132,7 @@ public class WeaponTank : MonoBehaviour
                 }
             }
         }
-        if (Money >= (isBuyed ? MyWeapon.Price / 2 + 100 : MyWeapon.Price)) this.Price.color = Color.yellow;
+        if (Money >= MyWeapon.NextPrice(isBuyed)) this.Price.color = Color.yellow;
         else this.Price.color = Color.red;
     }
     public void Select()
