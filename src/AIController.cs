@@ -425,6 +425,10 @@ public class AIController : MonoBehaviour
             #region Base
             position = tr.position;
             Transform maze = GetMazeTransform(position);
+            if (maze == null)
+            {
+                return;
+            }
             myCell = maze.GetComponent<Cell>();
             myMaze = myCell.GlobalPosition;
 

@@ -149,7 +149,10 @@ public class BotLobby : PlayerInLobby
         // frame.
         try
         {
-            Virtual.AITanks[id] = Save.NullTanks[TheTank].Name;
+            if (go.activeSelf)
+            {
+                Virtual.AITanks[id] = Save.NullTanks[TheTank].Name;
+            }
         }
         catch (System.Exception e)
         {

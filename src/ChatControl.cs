@@ -51,7 +51,7 @@ public class ChatControl : PunBehaviour {
 	public void OpenChat(){
 		TouchScreenKeyboard keyboard = TouchScreenKeyboard.Open (string.Empty, TouchScreenKeyboardType.Default);
 		StopCoroutine ("waitKeyboardEnd");
-		StartCoroutine (waitKeyboardEnd(keyboard));
+		StartCoroutine ("waitKeyboardEnd", keyboard);
 	}
 	System.Collections.IEnumerator waitKeyboardEnd(TouchScreenKeyboard keyboard){
 		while (!keyboard.done) {

@@ -227,7 +227,7 @@ public class CydevioSyncView : MonoBehaviour
                 string parms = " " + string.Empty;
                 foreach(object obj in objects)
                 {
-                    parms += "\n Type " + obj.GetType();
+                    parms += "\n Type " + (obj == null ? "null" : obj.GetType().ToString());
                 }
                 parms += " items " + Methods.MethodList[Method].Name + "\n BUT NEED \n";
 

@@ -163,7 +163,9 @@ public class Generator : MonoBehaviour {
             choise[k][1] = Width * 2 - 2;
             k++;
         }
-        k--;
+        // Neither loop reaches the bottom-right corner.
+        a[High*2-2][Width*2-2] = true;
+        avalible[High*2-2][Width*2-2] = false;
         while (true)
         {
             // Stops once no more than about six growth points can still grow.

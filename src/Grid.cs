@@ -149,7 +149,11 @@ public class Grid : MonoBehaviour
     public List<Transform> Set = new List<Transform>();
     public List<Transform> CompletedSet = new List<Transform>();
     [PunRPC]
-    public void SendVectors(Vector3[] all, int[] i, Vector2 grid, int raw, bool[] weapons) {
+    public void SendVectors(Vector3[] all, int[] i, Vector2 grid, int raw, bool[] weapons, PhotonMessageInfo info) {
+        // Only the server's maze and weapon bans count; any other peer's call is ignored.
+        if (!info.sender.isMasterClient) {
+            return;
+        }
         // Data that does not match its grid size is dropped, because SetAdjacents indexes seedS as
         // ix * GridSize.y + iz.
         if (!IsValidMazeData(all, i, grid, raw, weapons)) {

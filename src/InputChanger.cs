@@ -71,8 +71,8 @@ public class InputChanger : MonoBehaviour
     int KeyID;
     List<InputHelper> helpers = new List<InputHelper>();
     /// <summary>
-    /// Clicking while a capture is running ends it and restores the bound key. That row is given by
-    /// id, so clicking a different row leaves the first one red.
+    /// Clicking while a capture is running ends it and restores the bound key of the row that
+    /// started it, whichever row is clicked.
     /// </summary>
     public void StartChange(int id)
     {
@@ -88,8 +88,8 @@ public class InputChanger : MonoBehaviour
         else
         {
             KeyChangeNow = false;
-            helpers[id].Key.text = Keys[id].UseKey.ToString();
-            helpers[id].SetKeyChange();
+            helpers[KeyID].Key.text = Keys[KeyID].UseKey.ToString();
+            helpers[KeyID].SetKeyChange();
         }
     }
     /// <summary>

@@ -41,7 +41,7 @@ public class LerpSync : MonoBehaviour
         {
             float rt = Mathf.Clamp01((Time.time - RotTime)/InvokeTime);
             float pt = Mathf.Clamp01((Time.time - PosTime)/InvokeTime);
-            tr.localPosition = Vector3.SlerpUnclamped(StartPos, pos, pt);
+            tr.localPosition = Vector3.Lerp(StartPos, pos, pt);
             tr.localRotation = Quaternion.SlerpUnclamped(StartRot, rot, rt);
         }
 	}

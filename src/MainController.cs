@@ -81,8 +81,9 @@ public class MainController : Photon.PunBehaviour
         if (LastTime < Time.time && !isServer)
         {
             Exit();
-        } else
+        } else if (isServer)
         {
+            // Only the server's heartbeat keeps the clients in.
             View.RPC("UpdateSyncTime", PhotonTargets.All);
         }
     }

@@ -41,13 +41,21 @@ public class InfoServer
     {
         Name = ServerName;
         this.UsePassword = UsePassword;
-        this.Password = Password;
         this.GameMode = GameMode;
         Code = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
+        // The room name is public, so it carries the password only hashed with the room's Code.
+        this.Password = PasswordHash(Password);
         Players = 1;
         MaxPlayers = Maxplayers;
         this.IP = IP;
         this.Port = port;
+    }
+    public string PasswordHash(string password)
+    {
+        using (var sha = System.Security.Cryptography.SHA256.Create())
+        {
+            return Convert.ToBase64String(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(Code + ":" + password)));
+        }
     }
     public static InfoServer GetInfo(string Info)
     {
@@ -288,6 +296,13 @@ public class MatchMaking : PageControl
 					DoStart ();
 				}
 			} else {
+				if (Started) {
+					// The countdown stops when the master turns unready or players leave.
+					CancelInvoke ("DoStart");
+					CountDown.SetActive (false);
+					TimerEnabled = false;
+					View.RPC ("ShowBackTimer", PhotonTargets.Others, false, time);
+				}
 				Started = false;
 			}
         }
@@ -304,7 +319,7 @@ public class MatchMaking : PageControl
 	[PunRPC]
 	void ShowBackTimer(bool Enable, int time)
 	{
-		TimerEnabled = true;
+		TimerEnabled = Enable;
 		CountDown.SetActive(Enable);
 		CoundDownNaw.text = string.Empty + time;
 	}
@@ -437,16 +452,18 @@ public class MatchMaking : PageControl
     }
     private IEnumerator TryJoin(int id)
     {
+        // The room clicked, even if the list refreshes before the next frame.
+        RoomInfo room = Rooms[id];
         yield return EndFrame;
 		bool usePassword = false;
-        usePassword = InfoServer.GetInfo(Rooms[id].Name).UsePassword;
+        usePassword = InfoServer.GetInfo(room.Name).UsePassword;
         if (!usePassword)
         {
-            DoConnect(id);
+            DoConnect(room);
         }
 		else
 		{
-            lastRoom = Rooms[id];
+            lastRoom = room;
             EnterPasswordField.text = string.Empty;
 			PasswordHelper.SetActive(true);
 		}
@@ -454,16 +471,16 @@ public class MatchMaking : PageControl
         InfoPanel.SetActive(false);
     }
     
-    void DoConnect(int id)
+    void DoConnect(RoomInfo room)
     {
-        PhotonNetwork.JoinRoom(Rooms[id].name);
+        PhotonNetwork.JoinRoom(room.name);
     }
     public static InfoServer lastData;
     public RoomInfo lastRoom;
     public void CheckPasswordAndConnect()
     {
-        string pass = InfoServer.GetInfo(lastRoom.Name).Password;
-        if (EnterPasswordField.text == pass)
+        InfoServer info = InfoServer.GetInfo(lastRoom.Name);
+        if (info.PasswordHash(EnterPasswordField.text) == info.Password)
         {
             PhotonNetwork.JoinRoom(lastRoom.name);
             PasswordHelper.SetActive(false);

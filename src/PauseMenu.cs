@@ -13,7 +13,7 @@ public class PauseMenu : MonoBehaviour
 	private void Start()
 	{
 		this.Game.SetActive(true);
-		this.All.SetActive(true);
+		this.All.SetActive(this.Menu);
 	}
 
 	private void SetMouse(bool Disable)

@@ -31,7 +31,7 @@ public class PlayerNick : MonoBehaviour
 		}
 		else
 		{
-			base.InvokeRepeating("Start", 0.1f, 0.1f);
+			base.Invoke("Start", 0.1f);
 		}
 	}
 

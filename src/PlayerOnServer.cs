@@ -145,6 +145,8 @@ public class PlayerOnServer : MonoBehaviour
         {
             yield return endFrame;
         }
+        // The mode may have been synced after Start, so it is read again here.
+        GameModeMain = Virtual.GameMode;
         DoSpawn(2);
     }
     public void RespawnNetwork(int time)

@@ -28,6 +28,7 @@ public class ServiceControl : MonoBehaviour
         if(Virtual.Service != null)
         {
             Destroy(gameObject);
+            return;
         }
         else
         {

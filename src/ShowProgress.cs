@@ -25,6 +25,7 @@ public class ShowProgress : MonoBehaviour
 		if (Virtual.HasIcon)
 		{
 			this.PlayerIcon.sprite = Virtual.PlayerIcon;
+			this.UpdatePlayerInfo();
 		}
 		else
 		{

@@ -236,7 +236,7 @@ public class TankController : MonoBehaviour
 		{
 			this.WeaponRotation.y-=360;
 		}
-		else if (this.WeaponRotation.y < 180)
+		else if (this.WeaponRotation.y < -180)
 		{
 			this.WeaponRotation.y+=360;
 		}

@@ -44,7 +44,7 @@ public class TheAnalytics : MonoBehaviour
          string[] arrayKeys = Data.Keys.ToArray();
          for (int i = 0; i < arrayKeys.Length; i++)
          {
-             param.Add(new Parameter(arrayKeys[i],Data[arrayKeys[i]] as string));
+             param.Add(new Parameter(arrayKeys[i],string.Empty + Data[arrayKeys[i]]));
          }
          FirebaseAnalytics.LogEvent(Key, param.ToArray());
     }

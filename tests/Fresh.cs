@@ -19,6 +19,7 @@ public abstract class Fresh
         InputPortable.Exists = false;
         AIController.Paths.Clear();
         Virtual.WeaponOnServer = new WeaponBan[0];
+        Virtual.HasIcon = false;
         Virtual.TimeServer = "127.0.0.1";
         Virtual.TimePort = ClosedPort();
     }

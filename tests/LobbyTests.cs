@@ -57,7 +57,7 @@ public class LobbyTests : Fresh
         Assert.True(Object.FindObjectOfType<ShowProgress>() != null);
     }
 
-    /// <summary>The room name is the InfoServer JSON, max players capped at 24, 24 when empty; the password panel follows its toggle.</summary>
+    /// <summary>The room name is the InfoServer JSON (password only hashed), max players capped at 24, 24 when empty; the password panel follows its toggle.</summary>
     [Fact]
     public void CreatedRoomCarriesItsInfoWithCappedPlayers()
     {
@@ -80,9 +80,11 @@ public class LobbyTests : Fresh
             return info;
         }
         m.ServerName.text = "Ann's";
-        m.PasswordField.text = "pw";
+        m.PasswordField.text = "secret";
         var a = Create("30", "TDM");
-        Assert.Equal(("Ann's", true, "pw", GameMode.TDM, 24), (a.Name, a.UsePassword, a.Password, a.GameMode, a.MaxPlayers));
+        Assert.Equal(("Ann's", true, GameMode.TDM, 24), (a.Name, a.UsePassword, a.GameMode, a.MaxPlayers));
+        Assert.DoesNotContain("secret", PlayerPrefs.GetString("RoomInfo"));
+        Assert.Equal(a.PasswordHash("secret"), a.Password);
         m.UsePassword.isOn = false;
         EngineLoop.Frame();
         Assert.False(panel.activeSelf);
@@ -288,6 +290,23 @@ public class LobbyTests : Fresh
         Assert.Equal(Scenes.Menu, SceneManager.GetActiveScene().name);
         RunSeconds(3);
         Assert.Equal(Scenes.Game, SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>The master turning unready stops the countdown: no match loads and Back leaves the room again.</summary>
+    [Fact]
+    public void UnreadyStopsTheCountdownAndBackWorksAgain()
+    {
+        MatchMaking m = OfflineLobby("Deathmatch");
+        m.AddBot.DoAddBot();
+        MyRow().ChangeState();
+        RunSeconds(1.5f);
+        Assert.Equal("4", m.CoundDownNaw.text);
+        MyRow().ChangeState();
+        RunSeconds(5);
+        Assert.False(m.CountDown.activeSelf);
+        Assert.Equal(Scenes.Menu, SceneManager.GetActiveScene().name);
+        m.BackButton();
+        Assert.Null(PhotonNetwork.room);
     }
 
     /// <summary>"name: text" is posted, an empty field sends nothing, notices use the Translators, rows end after 5 s.</summary>

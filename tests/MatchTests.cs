@@ -204,6 +204,7 @@ public class MatchTests : Fresh
         Assert.All(board.Helpers.Skip(2), h => Assert.False(h.Helper.activeSelf));
 
         PauseMenu pause = Object.FindObjectOfType<PauseMenu>();
+        Assert.Equal((false, true), (pause.All.activeSelf, pause.Game.activeSelf));
         Input.SetKey(KeyCode.Escape, true);
         EngineLoop.Frame();
         Assert.Equal((true, false), (pause.All.activeSelf, pause.Game.activeSelf));

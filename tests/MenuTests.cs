@@ -246,6 +246,10 @@ public class MenuTests : Fresh
         var show = Find<ShowProgress>();
         Assert.Equal("1", show.Level.text);
         Assert.Equal(10 / 150f, show.Progress.fillAmount, 3);
+        Virtual.HasIcon = true;
+        SceneManager.LoadScene(Scenes.Menu);
+        EngineLoop.Run(2);
+        Assert.Equal("1", Find<ShowProgress>().Level.text);
     }
 
     /// <summary>The lobby counts coins up to the total (down at once), shows room players and the lobby tank's health.</summary>

@@ -79,7 +79,7 @@ public class TankTests : Fresh
             })));
     }
 
-    /// <summary>A 5x4 maze is a spanning tree matching its walls; a client rebuilds it from the sent data only.</summary>
+    /// <summary>A 5x4 maze is a spanning tree matching its walls; a client rebuilds it from the server's valid data only.</summary>
     [Fact]
     public void MazeIsASpanningTreeAndAClientRebuildsItFromValidDataOnly()
     {
@@ -115,15 +115,17 @@ public class TankTests : Fresh
         PhotonNetwork.JoinRoom("r");
         SceneManager.LoadScene(Scenes.Game);
         EngineLoop.Run(2);
-        PhotonView view = Virtual.Generator.View;
         object[] v = tap.Got;
+        void Send(object[] a, PhotonPlayer from) => Virtual.Generator.SendVectors((Vector3[])a[0], (int[])a[1], (Vector2)a[2], (int)a[3], (bool[])a[4], new PhotonMessageInfo(from, 0, Virtual.Generator.View));
         foreach (object[] bad in new[] { new[] { v[0], ((int[])v[1]).Skip(1).ToArray(), v[2], 19, v[4] },
             new[] { v[0], v[1], v[2], 21, v[4] }, new[] { v[0], v[1], v[2], v[3], new bool[1] } })
         {
-            view.RPC("SendVectors", PhotonTargets.All, bad);
+            Send(bad, PhotonNetwork.masterClient);
             Assert.Empty(Object.FindObjectsOfType<Cell>());
         }
-        view.RPC("SendVectors", PhotonTargets.All, v);
+        Send(v, PhotonNetwork.player);
+        Assert.Empty(Object.FindObjectsOfType<Cell>());
+        Send(v, PhotonNetwork.masterClient);
         EngineLoop.Frame();
         Assert.Equal(walls, Walls(Virtual.Generator));
         Assert.Equal(m.Cast<int>(), Virtual.Generator.LabirintMatrix.Cast<int>());

@@ -31,6 +31,10 @@ public static class PhotonNetwork
     public static bool connected { get { return offline || online; } }
     public static ConnectionState connectionState { get { return connected ? ConnectionState.Connected : ConnectionState.Disconnected; } }
     public static bool isMasterClient { get { return offline || room != null && room.masterClientId == player.ID; } }
+    public static PhotonPlayer masterClient
+    {
+        get { return room == null ? null : isMasterClient ? player : new PhotonPlayer(false, room.masterClientId); }
+    }
 
     /// <summary>Tests: a room some other player opened on the stand-in server.</summary>
     public static void AddServerRoom(string name, int playerCount, int maxPlayers)

@@ -1,4 +1,4 @@
-// Stand-in for Photon PUN (classic): players, rooms, options, enums, the PunRPC attribute and Photon.PunBehaviour.
+// Stand-in for Photon PUN (classic): players, the sender of an RPC, rooms, options, enums, the PunRPC attribute and Photon.PunBehaviour.
 using System;
 
 public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
@@ -18,6 +18,13 @@ public class PhotonPlayer
     {
         get { var r = PhotonNetwork.room; return PhotonNetwork.offlineMode ? isLocal : r != null && r.masterClientId == id; }
     }
+}
+
+/// <summary>Handed to an RPC method whose last parameter takes it: who sent the call.</summary>
+public struct PhotonMessageInfo
+{
+    public readonly PhotonPlayer sender;
+    public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view) { sender = player; }
 }
 
 public class RoomInfo

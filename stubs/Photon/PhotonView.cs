@@ -1,4 +1,5 @@
-// Stand-in for Photon PUN (classic): PhotonView, the network identity of a GameObject, and RPC dispatch.
+// Stand-in for Photon PUN (classic): PhotonView, the network identity of a GameObject, and RPC dispatch
+// (calls sent from here name the local player as their sender).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -75,15 +76,16 @@ public class PhotonView : MonoBehaviour
             foreach (var m in Methods(mb.GetType(), name))
             {
                 var ps = m.GetParameters();
-                if (ps.Length != args.Length || !Attribute.IsDefined(m, typeof(PunRPC), true)) continue;
+                bool info = ps.Length == args.Length + 1 && ps[args.Length].ParameterType == typeof(PhotonMessageInfo);
+                if (ps.Length != args.Length && !info || !Attribute.IsDefined(m, typeof(PunRPC), true)) continue;
                 bool fits = true;
-                for (int i = 0; i < ps.Length; i++)
+                for (int i = 0; i < args.Length; i++)
                     if (args[i] == null ? ps[i].ParameterType.IsValueType : !ps[i].ParameterType.IsInstanceOfType(args[i])) fits = false;
                 if (pick == null || fits && !fitsPick) { pick = m; fitsPick = fits; }
             }
             if (pick == null) continue;
             found = true;
-            EngineLoop.Invoke(mb, pick, args);
+            EngineLoop.Invoke(mb, pick, pick.GetParameters().Length == args.Length ? args : new List<object>(args) { new PhotonMessageInfo(PhotonNetwork.player, 0, this) }.ToArray());
         }
         if (!found) Debug.LogError("PhotonView with ID " + viewID + " has no [PunRPC] method \"" + name + "\" that takes " + args.Length + " argument(s).");
     }

@@ -218,10 +218,10 @@ namespace UnityEngine
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCo(this, routine, null);
-        public Coroutine StartCoroutine(string methodName)
+        public Coroutine StartCoroutine(string methodName, object value = null)
         {
             if (EngineLoop.Method(GetType(), methodName).m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return EngineLoop.StartCo(this, EngineLoop.Call(this, methodName, null) as IEnumerator, methodName);
+            return EngineLoop.StartCo(this, EngineLoop.Call(this, methodName, value) as IEnumerator, methodName);
         }
         public void StopCoroutine(string methodName) => Stop(c => c.name == methodName);
         public void StopAllCoroutines() => Stop(c => true);

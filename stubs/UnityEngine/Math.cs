@@ -41,18 +41,6 @@ namespace UnityEngine
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-        // Like Unity: the direction turns by t of the angle between a and b, the length is lerped.
-        public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
-            float ma = a.magnitude, mb = b.magnitude;
-            if (ma < 1e-5f || mb < 1e-5f) return LerpUnclamped(a, b, t);
-            Vector3 da = a / ma, db = b / mb;
-            float ang = Angle(da, db);
-            if (ang < 1e-3f) return LerpUnclamped(a, b, t);
-            Vector3 axis = Cross(da, db);
-            if (axis.sqrMagnitude < 1e-8f) { axis = Cross(da, right); if (axis.sqrMagnitude < 1e-8f) axis = Cross(da, up); }
-            return Quaternion.AngleAxis(ang * t, axis) * da * (ma + (mb - ma) * t);
-        }
         public static float Angle(Vector3 a, Vector3 b)
         {
             float d = (float)Math.Sqrt((double)a.sqrMagnitude * b.sqrMagnitude);
