@@ -297,8 +297,8 @@ public class AIController : MonoBehaviour
     #region Get Position
     /// <summary>
     /// Casts down from one unit above the point to find the maze cell collider beneath it. It
-    /// returns null on a miss, and callers that read GetComponent on the result then throw, which
-    /// the catch in Update absorbs.
+    /// returns null on a miss: Update's own-cell lookup then ends the step, and the lookups inside
+    /// its try throw on GetComponent, which the catch absorbs.
     /// </summary>
     Transform GetMazeTransform(Vector3 position)
     {
