@@ -38,7 +38,7 @@ public class AIController : MonoBehaviour
     public Vector3 enemyPos;
     Vector3 position;
     Vector3 down = Vector3.down;
-    Vector3 Vector = Vector3.zero;
+    Vector3 ToTarget = Vector3.zero;
     public Vector3 myMaze;
     public Vector3 enemyMaze;
     Vector3 v = Vector3.zero;
@@ -53,27 +53,27 @@ public class AIController : MonoBehaviour
             // target does not change every frame.
             if (enemySaved == null)
             {
-                int couter = UnityEngine.Random.Range(0, Info.Players.Count);
+                int index = UnityEngine.Random.Range(0, Info.Players.Count);
                 // If the roll lands on this tank, it falls back to index 0 or 1. With only one
                 // player in the list, index 1 is out of range and throws.
-                if (Info.Players[couter].Tank.PlayerID == MyTank.PlayerID)
+                if (Info.Players[index].Tank.PlayerID == MyTank.PlayerID)
                 {
-                    if (couter > 0)
+                    if (index > 0)
                     {
-                        couter = 0;
+                        index = 0;
                     }
                     else
                     {
-                        couter = 1;
+                        index = 1;
                     }
                 }
                 // The Count check comes after the list has already been indexed, so an empty list
                 // throws above before reaching it.
-                if (Info.Players.Count == 0 || Info.Players[couter] == null)
+                if (Info.Players.Count == 0 || Info.Players[index] == null)
                 {
                     return null;
                 }
-                enemySaved = Info.Players[couter].gameObject;
+                enemySaved = Info.Players[index].gameObject;
             }
 
             return enemySaved;
@@ -160,36 +160,36 @@ public class AIController : MonoBehaviour
     /// so no new search is needed. For example, with 5 points and a match at index 1, points 2 to 4
     /// are returned.
     /// </summary>
-    bool CheckPathOptimization(out Vector3[] PathList)
+    bool CheckPathOptimization(out Vector3[] rest)
     {
         if (Path.Length > 0)
         {
             Vector3 myPos = tr.position;
-            int counter = 0;
-            bool HasPath = false;
+            int index = 0;
+            bool onPath = false;
 
-            for (; counter < Path.Length; counter++)
+            for (; index < Path.Length; index++)
             {
-                if (distance(myPos,Path[counter]) < 0.2f)
+                if (distance(myPos,Path[index]) < 0.2f)
                 {
-                    HasPath = true;
+                    onPath = true;
                     break;
                 }
             }
 
-            if (HasPath)
+            if (onPath)
             {
-                var test = new List<Vector3>(Path);
-                test.RemoveRange(0, counter + 1);
-                PathList = test.ToArray();
+                var remaining = new List<Vector3>(Path);
+                remaining.RemoveRange(0, index + 1);
+                rest = remaining.ToArray();
                 return true;
             }
         }
-        PathList = new Vector3[0];
+        rest = new Vector3[0];
         return false;
     }
 
-    void UpdatePath(int xPos, int zPos, int xEnemy, int zEnemy, int[,] cMap)
+    void UpdatePath(int xPos, int zPos, int xEnemy, int zEnemy, int[,] matrix)
     {
         // A path the worker delivered after this frame's Update read the slot is left for the
         // next frame, so the handback below cannot overwrite it.
@@ -198,11 +198,11 @@ public class AIController : MonoBehaviour
             return;
         }
 
-        Vector3[] PathList;
-        bool result = CheckPathOptimization(out PathList);
+        Vector3[] rest;
+        bool onPath = CheckPathOptimization(out rest);
         bool SamePosition = xPos == xEnemy && zPos == zEnemy;
 
-        if (!result && !WorkingInThread)
+        if (!onPath && !WorkingInThread)
         {
             // A new search starts only when either endpoint cell changed. Equal start and goal
             // cells always trigger one.
@@ -217,16 +217,16 @@ public class AIController : MonoBehaviour
                 // thread twice.
                 if (lastThread != null)
                 {
-                    Thread thr = lastThread;
+                    Thread previous = lastThread;
                     lastThread = null;
-                    thr.Interrupt();
+                    previous.Interrupt();
                 }
 
-                var treath = new WorkPath(xPos, zPos, xEnemy, zEnemy, cMap, UpdateThePath, id, xLabirint, yLabirint);
+                var search = new WorkPath(xPos, zPos, xEnemy, zEnemy, matrix, UpdateThePath, id, xLabirint, yLabirint);
 
                 // Until the worker calls back, the slot is busy: no new search and no handback.
                 WorkingInThread = true;
-                AIThreading.instance.RegisterThread(treath.Work);
+                AIThreading.instance.RegisterThread(search.Work);
             }
             else
             {
@@ -235,9 +235,9 @@ public class AIController : MonoBehaviour
                 UpdateThePath(Path, id);
             }
         }
-        else if (result)
+        else if (onPath)
         {
-            UpdateThePath(PathList, id);
+            UpdateThePath(rest, id);
         }
     }
 
@@ -391,14 +391,14 @@ public class AIController : MonoBehaviour
             }
             else if (Path.Length > 0)
             {
-                var test = new List<Vector3>(Path);
+                var remaining = new List<Vector3>(Path);
                 // Drops only the first waypoint once it is within 0.2, so at most one point is
                 // consumed per frame.
-                if (distance(test[0], tr.position) < 0.2f)
+                if (distance(remaining[0], tr.position) < 0.2f)
                 {
-                    test.RemoveAt(0);
+                    remaining.RemoveAt(0);
                 }
-                Path = test.ToArray();
+                Path = remaining.ToArray();
             }
 
 
@@ -469,12 +469,12 @@ public class AIController : MonoBehaviour
                     else if (Powerups.Length > 0)
                     {
                         Distance = 1000000f;
-                        foreach (var p in Powerups)
+                        foreach (var powerup in Powerups)
                         {
-                            curDistance = distance(position, p.transform.position);
+                            curDistance = distance(position, powerup.transform.position);
                             if (curDistance < Distance)
                             {
-                                NearestPowerup = p;
+                                NearestPowerup = powerup;
                                 Distance = curDistance;
                             }
                         }
@@ -494,7 +494,6 @@ public class AIController : MonoBehaviour
                     }
 
                     LastPoint = RayPosition.position;
-                    int c0 = 0;
                     Vector3 myPos = tr.position;
 
                     // Near the first waypoint, it aims at the midpoint toward the next one so
@@ -513,9 +512,9 @@ public class AIController : MonoBehaviour
 
                     if (MyGun.CurWeapon != WeaponType.MegaLaser)
                     {
-                        Vector = (Path[c0] - position).normalized;
+                        ToTarget = (Path[0] - position).normalized;
                         Direction = RayPosition.forward;
-                        float angle = Vector3.Angle(tr.forward, Vector);
+                        float angle = Vector3.Angle(tr.forward, ToTarget);
 
                         // When right next to the target at the end of the path, it reverses if an
                         // enemy is directly ahead. MoveY(1) below is still issued in the same
@@ -526,13 +525,13 @@ public class AIController : MonoBehaviour
                             {
                                 if (Physics.Raycast(LastPoint, Direction, out hit))
                                 {
-                                    var t = hit.collider.GetComponent<ThePlayer>();
-                                    if (t != null)
+                                    var player = hit.collider.GetComponent<ThePlayer>();
+                                    if (player != null)
                                     {
-                                        if (t.Tank.PlayerID != MyPlayer.Tank.PlayerID)
+                                        if (player.Tank.PlayerID != MyPlayer.Tank.PlayerID)
                                         {
-                                            PlayerTeam tt = t.Tank.MyPlayer.Team;
-                                            if (tt != MyTank.MyPlayer.Team || tt == PlayerTeam.None)
+                                            PlayerTeam team = player.Tank.MyPlayer.Team;
+                                            if (team != MyTank.MyPlayer.Team || team == PlayerTeam.None)
                                             {
                                                 MyTank.MoveY(-1f);
                                             }
@@ -565,19 +564,19 @@ public class AIController : MonoBehaviour
                             {
                                 // Follows the aim line through up to two wall bounces, about three
                                 // segments of 50 units each, and fires if an enemy is on it.
-                                for (int counterR = 0; counterR < 3; counterR++)
+                                for (int bounce = 0; bounce < 3; bounce++)
                                 {
                                     if (Physics.Raycast(LastPoint, Direction, out hit, 50f))
                                     {
-                                        var t = hit.collider.GetComponent<ThePlayer>();
-                                        if (t == null)
+                                        var player = hit.collider.GetComponent<ThePlayer>();
+                                        if (player == null)
                                         {
                                             Direction = Vector3.Reflect(Direction, hit.normal);
                                             LastPoint = hit.point;
                                         }
                                         else
                                         {
-                                            if (t.Tank.PlayerID != MyPlayer.Tank.PlayerID)
+                                            if (player.Tank.PlayerID != MyPlayer.Tank.PlayerID)
                                             {
                                                 MyGun.Fire(MyGun.curWeapon.NeedPress);
                                                 break;
@@ -608,21 +607,21 @@ public class AIController : MonoBehaviour
                     // the bounce line computed then.
                     if (WeaponState == WeaponState.NoAmmo && MyGun.CurWeapon != WeaponType.MegaLaser)
                     {
-                        for (int counterR = 0; counterR < 3; counterR++)
+                        for (int bounce = 0; bounce < 3; bounce++)
                         {
                             if (Physics.Raycast(LastPoint, Direction, out hit, 50f))
                             {
-                                var t = hit.collider.GetComponent<ThePlayer>();
-                                if (t == null)
+                                var player = hit.collider.GetComponent<ThePlayer>();
+                                if (player == null)
                                 {
                                     Direction = Vector3.Reflect(Direction, hit.normal);
                                     LastPoint = hit.point;
                                 }
                                 else
                                 {
-                                    if (t.Tank.PlayerID != MyPlayer.Tank.PlayerID)
+                                    if (player.Tank.PlayerID != MyPlayer.Tank.PlayerID)
                                     {
-                                        if (t.Tank.MyPlayer.Team == PlayerTeam.None || t.Tank.MyPlayer.Team != MyTank.MyPlayer.Team)
+                                        if (player.Tank.MyPlayer.Team == PlayerTeam.None || player.Tank.MyPlayer.Team != MyTank.MyPlayer.Team)
                                         {
                                             MyGun.Fire(MyGun.curWeapon.NeedPress);
                                             break;
@@ -676,12 +675,12 @@ public class AIController : MonoBehaviour
                         else if (Powerups.Length > 0)
                         {
                             Distance = 1000000f;
-                            foreach (var p in Powerups)
+                            foreach (var powerup in Powerups)
                             {
-                                curDistance = distance(position, p.transform.position);
+                                curDistance = distance(position, powerup.transform.position);
                                 if (curDistance < Distance)
                                 {
-                                    NearestPowerup = p;
+                                    NearestPowerup = powerup;
                                     Distance = curDistance;
                                 }
                             }
@@ -704,7 +703,6 @@ public class AIController : MonoBehaviour
 
 
                     LastPoint = RayPosition.position;
-                    int c0 = 0;
 
                     if (Path.Length > 1 && distance(tr.position, Path[0]) < 0.7f)
                     {
@@ -720,22 +718,22 @@ public class AIController : MonoBehaviour
 
                     if (MyGun.CurWeapon != WeaponType.MegaLaser)
                     {
-                        Vector = (Path[c0] - position).normalized;
+                        ToTarget = (Path[0] - position).normalized;
                         Direction = RayPosition.forward;
-                        float angle = Vector3.Angle(tr.forward, Vector);
+                        float angle = Vector3.Angle(tr.forward, ToTarget);
                         if (TargetPlayer != null && Path.Length == 1)
                         {
                             if (distance(tr.position, TargetPlayer.tr.position) < 1f)
                             {
                                 if (Physics.Raycast(LastPoint, Direction, out hit))
                                 {
-                                    var t = hit.collider.GetComponent<ThePlayer>();
-                                    if (t != null)
+                                    var player = hit.collider.GetComponent<ThePlayer>();
+                                    if (player != null)
                                     {
-                                        if (t.Tank.PlayerID != MyPlayer.Tank.PlayerID)
+                                        if (player.Tank.PlayerID != MyPlayer.Tank.PlayerID)
                                         {
-                                            PlayerTeam tt = t.Tank.MyPlayer.Team;
-                                            if (tt != MyTank.MyPlayer.Team || tt == PlayerTeam.None)
+                                            PlayerTeam team = player.Tank.MyPlayer.Team;
+                                            if (team != MyTank.MyPlayer.Team || team == PlayerTeam.None)
                                             {
                                                 MyTank.MoveY(-1f);
                                             }
@@ -772,21 +770,21 @@ public class AIController : MonoBehaviour
                     myMaze = myCell.GlobalPosition;
                     if (WeaponState == WeaponState.NoAmmo && MyGun.CurWeapon != WeaponType.MegaLaser)
                     {
-                        for (int counterR = 0; counterR < 3; counterR++)
+                        for (int bounce = 0; bounce < 3; bounce++)
                         {
                             if (Physics.Raycast(LastPoint, Direction, out hit, 50f))
                             {
-                                var t = hit.collider.GetComponent<ThePlayer>();
-                                if (t == null)
+                                var player = hit.collider.GetComponent<ThePlayer>();
+                                if (player == null)
                                 {
                                     Direction = Vector3.Reflect(Direction, hit.normal);
                                     LastPoint = hit.point;
                                 }
                                 else
                                 {
-                                    if (t.Tank.PlayerID != MyPlayer.Tank.PlayerID)
+                                    if (player.Tank.PlayerID != MyPlayer.Tank.PlayerID)
                                     {
-                                        if (t.Tank.MyPlayer.Team == PlayerTeam.None || t.Tank.MyPlayer.Team != MyTank.MyPlayer.Team)
+                                        if (player.Tank.MyPlayer.Team == PlayerTeam.None || player.Tank.MyPlayer.Team != MyTank.MyPlayer.Team)
                                         {
                                             MyGun.Fire(MyGun.curWeapon.NeedPress);
                                             break;
@@ -823,12 +821,12 @@ public class AIController : MonoBehaviour
                     else if (Powerups.Length > 0)
                     {
                         Distance = 1000000f;
-                        foreach (var p in Powerups)
+                        foreach (var powerup in Powerups)
                         {
-                            curDistance = distance(position, p.transform.position);
+                            curDistance = distance(position, powerup.transform.position);
                             if (curDistance < Distance)
                             {
-                                NearestPowerup = p;
+                                NearestPowerup = powerup;
                                 Distance = curDistance;
                             }
                         }
@@ -850,7 +848,6 @@ public class AIController : MonoBehaviour
 
 
                     LastPoint = RayPosition.position;
-                    int c0 = 0;
 
                     if (Path.Length > 1 && distance(tr.position, Path[0]) < 0.7f)
                     {
@@ -866,22 +863,22 @@ public class AIController : MonoBehaviour
 
                     if (MyGun.CurWeapon != WeaponType.MegaLaser)
                     {
-                        Vector = (Path[c0] - position).normalized;
+                        ToTarget = (Path[0] - position).normalized;
                         Direction = RayPosition.forward;
-                        float angle = Vector3.Angle(tr.forward, Vector);
+                        float angle = Vector3.Angle(tr.forward, ToTarget);
                         if (TargetPlayer != null && Path.Length == 1)
                         {
                             if (distance(tr.position, TargetPlayer.tr.position) < 1f)
                             {
                                 if (Physics.Raycast(LastPoint, Direction, out hit))
                                 {
-                                    var t = hit.collider.GetComponent<ThePlayer>();
-                                    if (t != null)
+                                    var player = hit.collider.GetComponent<ThePlayer>();
+                                    if (player != null)
                                     {
-                                        if (t.Tank.PlayerID != MyPlayer.Tank.PlayerID)
+                                        if (player.Tank.PlayerID != MyPlayer.Tank.PlayerID)
                                         {
-                                            PlayerTeam tt = t.Tank.MyPlayer.Team;
-                                            if (tt != MyTank.MyPlayer.Team || tt == PlayerTeam.None)
+                                            PlayerTeam team = player.Tank.MyPlayer.Team;
+                                            if (team != MyTank.MyPlayer.Team || team == PlayerTeam.None)
                                             {
                                                 MyTank.MoveY(-1f);
                                             }
@@ -927,14 +924,14 @@ public class AIController : MonoBehaviour
     ThePlayer GetRandomTank()
     {
         PlayerTeam myteam = MyTank.MyPlayer.Team;
-        foreach (var p in Virtual.Info.Players)
+        foreach (var player in Virtual.Info.Players)
         {
-            PlayerTeam t = p.Tank.MyPlayer.Team;
-            if (myteam != t || t == PlayerTeam.None)
+            PlayerTeam team = player.Tank.MyPlayer.Team;
+            if (myteam != team || team == PlayerTeam.None)
             {
-                if (p != MyPlayer)
+                if (player != MyPlayer)
                 {
-                    return p;
+                    return player;
                 }
             }
         }
@@ -945,7 +942,7 @@ public class AIController : MonoBehaviour
     #region megalaser
     Grid Generator;
     Vector3 TargetPosition;
-    ThePlayer OnlyPlayer;
+    ThePlayer HitPlayer;
 
     /// <summary>
     /// Laser aiming runs after Update. It turns toward the target and fires while any qualifying
@@ -964,9 +961,9 @@ public class AIController : MonoBehaviour
             if (TargetPlayer != null)
             {
                 //поворот и направление
-                Vector = (TargetPlayer.Tank.Tank.position - position).normalized;
+                ToTarget = (TargetPlayer.Tank.Tank.position - position).normalized;
                 Direction = RayPosition.forward;
-                float angle = Vector3.Angle(tr.forward, Vector);
+                float angle = Vector3.Angle(tr.forward, ToTarget);
 
                 //поворот
                 if (angle > 2)
@@ -988,12 +985,12 @@ public class AIController : MonoBehaviour
                 // triggers fire.
                 var raycasts = Physics.RaycastAll(RayPosition.position, RayPosition.forward);
 
-                foreach (var ray in raycasts)
+                foreach (var rayHit in raycasts)
                 {
-                    OnlyPlayer = ray.collider.GetComponent<ThePlayer>();
-                    if ((OnlyPlayer != MyPlayer) && (OnlyPlayer != null))
+                    HitPlayer = rayHit.collider.GetComponent<ThePlayer>();
+                    if ((HitPlayer != MyPlayer) && (HitPlayer != null))
                     {
-                        if (OnlyPlayer.Tank.MyPlayer.Team == PlayerTeam.None || OnlyPlayer.Tank.MyPlayer.Team != MyTank.MyPlayer.Team)
+                        if (HitPlayer.Tank.MyPlayer.Team == PlayerTeam.None || HitPlayer.Tank.MyPlayer.Team != MyTank.MyPlayer.Team)
                         {
                             MyGun.Fire(MyGun.curWeapon.NeedPress);
                         }

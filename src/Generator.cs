@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Builds a maze on a grid twice the size in each direction. Even indices are cells and odd indices
-/// the joints between them. a marks where a cube goes; avalible marks even cells that walls have
+/// the joints between them. hasCube marks where a cube goes; available marks even cells that walls have
 /// not reached yet.
 /// </summary>
 public class Generator : MonoBehaviour {
@@ -11,11 +11,11 @@ public class Generator : MonoBehaviour {
     public int Width;
     public int High;
 
-    bool[][] avalible;
+    bool[][] available;
     int[] ways;
-    bool[][] a;
-    int[][] choise;
-    int a_Start = 1;
+    bool[][] hasCube;
+    int[][] points;
+    int stuckCount = 1;
 
     /// <summary>
     /// Counts neighbours two steps away (the next even cell) that are still available and inside
@@ -23,27 +23,27 @@ public class Generator : MonoBehaviour {
     /// </summary>
     void setWays(int index, int x, int y)
     {
-        int ans = 0;
-        if (x > 1 && avalible[x - 2][y])
+        int count = 0;
+        if (x > 1 && available[x - 2][y])
         {
-            ans++;
+            count++;
         }
-        if (y > 1 && avalible[x][y - 2])
+        if (y > 1 && available[x][y - 2])
         {
-            ans++;
+            count++;
         }
-        if (x < High * 2 - 2 && avalible[x + 2][y])
+        if (x < High * 2 - 2 && available[x + 2][y])
         {
-            ans++;
+            count++;
         }
-        if (y < Width * 2 - 2 && avalible[x][y + 2])
+        if (y < Width * 2 - 2 && available[x][y + 2])
         {
-            ans++;
+            count++;
         }
-        ways[index] = ans;
+        ways[index] = count;
     }
     /// <summary>
-    /// Quicksort on ways, ascending. Each choise pair is swapped with it, so every point keeps its
+    /// Quicksort on ways, ascending. Each pair in points is swapped with it, so every point keeps its
     /// own count.
     /// </summary>
     void sort(int l, int r)
@@ -51,14 +51,14 @@ public class Generator : MonoBehaviour {
         int i = l;
         int j = r;
         int temp;
-        int v = ways[(l + r) / 2];
+        int pivot = ways[(l + r) / 2];
         while (i < j)
         {
-            while (ways[i] < v)
+            while (ways[i] < pivot)
             {
                 i++;
             }
-            while (ways[j] > v)
+            while (ways[j] > pivot)
             {
                 j--;
             }
@@ -68,13 +68,13 @@ public class Generator : MonoBehaviour {
                 ways[j] = ways[i];
                 ways[i] = temp;
 
-                temp = choise[j][0];
-                choise[j][0] = choise[i][0];
-                choise[i][0] = temp;
+                temp = points[j][0];
+                points[j][0] = points[i][0];
+                points[i][0] = temp;
 
-                temp = choise[j][1];
-                choise[j][1] = choise[i][1];
-                choise[i][1] = temp;
+                temp = points[j][1];
+                points[j][1] = points[i][1];
+                points[i][1] = temp;
                 i++;
                 j--;
             }
@@ -89,18 +89,18 @@ public class Generator : MonoBehaviour {
         }
     }
     /// <summary>
-    /// Recounts free neighbours for the first n growth points. a_Start counts those with none;
-    /// after sorting they sit first, so every index from a_Start up has at least one way out.
+    /// Recounts free neighbours for the first n growth points. stuckCount counts those with none;
+    /// after sorting they sit first, so every index from stuckCount up has at least one way out.
     /// </summary>
     void doGoodWays(int n)
     {
-        a_Start = 0;
+        stuckCount = 0;
         for (int i = 0; i < n; i++)
         {
-            setWays(i,choise[i][0], choise[i][1]);
+            setWays(i,points[i][0], points[i][1]);
             if(ways[i] == 0)
             {
-                a_Start++;
+                stuckCount++;
             }
         }
         sort(0, n - 1);
@@ -108,24 +108,24 @@ public class Generator : MonoBehaviour {
     }
     void Start()
     {
-        // choise and ways hold up to Width*High*4 positions, one per cell of the doubled grid.
-        avalible = new bool[High * 2][];
-        a = new bool[High * 2][];
+        // points and ways hold up to Width*High*4 positions, one per cell of the doubled grid.
+        available = new bool[High * 2][];
+        hasCube = new bool[High * 2][];
         ways = new int [Width * High * 4];
-        choise = new int[Width * High * 4][];
+        points = new int[Width * High * 4][];
         for (int i = 0; i < High*2; i++)
-            avalible[i] = new bool[Width*2];
+            available[i] = new bool[Width*2];
         for (int i = 0; i < High * 2; i++)
-            a[i] = new bool[Width * 2];
+            hasCube[i] = new bool[Width * 2];
         for (int i = 0; i < Width * High * 4; i++)
-            choise[i] = new int[2];
-        int k = 0;
+            points[i] = new int[2];
+        int pointCount = 0;
         for(int i = 0;i < High*2; i++)
         {
             for(int j = 0; j < Width*2; j++)
             {
-                avalible[i][j] = true;
-                a[i][j] = false;
+                available[i][j] = true;
+                hasCube[i][j] = false;
             }
         }
 
@@ -134,115 +134,115 @@ public class Generator : MonoBehaviour {
         // example, Width 3 gives i = 0 and 2, so 4 entries from this loop.
         for (int i = 0;i < Width*2-2; i+=2)
         {
-            a[0][i] = true;
-            a[0][i+1] = true;
-            avalible[0][i] = false;
-            choise[k][0] = 0;
-            choise[k][1] = i;
-            k++;
-            a[High*2-2][i] = true;
-            a[High*2-2][i+1] = true;
-            avalible[High*2-2][i] = false;
-            choise[k][0] = High * 2 - 2;
-            choise[k][1] = i;
-            k++;
+            hasCube[0][i] = true;
+            hasCube[0][i+1] = true;
+            available[0][i] = false;
+            points[pointCount][0] = 0;
+            points[pointCount][1] = i;
+            pointCount++;
+            hasCube[High*2-2][i] = true;
+            hasCube[High*2-2][i+1] = true;
+            available[High*2-2][i] = false;
+            points[pointCount][0] = High * 2 - 2;
+            points[pointCount][1] = i;
+            pointCount++;
         }
 
         for (int i = 0;i < High*2-2; i+=2)
         {
-            a[i][0] = true;
-            a[i+1][0] = true;
-            avalible[i][0] = false;
-            choise[k][0] = i;
-            choise[k][1] = 0;
-            k++;
-            a[i][Width*2-2] = true;
-            a[i+1][Width*2-2] = true;
-            avalible[i][Width*2-2] = false;
-            choise[k][0] = i;
-            choise[k][1] = Width * 2 - 2;
-            k++;
+            hasCube[i][0] = true;
+            hasCube[i+1][0] = true;
+            available[i][0] = false;
+            points[pointCount][0] = i;
+            points[pointCount][1] = 0;
+            pointCount++;
+            hasCube[i][Width*2-2] = true;
+            hasCube[i+1][Width*2-2] = true;
+            available[i][Width*2-2] = false;
+            points[pointCount][0] = i;
+            points[pointCount][1] = Width * 2 - 2;
+            pointCount++;
         }
         // Neither loop reaches the bottom-right corner.
-        a[High*2-2][Width*2-2] = true;
-        avalible[High*2-2][Width*2-2] = false;
+        hasCube[High*2-2][Width*2-2] = true;
+        available[High*2-2][Width*2-2] = false;
         while (true)
         {
             // Stops once no more than about six growth points can still grow.
-            if (a_Start >= k - 6)
+            if (stuckCount >= pointCount - 6)
             {
                 break;
             }
-            doGoodWays(k);
+            doGoodWays(pointCount);
             // Reseeding with 0 every pass makes the maze the same for a given Width and High.
             Random.InitState(0);
-            int bestWay = Random.Range(a_Start, k);
-            Debug.Log(bestWay+" start "+ a_Start+" "+k);
-            bool f = true;
+            int pick = Random.Range(stuckCount, pointCount);
+            Debug.Log(pick+" start "+ stuckCount+" "+pointCount);
+            bool searching = true;
             // Retries random directions until one hits an available cell. The pick is at or above
-            // a_Start, so one such direction exists and the loop ends.
-            while (f)
+            // stuckCount, so one such direction exists and the loop ends.
+            while (searching)
             {
-                int ans = Random.Range(0, 4);
-                Debug.Log(bestWay+" "+choise[bestWay][0]);
+                int direction = Random.Range(0, 4);
+                Debug.Log(pick+" "+points[pick][0]);
                 // Directions: 0 moves two rows down in index, 1 two columns down, 2 two columns
                 // up, 3 two rows up. The joint passed over also gets a cube.
-                if (ans == 0)
+                if (direction == 0)
                 {
-                    if (choise[bestWay][0] > 1 && avalible[choise[bestWay][0] - 2][choise[bestWay][1]])
+                    if (points[pick][0] > 1 && available[points[pick][0] - 2][points[pick][1]])
                     {
-                        f = false;
-                        avalible[choise[bestWay][0] - 2][choise[bestWay][1]] = false;
-                        a[choise[bestWay][0] - 1][choise[bestWay][1]] = true;
-                        a[choise[bestWay][0] - 2][choise[bestWay][1]] = true;
-                        choise[k][0] = choise[bestWay][0] - 2;
-                        choise[k][1] = choise[bestWay][1];
-                        k++;
+                        searching = false;
+                        available[points[pick][0] - 2][points[pick][1]] = false;
+                        hasCube[points[pick][0] - 1][points[pick][1]] = true;
+                        hasCube[points[pick][0] - 2][points[pick][1]] = true;
+                        points[pointCount][0] = points[pick][0] - 2;
+                        points[pointCount][1] = points[pick][1];
+                        pointCount++;
                     }
                 }
-                else if (ans == 1)
+                else if (direction == 1)
                 {
-                    if (choise[bestWay][1] > 1 && avalible[choise[bestWay][0]][choise[bestWay][1] - 2])
+                    if (points[pick][1] > 1 && available[points[pick][0]][points[pick][1] - 2])
                     {
-                        f = false;
-                        avalible[choise[bestWay][0]][choise[bestWay][1] - 2] = false;
-                        a[choise[bestWay][0]][choise[bestWay][1] - 1] = true;
-                        a[choise[bestWay][0]][choise[bestWay][1] - 2] = true;
-                        choise[k][0] = choise[bestWay][0];
-                        choise[k][1] = choise[bestWay][1] - 2;
-                        k++;
+                        searching = false;
+                        available[points[pick][0]][points[pick][1] - 2] = false;
+                        hasCube[points[pick][0]][points[pick][1] - 1] = true;
+                        hasCube[points[pick][0]][points[pick][1] - 2] = true;
+                        points[pointCount][0] = points[pick][0];
+                        points[pointCount][1] = points[pick][1] - 2;
+                        pointCount++;
                     }
                 }
-                else if (ans == 2)
+                else if (direction == 2)
                 {
-                    if (choise[bestWay][1] < Width * 2 - 2 && avalible[choise[bestWay][0]][choise[bestWay][1] + 2])
+                    if (points[pick][1] < Width * 2 - 2 && available[points[pick][0]][points[pick][1] + 2])
                     {
-                        f = false;
-                        avalible[choise[bestWay][0]][choise[bestWay][1] + 2] = false;
-                        a[choise[bestWay][0]][choise[bestWay][1] + 1] = true;
-                        a[choise[bestWay][0]][choise[bestWay][1] + 2] = true;
+                        searching = false;
+                        available[points[pick][0]][points[pick][1] + 2] = false;
+                        hasCube[points[pick][0]][points[pick][1] + 1] = true;
+                        hasCube[points[pick][0]][points[pick][1] + 2] = true;
 
-                        choise[k][0] = choise[bestWay][0];
-                        choise[k][1] = choise[bestWay][1] + 2;
-                        k++;
+                        points[pointCount][0] = points[pick][0];
+                        points[pointCount][1] = points[pick][1] + 2;
+                        pointCount++;
 
                     }
 
 
 
                 }
-                else if (ans == 3)
+                else if (direction == 3)
                 {
-                    if (choise[bestWay][0] < High * 2 - 2 && avalible[choise[bestWay][0] + 2][choise[bestWay][1]])
+                    if (points[pick][0] < High * 2 - 2 && available[points[pick][0] + 2][points[pick][1]])
                     {
-                        f = false;
-                        avalible[choise[bestWay][0] + 2][choise[bestWay][1]] = false;
-                        a[choise[bestWay][0] + 1][choise[bestWay][1]] = true;
-                        a[choise[bestWay][0] + 2][choise[bestWay][1]] = true;
+                        searching = false;
+                        available[points[pick][0] + 2][points[pick][1]] = false;
+                        hasCube[points[pick][0] + 1][points[pick][1]] = true;
+                        hasCube[points[pick][0] + 2][points[pick][1]] = true;
 
-                        choise[k][0] = choise[bestWay][0] + 2;
-                        choise[k][1] = choise[bestWay][1];
-                        k++;
+                        points[pointCount][0] = points[pick][0] + 2;
+                        points[pointCount][1] = points[pick][1];
+                        pointCount++;
                     }
 
                 }
@@ -254,11 +254,10 @@ public class Generator : MonoBehaviour {
         {
             for (int j = 0; j < Width * 2; j++)
             {
-                if(a[i][j] == true)
+                if(hasCube[i][j] == true)
                 {
                     // Row becomes x and column becomes y, one world unit per grid cell.
-                    Vector3 pos = new Vector3(i, j);
-                    Instantiate(Cube, pos, Quaternion.identity);
+                    Instantiate(Cube, new Vector3(i, j), Quaternion.identity);
                 }
             }
         }

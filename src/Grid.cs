@@ -43,22 +43,22 @@ public class Grid : MonoBehaviour
 
         // Keeps add-ons always, and a weapon power-up only when its server ban entry is enabled; a
         // weapon with no ban entry stays in.
-        List<GameObject> help = new List<GameObject>();
-        foreach (PowerupsContainer pow in AllPowerups) {
-            bool able = true;
-            if (!pow.ItsAddon) {
-                foreach (WeaponBan pots in Virtual.WeaponOnServer) {
-                    if (pots.Weapon == pow.Type) {
-                        able = pots.Enabled;
+        List<GameObject> allowed = new List<GameObject>();
+        foreach (PowerupsContainer powerup in AllPowerups) {
+            bool keep = true;
+            if (!powerup.ItsAddon) {
+                foreach (WeaponBan ban in Virtual.WeaponOnServer) {
+                    if (ban.Weapon == powerup.Type) {
+                        keep = ban.Enabled;
                         break;
                     }
                 }
             }
-            if (able) {
-                help.Add(pow.gameObject);
+            if (keep) {
+                allowed.Add(powerup.gameObject);
             }
         }
-        Powerups = help.ToArray();
+        Powerups = allowed.ToArray();
 
         // Twice the cell count plus one on each axis, e.g. a 5x4 grid gives an 11x9 matrix.
         LabirintMatrix = new int[(int)(GridSize.x * 2) + 1, (int)(GridSize.y * 2) + 1];
@@ -75,10 +75,10 @@ public class Grid : MonoBehaviour
         }
     }
     public void StartServer() {
-        // Every list is emptied so a rebuild on the same object starts from a blank state; seedS
+        // Every list is emptied so a rebuild on the same object starts from a blank state; seeds
         // would otherwise keep the previous maze's directions.
         CompletedSet.Clear();
-        seedS.Clear();
+        seeds.Clear();
         Vector3s.Clear();
         Set.Clear();
         CheckOld();
@@ -92,33 +92,33 @@ public class Grid : MonoBehaviour
         FindNext();
 
         // Collects the spawn points that survived wall carving, so this must run after FindNext.
-        GameObject[] Maze = GameObject.FindGameObjectsWithTag("Maze");
-        List<MazePoint> help = new List<MazePoint>();
-        foreach (GameObject point in Maze) {
-            help.Add(new MazePoint(point));
+        GameObject[] tagged = GameObject.FindGameObjectsWithTag("Maze");
+        List<MazePoint> points = new List<MazePoint>();
+        foreach (GameObject point in tagged) {
+            points.Add(new MazePoint(point));
         }
-        Mazes = help.ToArray();
-        foreach (MazePoint sped in Mazes) {
-            Vector3s.Add(sped.positionMaze);
+        Mazes = points.ToArray();
+        foreach (MazePoint mazePoint in Mazes) {
+            Vector3s.Add(mazePoint.positionMaze);
         }
 
-        List<bool> helpThis = new List<bool>();
-        foreach (WeaponBan BB in Virtual.WeaponOnServer) {
-            helpThis.Add(BB.Enabled);
+        List<bool> weaponsEnabled = new List<bool>();
+        foreach (WeaponBan ban in Virtual.WeaponOnServer) {
+            weaponsEnabled.Add(ban.Enabled);
         }
 
         // CheckOld runs again, so the server destroys its own cells and rebuilds them with
         // StartClient when its buffered SendVectors RPC arrives, the same as every client.
         CheckOld();
         // Buffered, so players who join later still get the same maze data.
-        View.RPC("SendVectors", PhotonTargets.AllBufferedViaServer, Vector3s.ToArray(), seedS.ToArray(), GridSize, GridSizeRaw, helpThis.ToArray());
+        View.RPC("SendVectors", PhotonTargets.AllBufferedViaServer, Vector3s.ToArray(), seeds.ToArray(), GridSize, GridSizeRaw, weaponsEnabled.ToArray());
 
         InvokeRepeating("DoPowerups", SpawnPowerupTime, SpawnPowerupTime);
         CameraPosition.DoStart();
 
     }
     /// <summary>
-    /// Rebuilds the cells from the received seedS; no random numbers are drawn here, so every peer
+    /// Rebuilds the cells from the received seeds; no random numbers are drawn here, so every peer
     /// carves the same maze.
     /// </summary>
     void StartClient() {
@@ -134,8 +134,8 @@ public class Grid : MonoBehaviour
     /// </summary>
     bool HasSpawnPoint(out int Counted) {
         int free = 0;
-        foreach (MazePoint sped in Mazes) {
-            if (sped.Spawned == null) {
+        foreach (MazePoint point in Mazes) {
+            if (point.Spawned == null) {
                 free++;
             }
         }
@@ -145,7 +145,7 @@ public class Grid : MonoBehaviour
         }
         return false;
     }
-    List<int> seedS = new List<int>();
+    List<int> seeds = new List<int>();
     public List<Transform> Set = new List<Transform>();
     public List<Transform> CompletedSet = new List<Transform>();
     [PunRPC]
@@ -154,41 +154,41 @@ public class Grid : MonoBehaviour
         if (!info.sender.isMasterClient) {
             return;
         }
-        // Data that does not match its grid size is dropped, because SetAdjacents indexes seedS as
+        // Data that does not match its grid size is dropped, because SetAdjacents indexes seeds as
         // ix * GridSize.y + iz.
         if (!IsValidMazeData(all, i, grid, raw, weapons)) {
             Debug.LogWarning("SendVectors: received maze data does not match its grid size.");
             return;
         }
-        List<WeaponBan> help = new List<WeaponBan>();
+        List<WeaponBan> bans = new List<WeaponBan>();
         // Relies on the sender's weapon list being in the same order as the local Save.Weapons.
         for (int g = 0; g < Virtual.Save.Weapons.Length; g++) {
-            help.Add(new WeaponBan() {
+            bans.Add(new WeaponBan() {
                 Weapon = Virtual.Save.Weapons[g].Type,
                 Enabled = weapons[g]
             });
         }
-        Virtual.WeaponOnServer = help.ToArray();
+        Virtual.WeaponOnServer = bans.ToArray();
 
         GridSize = grid;
         GridSizeRaw = raw;
 
         CompletedSet = new List<Transform>();
-        seedS = new List<int>();
+        seeds = new List<int>();
         Vector3s = new List<Vector3>();
         Set = new List<Transform>();
 
         Vector3s.AddRange(all);
-        seedS.AddRange(i);
+        seeds.AddRange(i);
         StartClient();
         CameraPosition.DoStart();
     }
     /// <summary>
-    /// Requires one seed per cell: for a 5x4 grid both i.Length and raw must be 20. NaN fails the
+    /// Requires one seed per cell: for a 5x4 grid both seeds.Length and raw must be 20. NaN fails the
     /// &gt;= 0 tests.
     /// </summary>
-    private bool IsValidMazeData(Vector3[] all, int[] i, Vector2 grid, int raw, bool[] weapons) {
-        if (all == null || i == null || weapons == null)
+    private bool IsValidMazeData(Vector3[] all, int[] seeds, Vector2 grid, int raw, bool[] weapons) {
+        if (all == null || seeds == null || weapons == null)
             return false;
         if (weapons.Length < Virtual.Save.Weapons.Length)
             return false;
@@ -199,7 +199,7 @@ public class Grid : MonoBehaviour
         if (gx < 0 || gy < 0)
             return false;
         long cells = (long)gx * gy;
-        return cells == i.Length && raw == i.Length;
+        return cells == seeds.Length && raw == seeds.Length;
     }
     public Vector3 FindSpawnPoint() {
         // Vector3s can hold more than one maze's worth of points; whole blocks of GridSizeRaw are
@@ -211,11 +211,11 @@ public class Grid : MonoBehaviour
     }
     public LayerMask Layers;
     void SpawnPowerup(int id) {
-        int d = 0;
-        if (HasSpawnPoint(out d)) {
+        int freeCount;
+        if (HasSpawnPoint(out freeCount)) {
             // With fewer than a quarter of the points free, take the first free one; otherwise
             // pick at random, where a free point turns up quickly.
-            if (d < GridSize.x * GridSize.y / 4) {
+            if (freeCount < GridSize.x * GridSize.y / 4) {
                 for (int g = 0; g < Mazes.Length; g++) {
                     if (Mazes[g].Spawned == null) {
                         // PhotonNetwork.Instantiate loads the prefab by name, so the power-up
@@ -240,12 +240,12 @@ public class Grid : MonoBehaviour
         SpawnPowerup(UnityEngine.Random.Range(0, Powerups.Length));
     }
     void CreateGrid() {
-        int IntX = (int)GridSize.x;
-        int IntZ = (int)GridSize.y;
-        GridArr = new Transform[IntX, IntZ];
+        int sizeX = (int)GridSize.x;
+        int sizeZ = (int)GridSize.y;
+        GridArr = new Transform[sizeX, sizeZ];
         Transform cell;
-        for (int ix = 0; ix < IntX; ix++) {
-            for (int iz = 0; iz < IntZ; iz++) {
+        for (int ix = 0; ix < sizeX; ix++) {
+            for (int iz = 0; iz < sizeZ; iz++) {
                 // Cells are laid out Buffer units apart on the XZ plane; Position keeps the grid
                 // index.
                 cell = Instantiate(CellPrefab, new Vector3(ix, 0, iz) * Buffer, Quaternion.identity);
@@ -274,15 +274,15 @@ public class Grid : MonoBehaviour
             for (int iz = 0; iz < GridSize.y; iz++) {
                 if (!GridArr[ix, iz])
                     continue;
-                int randomID = 0;
+                int randomID;
                 if (isServer) {
                     randomID = UnityEngine.Random.Range(0, 4);
-                    seedS.Add(randomID);
+                    seeds.Add(randomID);
                 }
                 else {
                     // Clients read the server's direction for this cell from the same row-major
                     // order the server wrote it in.
-                    randomID = seedS[ix * (int)GridSize.y + iz];
+                    randomID = seeds[ix * (int)GridSize.y + iz];
                 }
                 for (int i = 0; i < 4; i++)
                     SetAdjacentsByID((randomID + i) % 4, ix, iz);
@@ -290,10 +290,10 @@ public class Grid : MonoBehaviour
         }
     }
 
-    private void SetAdjacentsByID(int ID, int ix, int iz) {
+    private void SetAdjacentsByID(int direction, int ix, int iz) {
         Transform GridElem = GridArr[ix, iz];
         Cell thisCell = GridElem.GetComponent<Cell>();
-        switch (ID) {
+        switch (direction) {
             case 0://left
                 if ((ix - 1 >= 0) && GridArr[ix - 1, iz]) {
                     thisCell.Adjacents.Add(GridArr[ix - 1, iz]);

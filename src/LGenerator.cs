@@ -27,25 +27,21 @@ public class LGenerator : MonoBehaviour {
     /// </summary>
     void ScanLaberint()
     {
-        Wall a, b, c, d;
-        a = null;
-        b = null;
-        c = null;
-        d = null;
-        int f = 0;
+        Wall left, right, above, below;
+        int side;
         for(int i = 1; i < WallX.Length-2; i++)
         {
             for(int j = 1; j < WallX[i].Length-1; j++)
             {
-                d = WallX[i][j];
-                c = WallX[i + 1][j];
-                a = WallY[i][j];
-                b = WallY[i][j + 1];
-                f = UnityEngine.Random.Range(0, 4);
-                    if (f == 0) d.Empty = true;
-                    else if (f == 1) c.Empty = true;
-                    else if (f == 2) a.Empty = true;
-                    else if (f == 3) b.Empty = true;
+                below = WallX[i][j];
+                above = WallX[i + 1][j];
+                left = WallY[i][j];
+                right = WallY[i][j + 1];
+                side = UnityEngine.Random.Range(0, 4);
+                    if (side == 0) below.Empty = true;
+                    else if (side == 1) above.Empty = true;
+                    else if (side == 2) left.Empty = true;
+                    else if (side == 3) right.Empty = true;
                 
             }
         }
@@ -115,8 +111,8 @@ public class LGenerator : MonoBehaviour {
                 NavigationY[i * (Width * 2 - 1) + j].carving = !WallY[i][j].Empty;
             }
         }
-        GameObject cube = null;
-        Vector3 pos = Vector3.zero;
+        GameObject cube;
+        Vector3 pos;
         Quaternion rotX = Quaternion.Euler(new Vector3(0, 0, 90));
         for (int i = 0; i < WallY.Length; i++)
         {

@@ -43,23 +43,23 @@ public class WorkPath
             while (open.Count > 0 && from[xEnemy, zEnemy] == 0)
             {
                 Thread.Sleep(0); // lets an Interrupt end the search
-                int c = open.Dequeue();
-                for (int d = 0; d < 4; d++)
+                int cell = open.Dequeue();
+                for (int dir = 0; dir < 4; dir++)
                 {
-                    int nx = c / ySize + (d == 0 ? 1 : d == 1 ? -1 : 0);
-                    int nz = c % ySize + (d == 2 ? 1 : d == 3 ? -1 : 0);
+                    int nx = cell / ySize + (dir == 0 ? 1 : dir == 1 ? -1 : 0);
+                    int nz = cell % ySize + (dir == 2 ? 1 : dir == 3 ? -1 : 0);
                     if (nx >= 0 && nz >= 0 && nx < xSize && nz < ySize && matrix[nx, nz] != 0 && from[nx, nz] == 0)
                     {
-                        from[nx, nz] = c + 1;
+                        from[nx, nz] = cell + 1;
                         open.Enqueue(nx * ySize + nz);
                     }
                 }
             }
             if (from[xEnemy, zEnemy] != 0)
             {
-                for (int c = xEnemy * ySize + zEnemy; c != start; c = from[c / ySize, c % ySize] - 1)
+                for (int cell = xEnemy * ySize + zEnemy; cell != start; cell = from[cell / ySize, cell % ySize] - 1)
                 {
-                    path.Insert(0, new Vector3((c / ySize - 1) * Buffer / 2f, 0f, (c % ySize - 1) * Buffer / 2f));
+                    path.Insert(0, new Vector3((cell / ySize - 1) * Buffer / 2f, 0f, (cell % ySize - 1) * Buffer / 2f));
                 }
             }
         }
