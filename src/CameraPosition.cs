@@ -70,9 +70,9 @@ public class CameraPosition : MonoBehaviour
         CenterPoint = CenterPosition.position;
         CenterPoint.y = yPosition;
         LateUpdate();
-        foreach (var p in BlueFlag)
+        foreach (var flag in BlueFlag)
         {
-            p.DoStart();
+            flag.DoStart();
         }
 
         CurZoom = Mathf.Clamp(CurZoom, MinZoom, MaxZoom);
@@ -84,8 +84,8 @@ public class CameraPosition : MonoBehaviour
     {
         // Maps the 0..1 slider value linearly onto MinZoom..MaxZoom, for example 0.5 with 2..12
         // gives 7.
-        float need = ZoomScroll.value * (MaxZoom - MinZoom) + MinZoom;
-        CurZoom = Mathf.Clamp(need, MinZoom, MaxZoom);
+        float zoom = ZoomScroll.value * (MaxZoom - MinZoom) + MinZoom;
+        CurZoom = Mathf.Clamp(zoom, MinZoom, MaxZoom);
         cam.orthographicSize = CurZoom;
         VirtualCam.orthographicSize = CurZoom;
 
@@ -96,7 +96,7 @@ public class CameraPosition : MonoBehaviour
             position.y = yPosition;
 
             
-            // The lerp factor of 15·dt gives a quick smoothed follow. Above about 66 fps it stays
+            // The lerp factor of 15·dt gives a quick smoothed follow. Above 15 fps it stays
             // below 1.
             tr.position = Vector3.Lerp(tr.position, position, Time.deltaTime*15f);
             VirtualCamTransform.position = tr.position;

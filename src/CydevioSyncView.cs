@@ -66,7 +66,7 @@ public class CydevioSyncView : MonoBehaviour
     /// <summary>
     /// "PlayerID ViewID", for example "42 7". The string FindView overloads parse it back.
     /// </summary>
-    public string UnicalViewValue { get { return string.Empty + PlayerID + " " + ViewID; } }
+    public string UnicalViewValue { get { return PlayerID + " " + ViewID; } }
     private void Start()
     {
         // Because CheckHas returns false, Start reschedules itself every 0.1 s for as long as
@@ -145,9 +145,9 @@ public class CydevioSyncView : MonoBehaviour
         NotResended = false;
         while (WaitThis.Count > 0)
         {
-            ReRPC a = WaitThis.Dequeue();
-            UnityEngine.Debug.LogError("Send method " + a.Method);
-            RPC(a.Method, a.className, a.Target, a.objects);
+            ReRPC pending = WaitThis.Dequeue();
+            UnityEngine.Debug.LogError("Send method " + pending.Method);
+            RPC(pending.Method, pending.className, pending.Target, pending.objects);
         }
     }
     void ReSendBefore()
@@ -155,8 +155,8 @@ public class CydevioSyncView : MonoBehaviour
         NotResended = false;
         while (WaitThis.Count > 0)
         {
-            ReRPC a = WaitThis.Dequeue();
-            RPC(a.Method, a.className, a.Target, a.objects);
+            ReRPC pending = WaitThis.Dequeue();
+            RPC(pending.Method, pending.className, pending.Target, pending.objects);
         }
     }
     /// <summary>
@@ -164,25 +164,25 @@ public class CydevioSyncView : MonoBehaviour
     /// component of that type. If the first lookup for a type fails, nothing is cached. The call
     /// then returns silently at the GetComponent step, because Methods is null.
     /// </summary>
-    public void ExecuteNearScript(string Method, object[] objects, string Assembly)
+    public void ExecuteNearScript(string Method, object[] objects, string typeName)
     {
         RPCMethods Methods = null;
-        if (!ScriptDatabase.ContainsKey(Assembly))
+        if (!ScriptDatabase.ContainsKey(typeName))
         {
-            Type Type = Type.GetType(Assembly);
-            MethodInfo Method1 = Type.GetMethod(Method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            if (Method1 != null)
+            Type scriptType = Type.GetType(typeName);
+            MethodInfo methodInfo = scriptType.GetMethod(Method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (methodInfo != null)
             {
                 Methods = new RPCMethods();
-                Methods.MethodList.Add(Method, Method1);
-                Methods.Type = Type;
+                Methods.MethodList.Add(Method, methodInfo);
+                Methods.Type = scriptType;
 
-                ScriptDatabase.Add(Assembly, Methods);
+                ScriptDatabase.Add(typeName, Methods);
             }
         }
         else
         {
-            Methods = ScriptDatabase[Assembly];
+            Methods = ScriptDatabase[typeName];
         }
         object ScriptObject = null;
         try
@@ -201,8 +201,8 @@ public class CydevioSyncView : MonoBehaviour
             MethodInfo methodInfo = Methods.Type.GetMethod(Method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (methodInfo != null)
             {
-                ScriptDatabase[Assembly].MethodList.Add(Method, methodInfo);
-                Methods = ScriptDatabase[Assembly];
+                ScriptDatabase[typeName].MethodList.Add(Method, methodInfo);
+                Methods = ScriptDatabase[typeName];
             }
             else
             {
@@ -224,7 +224,7 @@ public class CydevioSyncView : MonoBehaviour
             }
             catch (Exception e)
             {
-                string parms = " " + string.Empty;
+                string parms = " ";
                 foreach(object obj in objects)
                 {
                     parms += "\n Type " + (obj == null ? "null" : obj.GetType().ToString());
@@ -237,8 +237,7 @@ public class CydevioSyncView : MonoBehaviour
                     {
                         foreach (ParameterInfo info in Methods.MethodList[Method].GetParameters())
                         {
-                            string tmp2 = parms;
-                            parms = tmp2 + " " + info.Name + " " + info.ParameterType;
+                            parms += " " + info.Name + " " + info.ParameterType;
                         }
                     }
                     catch (Exception er)
@@ -247,28 +246,28 @@ public class CydevioSyncView : MonoBehaviour
                     }
                 }
                 else parms += "\n Empty";
-                UnityEngine.Debug.LogError("ERROR IN INVOKE METHOD \n" + Assembly + " \n" + Method + " \n" +  parms + " \n" + e);
+                UnityEngine.Debug.LogError("ERROR IN INVOKE METHOD \n" + typeName + " \n" + Method + " \n" +  parms + " \n" + e);
             }
         }
     }
-    static private void RPCAll(SendArrow a)
+    static private void RPCAll(SendArrow message)
     {
 
     }
 
-    static public CydevioSyncView FindView(ulong PlayerID, int viewID, out bool Finded)
+    static public CydevioSyncView FindView(ulong PlayerID, int viewID, out bool found)
     {
         try
         {
             // Searches a snapshot, so the list may change during the loop. If nothing matches, the
-            // result is null with Finded false.
-            CydevioSyncView[] Array = SyncViewList.ToArray();
-            for (int i = 0; i < Array.Length; i++)
+            // result is null with found false.
+            CydevioSyncView[] snapshot = SyncViewList.ToArray();
+            for (int i = 0; i < snapshot.Length; i++)
             {
-                if (Array[i].PlayerID == PlayerID && Array[i].ViewID == viewID)
+                if (snapshot[i].PlayerID == PlayerID && snapshot[i].ViewID == viewID)
                 {
-                    Finded = true;
-                    return Array[i];
+                    found = true;
+                    return snapshot[i];
                 }
             }
         }
@@ -276,25 +275,25 @@ public class CydevioSyncView : MonoBehaviour
         {
             UnityEngine.Debug.LogError("Finding ERROR " + e);
         }
-            Finded = false;
+            found = false;
             return null;
         
     }
-    public static CydevioSyncView FindView(string UnicalViewValue, out bool Finded)
+    public static CydevioSyncView FindView(string UnicalViewValue, out bool found)
     {
         // Expects "PlayerID ViewID". An empty string returns null. A malformed or single-part
         // value throws from Parse or the indexing.
         if (UnicalViewValue.Length > 0)
         {
-            string[] strings = UnicalViewValue.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
-            ulong PlayerID_ = ulong.Parse(strings[0]);
-            int ViewID_ = int.Parse(strings[1]);
+            string[] parts = UnicalViewValue.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+            ulong playerID = ulong.Parse(parts[0]);
+            int viewID = int.Parse(parts[1]);
 
-            return FindView(PlayerID_, ViewID_, out Finded);
+            return FindView(playerID, viewID, out found);
         }
         else
         {
-            Finded = false;
+            found = false;
             return null;
         }
     }
@@ -303,11 +302,11 @@ public class CydevioSyncView : MonoBehaviour
         // Same parsing as above, without the found flag.
         if (UnicalViewValue.Length > 0)
         {
-            string[] strings = UnicalViewValue.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
-            ulong PlayerID_ = ulong.Parse(strings[0]);
-            int ViewID_ = int.Parse(strings[1]);
-            bool a = false;
-            return FindView(PlayerID_, ViewID_, out a);
+            string[] parts = UnicalViewValue.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+            ulong playerID = ulong.Parse(parts[0]);
+            int viewID = int.Parse(parts[1]);
+            bool found;
+            return FindView(playerID, viewID, out found);
         }
         else
         {

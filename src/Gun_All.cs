@@ -61,8 +61,8 @@ public class Gun_All : MonoBehaviour
             return;
         curWeapon.Timer = Time.time + curWeapon.AddTimer;
         Transform muzzle = curWeapon.SendHere.transform;
-        GameObject go = PhotonNetwork.Instantiate(curWeapon.Bullet.name, muzzle.position, muzzle.rotation, 0);
-        BulletType bullet = go.GetComponent<BulletType>();
+        GameObject shot = PhotonNetwork.Instantiate(curWeapon.Bullet.name, muzzle.position, muzzle.rotation, 0);
+        BulletType bullet = shot.GetComponent<BulletType>();
         bullet.Weapon = Type;
         bullet.KillerID = Tank.PlayerID;
         bullet.Tank = Tank;
@@ -84,7 +84,7 @@ public class Gun_All : MonoBehaviour
         }
         if (Type == WeaponType.Bomb)
         {
-            Tank.SetBufferWeapon(go);
+            Tank.SetBufferWeapon(shot);
         }
         else if (Type != Tank.UsedWeaponType && --ClipsLeft <= 0)
         {

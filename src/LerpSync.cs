@@ -39,10 +39,10 @@ public class LerpSync : MonoBehaviour
 	{
         if (!Mine)
         {
-            float rt = Mathf.Clamp01((Time.time - RotTime)/InvokeTime);
-            float pt = Mathf.Clamp01((Time.time - PosTime)/InvokeTime);
-            tr.localPosition = Vector3.Lerp(StartPos, pos, pt);
-            tr.localRotation = Quaternion.SlerpUnclamped(StartRot, rot, rt);
+            float rotProgress = Mathf.Clamp01((Time.time - RotTime)/InvokeTime);
+            float posProgress = Mathf.Clamp01((Time.time - PosTime)/InvokeTime);
+            tr.localPosition = Vector3.Lerp(StartPos, pos, posProgress);
+            tr.localRotation = Quaternion.SlerpUnclamped(StartRot, rot, rotProgress);
         }
 	}
 	[PunRPC]

@@ -54,15 +54,12 @@ public class MineScript : BulletType
             // Damage goes to every Player collider within Radius of the spawn position, not just
             // the one that touched the mine. A tank with several such colliders gets one RPC per
             // collider.
-            Collider[] colls = Physics.OverlapSphere(position, Radius);
-            string tag = string.Empty;
-            foreach(Collider cols in colls)
+            Collider[] colliders = Physics.OverlapSphere(position, Radius);
+            foreach(Collider other in colliders)
             {
-                tag = cols.tag;
-
-                if (tag == "Player")
+                if (other.tag == "Player")
                 {
-                    cols.GetComponentInParent<TankController>().View.RPC("ApplyDamage", PhotonTargets.AllBufferedViaServer, new object[] { GetMyDamage(), (int)Weapon, KillerID });
+                    other.GetComponentInParent<TankController>().View.RPC("ApplyDamage", PhotonTargets.AllBufferedViaServer, new object[] { GetMyDamage(), (int)Weapon, KillerID });
                 }
             }
             Death();

@@ -32,9 +32,9 @@ public class Powerups : MonoBehaviour
         {
             if(col.tag == "Player")
             {
-                TankController tc = col.GetComponentInParent<TankController>();
-                if(tc.AllGuns.CurWeapon == tc.UsedWeaponType) {
-                    tc.View.RPC("ChangeWeapon",PhotonTargets.AllBufferedViaServer, (int)this.Weapon);
+                TankController tank = col.GetComponentInParent<TankController>();
+                if(tank.AllGuns.CurWeapon == tank.UsedWeaponType) {
+                    tank.View.RPC("ChangeWeapon",PhotonTargets.AllBufferedViaServer, (int)this.Weapon);
                     Virtual.Generator.PowerupsSpawned.Remove(go);
                     PhotonNetwork.Destroy(go);
                     PhotonNetwork.RemoveRPCs(View);

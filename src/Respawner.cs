@@ -12,16 +12,16 @@ public class Respawner : MonoBehaviour
     }
 
 
-    public void RespawnTank(float Time)
+    public void RespawnTank(float seconds)
     {
-        time = Time;
+        time = seconds;
         UpdateRespawn();
     }
 
     void UpdateRespawn()
     {
         RespawnTime.enabled = true;
-        RespawnTime.text = string.Empty + (int)time;
+        RespawnTime.text = ((int)time).ToString();
         // Keeps rescheduling while time is non-negative, so a wait of 3 shows 3, 2, 1, 0 and the
         // text clears one second after 0.
         if (time >= 0)

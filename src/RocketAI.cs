@@ -115,13 +115,13 @@ public class RocketAI : BulletType
     /// </summary>
     Transform NearestTarget()
     {
-        Transform returns = null;
+        Transform nearest = null;
         Vector3 myPos = tr.position;
 
         float NearestDistance = float.MaxValue;
 
-        float theDistance = 0;
-        Transform targetTranform = null;
+        float distance = 0;
+        Transform targetTransform = null;
 
         // The player list is rescanned at most once every 2 seconds.
         if (LastPlayerUpdate < Time.time)
@@ -131,22 +131,22 @@ public class RocketAI : BulletType
         {
             if (target != null)
             {
-                theDistance = Distance(myPos - target.transform.position);
-                targetTranform = target.transform;
-                if (NearestDistance > theDistance)
+                distance = Distance(myPos - target.transform.position);
+                targetTransform = target.transform;
+                if (NearestDistance > distance)
                 {
-                    NearestDistance = theDistance;
-                    returns = targetTranform;
+                    NearestDistance = distance;
+                    nearest = targetTransform;
                 }
             }
         }
 
-        return returns;
+        return nearest;
     }
-    float Distance(Vector3 vector)
+    float Distance(Vector3 offset)
     {
         // Horizontal distance only, because Y is ignored.
-        return Mathf.Sqrt(vector.x * vector.x + vector.z * vector.z);
+        return Mathf.Sqrt(offset.x * offset.x + offset.z * offset.z);
     }
     void RescanPlayers()
     {

@@ -38,9 +38,9 @@ public class RocketRadioAI : BulletType
 
         }
     }
-    float Distance(Vector3 vector)
+    float Distance(Vector3 offset)
     {
-        return Mathf.Sqrt(vector.x * vector.x + vector.z * vector.z);
+        return Mathf.Sqrt(offset.x * offset.x + offset.z * offset.z);
     }
 
     public override void Death()

@@ -72,19 +72,19 @@ public class TankController : MonoBehaviour
 
 	private float AngleWeapon()
 	{
-		Vector3 vec = UnityEngine.Input.mousePosition - CameraPosition.cam.WorldToScreenPoint(Tank.position);
-		if (vec.sqrMagnitude < 0.1f)
+		Vector3 toMouse = UnityEngine.Input.mousePosition - CameraPosition.cam.WorldToScreenPoint(Tank.position);
+		if (toMouse.sqrMagnitude < 0.1f)
 		{
 			return 0f;
 		}
-		float num = Mathf.Atan2(vec.y, vec.x) * 57.29578f;
-		num += this.TankRotation.y + 90f;
-		num = 360f - num;
-		if (num < 0f)
+		float angle = Mathf.Atan2(toMouse.y, toMouse.x) * Mathf.Rad2Deg;
+		angle += this.TankRotation.y + 90f;
+		angle = 360f - angle;
+		if (angle < 0f)
 		{
-			num += 360f;
+			angle += 360f;
 		}
-		return num;
+		return angle;
 	}
 
 	public GameObject gameObj;
@@ -221,12 +221,12 @@ public class TankController : MonoBehaviour
 			}
 		}
 	}
-	public void SetBufferWeapon(GameObject Object)
+	public void SetBufferWeapon(GameObject bomb)
 	{
 		if (this.Mine || MyAi != null)
 		{
 			this.HasBuffer = true;
-			this.InBuffer = Object;
+			this.InBuffer = bomb;
 		}
 	}
 
@@ -312,8 +312,7 @@ public class TankController : MonoBehaviour
 		{
 			centerScreen.x = Screen.width/2;
 			centerScreen.y = Screen.height/2;
-			TankSave cur = Virtual.Save.NullTanks[MyPlayer.TankID];
-			this.Health = cur.Health;
+			this.Health = Virtual.Save.NullTanks[MyPlayer.TankID].Health;
 			PlayerID = this.MyPlayer.View.viewID;
 			this.SyncPlayerID(PlayerID);
 			this.View.RPC("SyncPlayerID",PhotonTargets.OthersBuffered,PlayerID);
@@ -324,16 +323,16 @@ public class TankController : MonoBehaviour
 			}
 			else	
 			{
-				float[] vec = new float[0];
+				float[] teamColor;
 				if(MyPlayer.Team == PlayerTeam.Red)
 				{
-					vec = (float[])new color(this.RedTeam);
+					teamColor = (float[])new color(this.RedTeam);
 				}else
 				{
-					vec = (float[])new color(this.BlueTeam);
+					teamColor = (float[])new color(this.BlueTeam);
 				}
 				this.View.RPC("NewTankColor",PhotonTargets.AllBuffered,(float[])MyPlayer.Tank, MyPlayer.TankID);
-				this.View.RPC("NewWeaponColor",PhotonTargets.AllBuffered,vec);
+				this.View.RPC("NewWeaponColor",PhotonTargets.AllBuffered,teamColor);
 			}
 			
 			
@@ -418,17 +417,17 @@ public class TankController : MonoBehaviour
 	{
 		this.TankRig.velocity = this.zero;
 	}
-	float RoundDegree(float v)
+	float RoundDegree(float angle)
 	{
-		if(v > 180)
+		if(angle > 180)
 		{
-			v-=360;
+			angle-=360;
 		}
-		else if(v < -180)
+		else if(angle < -180)
 		{
-			v+=360;
+			angle+=360;
 		}
-		return v;
+		return angle;
 	}
 
 	public void Move(Vector2 move)
@@ -500,25 +499,25 @@ public class TankController : MonoBehaviour
 	}
 
 	[PunRPC]
-	public void ApplyDamage(float newHealth, int WeaponType, int KillerID)
+	public void ApplyDamage(float damage, int weaponType, int KillerID)
 	{
 		if(CurAddon == "Shield")
 		{
-			if(Shield.ShieldHealth >= newHealth)
+			if(Shield.ShieldHealth >= damage)
 			{
-				this.Shield.ShieldHealth -= (int)newHealth;
-				newHealth = 0;
+				this.Shield.ShieldHealth -= (int)damage;
+				damage = 0;
 			}else
 			{
-				newHealth -= Shield.ShieldHealth;
+				damage -= Shield.ShieldHealth;
 				this.Shield.ShieldHealth = 0;
 			}
 		}
-		this.Health -= newHealth;
+		this.Health -= damage;
 		if (this.Health <= 0 && Mine && !Death)
 		{
 			Death = true;
-			this.Die(WeaponType, KillerID);
+			this.Die(weaponType, KillerID);
 		}
 	}
 	bool Death;
@@ -540,7 +539,7 @@ public class TankController : MonoBehaviour
 		}
 		return 1;
 	}
-	void Die(int weapon, int Killer)
+	void Die(int weapon, int killerID)
 	{
 		if(AllGuns.isAI)
 		{
@@ -551,20 +550,20 @@ public class TankController : MonoBehaviour
 			Virtual.Service.NewAchivement("Death");
 		}
 		this.MyPlayer.AddDeathStatistic();
-		PlayerAInfo parent = Virtual.AllPlayers.GetPlayer(Killer);
-		if(Killer != PlayerID)
+		PlayerAInfo killer = Virtual.AllPlayers.GetPlayer(killerID);
+		if(killerID != PlayerID)
 		{
 			if(isMine)
 			{
-			parent.PlayerServer.View.RPC("AddEXP", PhotonTargets.AllBuffered,(float)10, (float)5 * GetTier(parent.Tank));
+			killer.PlayerServer.View.RPC("AddEXP", PhotonTargets.AllBuffered,(float)10, (float)5 * GetTier(killer.Tank));
 			}
-			parent.PlayerServer.View.RPC("AddKillStatistic",PhotonTargets.AllBuffered);
+			killer.PlayerServer.View.RPC("AddKillStatistic",PhotonTargets.AllBuffered);
 		}
 		if(FlagController.FlagTeam != PlayerTeam.None)
 		{
 			Virtual.FlagsMain.ReturnFlag(FlagController.FlagTeam, false, PlayerTeam.None);
 		}
-		Virtual.KillShow.View.RPC("ShowDeath",PhotonTargets.All,Killer, PlayerID,weapon, (int)this.AllGuns.CurWeapon);
+		Virtual.KillShow.View.RPC("ShowDeath",PhotonTargets.All,killerID, PlayerID,weapon, (int)this.AllGuns.CurWeapon);
 		PhotonNetwork.Instantiate(this.Explosion[UnityEngine.Random.Range(0,this.Explosion.Length)].name,this.ExplosionPoint.position,Quaternion.identity,0);
 		this.MyPlayer.DoSpawn(Virtual.GameMode.RespawnTime);
 		PhotonNetwork.Destroy(gameObj);
