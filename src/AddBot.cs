@@ -14,7 +14,7 @@ public class AddBot : Photon.PunBehaviour
     Vector3 zero;
     public PhotonView PView;
     public PhotonView View { get { return PView; } }
-    BotLobby b;
+    BotLobby bot;
     int id;
     public void InLobby()
     {
@@ -33,10 +33,10 @@ public class AddBot : Photon.PunBehaviour
         {
             for (int i = 0; i < 15; i++)
             {
-                GameObject gg = PhotonNetwork.Instantiate(ReadyObject.name, one, identity, 0);
-                b = gg.GetComponent<BotLobby>();
-                b.id = i;
-                tanks.Add(new Tanker(i, gg, b.View));
+                GameObject slotObject = PhotonNetwork.Instantiate(ReadyObject.name, one, identity, 0);
+                bot = slotObject.GetComponent<BotLobby>();
+                bot.id = i;
+                tanks.Add(new Tanker(i, slotObject, bot.View));
                 Tanks = tanks.ToArray();
             }
         }
@@ -44,16 +44,16 @@ public class AddBot : Photon.PunBehaviour
     }
     void Update()
     {
-        int idoll = 0;
-        foreach (Tanker T in Tanks)
+        int activeBots = 0;
+        foreach (Tanker tanker in Tanks)
         {
-            if (T.Active)
+            if (tanker.Active)
             {
-                idoll++;
+                activeBots++;
             }
         }
         // SpawnAI counts active bots, and DoAddBot caps it at 15.
-        Virtual.SpawnAI = idoll;
+        Virtual.SpawnAI = activeBots;
         transform.SetAsLastSibling();
     }
     int GetFreeTanker()
@@ -89,9 +89,9 @@ public class AddBot : Photon.PunBehaviour
         }
     }
     [PunRPC]
-    void SyncActivate(int id)
+    void SyncActivate(int viewID)
     {
-        BotLobby CurBot = PhotonView.Find(id).GetComponent<BotLobby>();
+        BotLobby CurBot = PhotonView.Find(viewID).GetComponent<BotLobby>();
         CurBot.go.SetActive(true);
         CurBot.Element.enabled = true;
     }
@@ -133,8 +133,7 @@ public class BotLobby : PlayerInLobby
         tr.localRotation = identity;
         if (isMine)
         {
-            string name = "Bot";
-            ChangeName(name);
+            ChangeName("Bot");
             PlayerName.enabled = false;
             View.RPC("ChangeWeapon", PhotonTargets.AllBufferedViaServer, 0, white, 0);
             View.RPC("ChangeTank", PhotonTargets.AllBufferedViaServer, 0, white);

@@ -79,15 +79,15 @@ public class AllPlayerInfo : MonoBehaviour
 
 	private void AutoUpdate()
 	{
-		List<PlayerAInfo> list = new List<PlayerAInfo>(0);
+		List<PlayerAInfo> presentPlayers = new List<PlayerAInfo>(0);
 		foreach (PlayerAInfo playerAInfo in this.AllPlayer)
 		{
 			if (playerAInfo.Player != null)
 			{
-				list.Add(playerAInfo);
+				presentPlayers.Add(playerAInfo);
 			}
 		}
-		this.AllPlayer = list;
+		this.AllPlayer = presentPlayers;
 	}
 
 	[PunRPC]
@@ -136,20 +136,18 @@ public class AllPlayerInfo : MonoBehaviour
 	[PunRPC]
 	public void AddPlayer(string Name, float[] TankColor, float[] WeaponColor, int PlayerID, string TankName, int TankID)
 	{
-		PhotonView photonView = PhotonView.Find(PlayerID);
-		this.AllPlayer.Add(new PlayerAInfo(Name, new color(TankColor), new color(WeaponColor), photonView.gameObject, PlayerID, TankName, TankID));
+		this.AllPlayer.Add(new PlayerAInfo(Name, new color(TankColor), new color(WeaponColor), PhotonView.Find(PlayerID).gameObject, PlayerID, TankName, TankID));
 		if (Virtual.isServer)
 		{
-			PlayerTeam team = Virtual.GameMode.GetNewTeam();
-			this.UpdateTeam(team, PlayerID);
+			this.UpdateTeam(Virtual.GameMode.GetNewTeam(), PlayerID);
 		}
 	}
 
-	public void SyncTankID(int player, int TankViewID)
+	public void SyncTankID(int playerID, int TankViewID)
 	{
 		foreach (PlayerAInfo playerAInfo in this.AllPlayer)
 		{
-			if (playerAInfo.ViewID == player)
+			if (playerAInfo.ViewID == playerID)
 			{
 				playerAInfo.TankViewID = TankViewID;
 				break;
@@ -172,20 +170,20 @@ public class AllPlayerInfo : MonoBehaviour
 	{
 		try
 		{
-			PlayerTeam team3 = (PlayerTeam)team;
+			PlayerTeam newTeam = (PlayerTeam)team;
 			foreach (PlayerAInfo playerAInfo in this.AllPlayer)
 			{
 				if (playerAInfo.ViewID == playerID)
 				{
-					playerAInfo.Team = team3;
-					playerAInfo.PlayerServer.Team = team3;
+					playerAInfo.Team = newTeam;
+					playerAInfo.PlayerServer.Team = newTeam;
 				}
 			}
 			this.LastSyncTime = Time.time;
 		}
-		catch (Exception message)
+		catch (Exception e)
 		{
-			Debug.LogError(message);
+			Debug.LogError(e);
 		}
 	}
 

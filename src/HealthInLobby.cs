@@ -11,7 +11,7 @@ public class HealthInLobby : MonoBehaviour
     {
         Save = Virtual.Save;
         LastID = player.TheTank;
-        Health.text = "" + Save.NullTanks[player.TheTank].Health;
+        Health.text = Save.NullTanks[player.TheTank].Health.ToString();
     }
     /// <summary>
     /// The text is rewritten only when the lobby tank changes. Health is read from the base
@@ -22,7 +22,7 @@ public class HealthInLobby : MonoBehaviour
         if(this.LastID != player.TheTank)
         {
             LastID = player.TheTank;
-            Health.text = "" + Save.NullTanks[player.TheTank].Health;
+            Health.text = Save.NullTanks[player.TheTank].Health.ToString();
 
         }
     }

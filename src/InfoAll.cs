@@ -19,11 +19,11 @@ public class InfoAll : MonoBehaviour
     void AutoUpdate()
     {
         List<ThePlayer> newPlayers = new List<ThePlayer>(0);
-        foreach (ThePlayer one in Players)
+        foreach (ThePlayer player in Players)
         {
-            if (one != null)
+            if (player != null)
             {
-                newPlayers.Add(one);
+                newPlayers.Add(player);
             }
 
         }

@@ -31,15 +31,15 @@ public class MapSize : MonoBehaviour
 	private void SyncNewMap(float value)
 	{
 		this.Slider.value = value;
-		this.ScaleShow.text = string.Empty + value;
+		this.ScaleShow.text = value.ToString();
 	}
 
 	private void Start()
 	{
-		this.Slider.maxValue = (float)this.Maximal;
-		this.Slider.minValue = (float)this.Minimal;
-		this.Slider.value = (float)this.Minimal;
-		this.Slider.value = (float)this.Minimal;
+		this.Slider.maxValue = this.Maximal;
+		this.Slider.minValue = this.Minimal;
+		this.Slider.value = this.Minimal;
+		this.Slider.value = this.Minimal;
 		if (Virtual.isServer)
 		{
 			this.View.RPC("SyncNewMap", PhotonTargets.AllBuffered, new object[]
@@ -66,16 +66,16 @@ public class MapSize : MonoBehaviour
 			{
 				if (this.CalculateByPlayer <= this.Maximal)
 				{
-					this.Slider.minValue = (float)this.CalculateByPlayer;
+					this.Slider.minValue = this.CalculateByPlayer;
 				}
 				else if (this.Maximal != this.Slider.minValue)
 				{
-					this.Slider.minValue = (float)this.Maximal;
+					this.Slider.minValue = this.Maximal;
 				}
 			}
 			else if (this.Slider.minValue != this.Minimal && this.CalculateByPlayer < this.Slider.minValue)
 			{
-				this.Slider.minValue = (float)this.Minimal;
+				this.Slider.minValue = this.Minimal;
 			}
 			if (this.X)
 			{

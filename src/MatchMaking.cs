@@ -155,27 +155,27 @@ public class MatchMaking : PageControl
         else
         {
             Rooms = PhotonNetwork.GetRoomList();
-            RoomInfo Info;
-            int c = Rooms.Length;
-            if (c > 0)
+            RoomInfo room;
+            int roomCount = Rooms.Length;
+            if (roomCount > 0)
             {
                 NoServers.SetActive(false);
-                MaxPage = c / 7;
-                if ((c % 7) > 0 && MaxPage > 0)
+                MaxPage = roomCount / 7;
+                if ((roomCount % 7) > 0 && MaxPage > 0)
                 {
                     MaxPage++;
                 }
-                int jh = 0;
-                Debug.Log("servers " + c);
+                int slot = 0;
+                Debug.Log("servers " + roomCount);
                 for (int i = 7 * Page; i < (7 * Page) + 7; i++)
                 {
-                    Helper = ReadyServerList[jh];
-                    if (i < c)
+                    Helper = ReadyServerList[slot];
+                    if (i < roomCount)
                     {
-                        Info = Rooms[i];
-                        InfoServer info = InfoServer.GetInfo(Info.name);
+                        room = Rooms[i];
+                        InfoServer info = InfoServer.GetInfo(room.name);
                         Helper.Name.text = info.Name;
-						Helper.Players.text = Info.playerCount + "/" + Info.maxPlayers;
+						Helper.Players.text = room.playerCount + "/" + room.maxPlayers;
                         Helper.UsePassword.enabled = info.UsePassword;
                         Helper.ID = i;
                         Helper.GameMode.text = GameMode[(int)info.GameMode].LastText;
@@ -185,7 +185,7 @@ public class MatchMaking : PageControl
                     {
                         Helper.Obj.SetActive(false);
                     }
-                    jh++;
+                    slot++;
                 }
             }
             else
@@ -207,7 +207,7 @@ public class MatchMaking : PageControl
 		Started = true;
 		CountDown.SetActive(true);
 		TimerEnabled = true;
-		CoundDownNaw.text = string.Empty + time;
+		CoundDownNaw.text = time.ToString();
 		View.RPC("ShowBackTimer", PhotonTargets.Others, true, time);
         time--;
         if (time > 0)
@@ -272,13 +272,13 @@ public class MatchMaking : PageControl
 	{
 		if (isServer && onServer) {
             readyPlayers = 0;
-            List<PlayerLobbyList> L = new List<PlayerLobbyList>(0);
+            List<PlayerLobbyList> presentPlayers = new List<PlayerLobbyList>(0);
             bool isRoomMasterReady = false;
             foreach (PlayerLobbyList netPlayer in PlayerOnServer)
             {
                 if (netPlayer.Player != null)
                 {
-                    L.Add(netPlayer);
+                    presentPlayers.Add(netPlayer);
                     if (netPlayer.PlayerRealy.ReadyState)
                     {
 						readyPlayers++;
@@ -289,7 +289,7 @@ public class MatchMaking : PageControl
                     }
                 }
             }
-			PlayerOnServer = L;
+			PlayerOnServer = presentPlayers;
 			if (isRoomMasterReady && CountPlayers() > 1) {
 				if (!Started) {
 					time = 5;
@@ -321,7 +321,7 @@ public class MatchMaking : PageControl
 	{
 		TimerEnabled = Enable;
 		CountDown.SetActive(Enable);
-		CoundDownNaw.text = string.Empty + time;
+		CoundDownNaw.text = time.ToString();
 	}
 	public override void OnLeftRoom()
 	{
@@ -455,8 +455,7 @@ public class MatchMaking : PageControl
         // The room clicked, even if the list refreshes before the next frame.
         RoomInfo room = Rooms[id];
         yield return EndFrame;
-		bool usePassword = false;
-        usePassword = InfoServer.GetInfo(room.Name).UsePassword;
+		bool usePassword = InfoServer.GetInfo(room.Name).UsePassword;
         if (!usePassword)
         {
             DoConnect(room);

@@ -42,19 +42,19 @@ public class PlayerAInfo : IComparable<PlayerAInfo>
 			this.Player = go;
 			this.View = PhotonView.Find(this.ViewID);
 		}
-		catch (Exception message)
+		catch (Exception e)
 		{
-			Debug.LogError("Error in PlayerAInfo " + message);
+			Debug.LogError("Error in PlayerAInfo " + e);
 		}
 	}
 
-	public int CompareTo(PlayerAInfo two)
+	public int CompareTo(PlayerAInfo other)
 	{
-		if (two.Score < this.Score)
+		if (other.Score < this.Score)
 		{
 			return -1;
 		}
-		if (two.Score > this.Score)
+		if (other.Score > this.Score)
 		{
 			return 1;
 		}

@@ -114,9 +114,9 @@ public class PlayerInLobby : MonoBehaviour
                 {
                     View.RPC("SyncAvatar", PhotonTargets.AllBuffered, can, ID);
                 }
-                string name = PlayerPrefs.GetString("PlayerName", "Player " + UnityEngine.Random.Range(1, 500));
-                PhotonNetwork.player.name = name;
-                View.RPC("SyncName", PhotonTargets.AllBuffered, name);
+                string playerName = PlayerPrefs.GetString("PlayerName", "Player " + UnityEngine.Random.Range(1, 500));
+                PhotonNetwork.player.name = playerName;
+                View.RPC("SyncName", PhotonTargets.AllBuffered, playerName);
 				PlayerName.enabled = true;
                 View.RPC("ChangeWeapon", PhotonTargets.AllBuffered, Save.Data.CurTank.CurWeaponID, (float[])Save.Data.CurTank.WeaponColor, Save.Data.CurTankID);
                 View.RPC("ChangeTank", PhotonTargets.AllBuffered, Save.Data.CurTankID, (float[])Save.Data.CurTank.TankColor);

@@ -63,9 +63,9 @@ public class PlayerOnServer : MonoBehaviour
         }
     }
     [PunRPC]
-    public void SyncName(string n)
+    public void SyncName(string playerName)
     {
-        Name = n;
+        Name = playerName;
     }
     [PunRPC]
     public void AddDeathStatistic()
@@ -186,9 +186,9 @@ public class PlayerOnServer : MonoBehaviour
                 go = PhotonNetwork.Instantiate(Tanks.SpawnObject.name, GetSpawnPoint(), Quaternion.identity, 0);
             }
             ReadyPlayer = go;
-            TankController TC = go.GetComponent<TankController>();
-            TC.MyPlayer = this;
-            TC.View.RPC("SyncPlayerID", PhotonTargets.AllBufferedViaServer, ViewID);
+            TankController tankController = go.GetComponent<TankController>();
+            tankController.MyPlayer = this;
+            tankController.View.RPC("SyncPlayerID", PhotonTargets.AllBufferedViaServer, ViewID);
         }
     }
     public void OnDestroy()

@@ -49,15 +49,15 @@ public class WeaponBanController : MonoBehaviour
 	}
 
 	[PunRPC]
-	private void SyncBan(bool[] e)
+	private void SyncBan(bool[] enabledStates)
 	{
 		if (!this.Started)
 		{
 			this.Start();
 		}
-		for (int i = 0; i < e.Length; i++)
+		for (int i = 0; i < enabledStates.Length; i++)
 		{
-			this.BanWeapon[i].Enabled = e[i];
+			this.BanWeapon[i].Enabled = enabledStates[i];
 		}
 		for (int j = 0; j < this.Helpers.Count; j++)
 		{
@@ -77,12 +77,12 @@ public class WeaponBanController : MonoBehaviour
 					Enabled = true
 				});
 				this.Helper.Set(saveWeapon, this.Helpers.Count);
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.Helper.go, this.zero, this.identity, this.ChildHere);
-				Transform transform = gameObject.transform;
-				transform.localPosition = this.zero;
-				transform.localRotation = this.identity;
-				transform.localScale = this.one;
-				this.Helpers.Add(gameObject.GetComponent<WeaponBanHelper>());
+				GameObject helperObject = UnityEngine.Object.Instantiate<GameObject>(this.Helper.go, this.zero, this.identity, this.ChildHere);
+				Transform helperTransform = helperObject.transform;
+				helperTransform.localPosition = this.zero;
+				helperTransform.localRotation = this.identity;
+				helperTransform.localScale = this.one;
+				this.Helpers.Add(helperObject.GetComponent<WeaponBanHelper>());
 			}
 			if (Virtual.isServer)
 			{
@@ -96,26 +96,26 @@ public class WeaponBanController : MonoBehaviour
 	{
 		if (Virtual.isServer)
 		{
-			int num = 0;
+			int enabledCount = 0;
 			foreach (WeaponBan weaponBan in this.BanWeapon)
 			{
 				if (weaponBan.Enabled)
 				{
-					num++;
+					enabledCount++;
 				}
 			}
-			if (num > 1 || !this.BanWeapon[id].Enabled)
+			if (enabledCount > 1 || !this.BanWeapon[id].Enabled)
 			{
 				this.BanWeapon[id].Enabled = !this.BanWeapon[id].Enabled;
 				Virtual.WeaponOnServer = this.BanWeapon.ToArray();
-				List<bool> list = new List<bool>();
-				foreach (WeaponBan weaponBan2 in this.BanWeapon)
+				List<bool> enabledStates = new List<bool>();
+				foreach (WeaponBan ban in this.BanWeapon)
 				{
-					list.Add(weaponBan2.Enabled);
+					enabledStates.Add(ban.Enabled);
 				}
 				this.View.RPC("SyncBan", PhotonTargets.AllBuffered, new object[]
 				{
-					list.ToArray()
+					enabledStates.ToArray()
 				});
 			}
 		}
