@@ -11,7 +11,7 @@ public class ChatControl : PunBehaviour {
 	public GameObject All;
 	public InputField Field;
 	public GameObject ChatKey;
-	PlayerOnServer p;
+	PlayerOnServer myPlayer;
 	public MessageHelper ReadyHelper;
 	public List<MSGProto> Helpers = new List<MSGProto>();
 	bool has;
@@ -20,7 +20,7 @@ public class ChatControl : PunBehaviour {
 	bool Opened;
 	public Translator Connected;
 	public Translator Disconnected;
-	List<string> lastMSG = new List<string>();
+	List<string> queuedMessages = new List<string>();
 	WaitForEndOfFrame endFrame = new WaitForEndOfFrame();
 	Quaternion identity = Quaternion.identity;
 	Vector3 one = Vector3.one;
@@ -28,7 +28,7 @@ public class ChatControl : PunBehaviour {
 	void Start(){
 		ChatKey.SetActive(!PhotonNetwork.offlineMode);
 		Virtual.Chat = this;
-		NewMSG (10);
+		CreateHelpers (10);
 	}
 	void Update () {
 		if (Input.GetKeyDown(KeyCode.Return)) {
@@ -40,11 +40,11 @@ public class ChatControl : PunBehaviour {
 		}
 	}
 	public void Send(){
-		if (p == null) {
-			p = Virtual.MyPlayer;
+		if (myPlayer == null) {
+			myPlayer = Virtual.MyPlayer;
 		}
 		if (Field.text != string.Empty) {
-			View.RPC ("NewMessage", PhotonTargets.All, p.Name + ": " + Field.text);
+			View.RPC ("NewMessage", PhotonTargets.All, myPlayer.Name + ": " + Field.text);
 			Field.text = string.Empty;
 		}
 	}
@@ -68,7 +68,7 @@ public class ChatControl : PunBehaviour {
 		if (msgActive <= 10) {
 			AddMessage (msg);
 		} else {
-			lastMSG.Add (msg);
+			queuedMessages.Add (msg);
 		}
 	}
 	public static System.Type thisClassType = typeof(ChatControl);
@@ -79,12 +79,12 @@ public class ChatControl : PunBehaviour {
 		View.RPC ("ShowDisconnected", PhotonTargets.All, PlayerName);
 	}
 	[PunRPC]
-	void ShowConnected(string p){
-		NewMessage(p + " " + Connected.LastText);
+	void ShowConnected(string playerName){
+		NewMessage(playerName + " " + Connected.LastText);
 	}
 	[PunRPC]
-	void ShowDisconnected(string p){
-		NewMessage(p + " " + Disconnected.LastText);
+	void ShowDisconnected(string playerName){
+		NewMessage(playerName + " " + Disconnected.LastText);
 	}
 	void AddMessage(string msg){
 		for (int i = 0; i < Helpers.Count; i++) {
@@ -100,23 +100,23 @@ public class ChatControl : PunBehaviour {
 		Helpers [id].Helper.All.SetActive (false);
 		Helpers [id].Active = false;
 		msgActive--;
-		if (lastMSG.Count > 0) {
-			AddMessage(lastMSG[0]);
-			lastMSG.RemoveAt(0);
+		if (queuedMessages.Count > 0) {
+			AddMessage(queuedMessages[0]);
+			queuedMessages.RemoveAt(0);
 		}
 	}
-	void NewMSG(int howMuch){
-		for (int i = 0; i < howMuch; i++) {
+	void CreateHelpers(int count){
+		for (int i = 0; i < count; i++) {
 			ReadyHelper.id = Helpers.Count;
-			GameObject go = Instantiate (ReadyHelper.All) as GameObject;
+			GameObject go = Instantiate (ReadyHelper.All);
 			Transform tr = go.transform;
 			tr.SetParent (Parent);
 			tr.localPosition = zero;
 			tr.localRotation = identity;
 			tr.localScale = one;
 			tr.SetAsLastSibling ();
-			MessageHelper h = go.GetComponent<MessageHelper> ();
-			Helpers.Add (new MSGProto (h));
+			MessageHelper helper = go.GetComponent<MessageHelper> ();
+			Helpers.Add (new MSGProto (helper));
 		}
 	}
 }

@@ -19,9 +19,9 @@ public class DayGift : MonoBehaviour
 
 	public Image GiftImage;
 
-	private Color c;
+	private Color imageColor;
 
-	private Color c2;
+	private Color textColor;
 
 	private float Alpha;
 
@@ -29,29 +29,29 @@ public class DayGift : MonoBehaviour
 
 	private bool DoNewDay;
 
-	private DateTime DateNaw;
+	private DateTime DateNow;
 
 	private WaitForEndOfFrame waitEnd = new WaitForEndOfFrame();
 
-	private WaitForSeconds wait2 = new WaitForSeconds(2f);
+	private WaitForSeconds waitTwoSeconds = new WaitForSeconds(2f);
 
 	public void DoStart()
 	{
-		this.c = Color.white;
-		this.c2 = this.c;
+		this.imageColor = Color.white;
+		this.textColor = this.imageColor;
 		this.save = Virtual.Save;
-		bool flag = true;
-		this.DateNaw = Virtual.GetNistTime();
-		if (this.DateNaw != DateTime.MinValue)
+		bool resetStreak;
+		this.DateNow = Virtual.GetNistTime();
+		if (this.DateNow != DateTime.MinValue)
 		{
-			double totalDays = (this.DateNaw - this.save.Data.LastGiftTime).TotalDays;
+			double totalDays = (this.DateNow - this.save.Data.LastGiftTime).TotalDays;
 			if (totalDays > 0.0 && totalDays < 2.0 && this.save.Data.GiftDay < 5)
 			{
-				flag = false;
+				resetStreak = false;
 			}
 			else
 			{
-				flag = true;
+				resetStreak = true;
 				this.DoNewDay = true;
 			}
 			if (totalDays > 1.0)
@@ -63,7 +63,7 @@ public class DayGift : MonoBehaviour
 		{
 			return;
 		}
-		if (flag)
+		if (resetStreak)
 		{
 			this.save.Data.GiftDay = 0;
 		}
@@ -87,7 +87,7 @@ public class DayGift : MonoBehaviour
 			{
 				this.save.Data.GiftDay = 0;
 			}
-			this.save.Data.lastGiftTime = this.DateNaw.ToString();
+			this.save.Data.lastGiftTime = this.DateNow.ToString();
 			this.save.Data.hasTime = true;
 			this.save.SaveAll();
 		}
@@ -95,9 +95,9 @@ public class DayGift : MonoBehaviour
 
 	public void TakeGift()
 	{
-		int num = UnityEngine.Random.Range(this.save.Data.GiftDay * 25, 150);
-		this.save.Data.Profile.Coins += num;
-		this.CoinsGeted.text = string.Empty + num;
+		int coins = UnityEngine.Random.Range(this.save.Data.GiftDay * 25, 150);
+		this.save.Data.Profile.Coins += coins;
+		this.CoinsGeted.text = coins.ToString();
 		this.All.SetActive(false);
 		this.save.SaveAll();
 		base.StartCoroutine(this.Show());
@@ -109,29 +109,28 @@ public class DayGift : MonoBehaviour
 		while (this.Alpha < 1f)
 		{
 			this.Alpha += Time.deltaTime;
-			this.c.a = this.Alpha;
-			this.c2.a = this.Alpha;
+			this.imageColor.a = this.Alpha;
+			this.textColor.a = this.Alpha;
 			foreach (Image image in this.GetGiftAlpha)
 			{
-				image.color = this.c;
+				image.color = this.imageColor;
 			}
-			this.CoinsGeted.color = this.c2;
+			this.CoinsGeted.color = this.textColor;
 			yield return this.waitEnd;
 		}
-		yield return this.wait2;
+		yield return this.waitTwoSeconds;
 		while (this.Alpha > 0f)
 		{
 			this.Alpha -= Time.deltaTime;
-			this.c.a = this.Alpha;
-			this.c2.a = this.Alpha;
-			foreach (Image image2 in this.GetGiftAlpha)
+			this.imageColor.a = this.Alpha;
+			this.textColor.a = this.Alpha;
+			foreach (Image image in this.GetGiftAlpha)
 			{
-				image2.color = this.c;
+				image.color = this.imageColor;
 			}
-			this.CoinsGeted.color = this.c2;
+			this.CoinsGeted.color = this.textColor;
 			yield return this.waitEnd;
 		}
 		this.GetedGift.SetActive(false);
-		yield break;
 	}
 }

@@ -9,8 +9,8 @@ public static class EventExtensions
     {
         foreach (Delegate d in thisEvent.GetInvocationList())
         {
-            EventHandler synch = d as EventHandler;
-            if (synch != null)
+            EventHandler handler = d as EventHandler;
+            if (handler != null)
             {
                 ISynchronizeInvoke target = d.Target as ISynchronizeInvoke;
                 if (target != null)
@@ -19,7 +19,7 @@ public static class EventExtensions
                 }
                 else
                 {
-                    synch.BeginInvoke(sender, e, EndAsynchronousEvent, synch);
+                    handler.BeginInvoke(sender, e, EndAsynchronousEvent, handler);
                 }
             }
         }
@@ -28,7 +28,7 @@ public static class EventExtensions
      private static void EndAsynchronousEvent(IAsyncResult result)
      {
          // EndInvoke finishes the async call and rethrows any exception the handler threw.
-         EventHandler d = ((EventHandler)result.AsyncState);
-         d.EndInvoke(result);
+         EventHandler handler = ((EventHandler)result.AsyncState);
+         handler.EndInvoke(result);
      }
     }

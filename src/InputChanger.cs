@@ -21,19 +21,19 @@ public class InputChanger : MonoBehaviour
     void Start()
     {
         save = Virtual.Save;
-        KeyLister help = null;
+        KeyLister lister;
         if (save.Data.Input == null)
         {
             save.Data.Input = new InputList();
         }
         for (int i = 0; i < Keys.Length; i++)
         {
-            help = Keys[i];
-            if (!help.JustName)
+            lister = Keys[i];
+            if (!lister.JustName)
             {
                 // Rows marked JustName are labels with no key and keep whatever UseKey they
                 // already hold.
-                Keys[i].UseKey = save.Data.Input.GetifHas(help.NameLocal, help.DefaultKey);
+                Keys[i].UseKey = save.Data.Input.GetifHas(lister.NameLocal, lister.DefaultKey);
             }
         }
         GameObject go;
@@ -153,13 +153,13 @@ public class InputList
     [ProtoMember(1)]
     public Dictionary<string, KeyCode> InputSaved = new Dictionary<string, KeyCode>();
     public Dictionary<KeyCode, string> DefaultKeys = new Dictionary<KeyCode, string>();
-    public void AddKey(string key, KeyCode k)
+    public void AddKey(string key, KeyCode code)
     {
         if (InputSaved == null)
         {
             InputSaved = new Dictionary<string, KeyCode>();
         }
-        InputSaved[key] = k;
+        InputSaved[key] = code;
     }
     /// <summary>
     /// Returns the saved key, or saves and returns the default, so every asked-for name ends up

@@ -30,9 +30,9 @@ public class InputPortable : MonoBehaviour
 		bool result;
 		try
 		{
-			string key2 = InputPortable.save.Data.Input.DefaultKeys[key];
-			KeyCode key3 = InputPortable.save.Data.Input.InputSaved[key2];
-			result = Input.GetKeyDown(key3);
+			string keyName = InputPortable.save.Data.Input.DefaultKeys[key];
+			KeyCode boundKey = InputPortable.save.Data.Input.InputSaved[keyName];
+			result = Input.GetKeyDown(boundKey);
 		}
 		catch
 		{
@@ -46,9 +46,9 @@ public class InputPortable : MonoBehaviour
 		bool result;
 		try
 		{
-			string key2 = InputPortable.save.Data.Input.DefaultKeys[key];
-			KeyCode key3 = InputPortable.save.Data.Input.InputSaved[key2];
-			result = Input.GetKey(key3);
+			string keyName = InputPortable.save.Data.Input.DefaultKeys[key];
+			KeyCode boundKey = InputPortable.save.Data.Input.InputSaved[keyName];
+			result = Input.GetKey(boundKey);
 		}
 		catch
 		{
@@ -84,7 +84,6 @@ public class InputPortable : MonoBehaviour
 			return result;
 		}
 		Debug.Log("Wrong axis " + axis);
-		result = 0f;
 		return result;
 	}
 }

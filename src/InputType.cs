@@ -12,14 +12,13 @@ public class InputType : MonoBehaviour
 
 	private void Awake()
 	{
-		int num = 1;
-		num = PlayerPrefs.GetInt("Input1", 0);
-		if (num == 0)
+		int inputType = PlayerPrefs.GetInt("Input1", 0);
+		if (inputType == 0)
 		{
 			this.PCInput.SetActive(true);
 			this.MobileInput.SetActive(false);
 		}
-		else if (num == 1)
+		else if (inputType == 1)
 		{
 			this.PCInput.SetActive(false);
 			this.MobileInput.SetActive(true);

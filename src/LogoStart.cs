@@ -8,10 +8,10 @@ public class LogoStart : MonoBehaviour {
     public Image Image;
     public Text Image2;
     public Color MinColor;
-    private float waitTimer;
+    private float holdEnd;
     public string NextScene;
-    private bool Started;
-    private bool start = true;
+    private bool loadStarted;
+    private bool fadingIn = true;
     public float WaitTimer = 5;
     public float Koefitsent = 1;
 	private void Start()
@@ -31,21 +31,21 @@ public class LogoStart : MonoBehaviour {
 	/// held and 1 s out.
 	/// </summary>
 	void Update () {
-        if (!Started)
+        if (!loadStarted)
         {
-            if (Image.color.a >= 1 && start)
+            if (Image.color.a >= 1 && fadingIn)
             {
-                start = false;
+                fadingIn = false;
                 // The hold end is fixed once, when full alpha is first reached.
-                waitTimer = Time.timeSinceLevelLoad + WaitTimer;
+                holdEnd = Time.timeSinceLevelLoad + WaitTimer;
             }
             else
             {
-                // waitTimer starts at 0, so this never returns during the fade-in.
-                if (Time.timeSinceLevelLoad < waitTimer)
+                // holdEnd starts at 0, so this never returns during the fade-in.
+                if (Time.timeSinceLevelLoad < holdEnd)
                     return;
             }
-            if (start)
+            if (fadingIn)
             {
                 Color col = Image.color;
                 col.a += Time.deltaTime * Koefitsent;
@@ -65,13 +65,13 @@ public class LogoStart : MonoBehaviour {
                     Image2.color = col;
                 }
             }
-            if (!start)
+            if (!fadingIn)
             {
                 if (Image.color.a <= 0)
                 {
                     StartCoroutine(load());
-                    // Started stops the scene from loading a second time.
-                    Started = true;
+                    // loadStarted stops the scene from loading a second time.
+                    loadStarted = true;
                 }
             }
         }

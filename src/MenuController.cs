@@ -27,7 +27,6 @@ public class MenuController : MonoBehaviour
         // Quit runs a frame later, after PhotonNetwork.Disconnect has been called.
         yield return new WaitForEndOfFrame();
         Application.Quit();
-        yield break;
     }
     public void ChangePage(string Page)
     {
@@ -54,18 +53,18 @@ public class MenuController : MonoBehaviour
                 }
             }
         }
-        foreach(MenuPage help in Pages)
+        foreach(MenuPage entry in Pages)
         {
-            if(help.ThePage == page)
+            if(entry.ThePage == page)
             {
-                if(help.Script != null)
+                if(entry.Script != null)
                 {
-                    help.Script.OpenPage();
+                    entry.Script.OpenPage();
                 }
-                foreach (GameObject SGO in help.Page)
+                foreach (GameObject go in entry.Page)
                 {
-                    if (!SGO.activeSelf)
-                        SGO.SetActive(true);
+                    if (!go.activeSelf)
+                        go.SetActive(true);
                 }
             }
         }

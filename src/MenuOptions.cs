@@ -31,9 +31,9 @@ public class MenuOptions : MonoBehaviour
     {
         AudioListener.volume = newAudio;
     }
-    public void ChangeInput(int New)
+    public void ChangeInput(int inputType)
     {
-        PlayerPrefs.SetInt("Input1", New);
+        PlayerPrefs.SetInt("Input1", inputType);
     }
     public void ChangeMusic(bool use) {
         Virtual.UseMusic = use;

@@ -41,7 +41,7 @@ public class ServiceControl : MonoBehaviour
         GooglePlayManager.Instance.LoadLeaderBoards();
         GooglePlayManager.Instance.LoadAchievements();
     }
-    public void NewLeaderboard(string board, int how = 1)
+    public void NewLeaderboard(string board, int amount = 1)
     {
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         parameters.Add("Key", board);
@@ -56,7 +56,7 @@ public class ServiceControl : MonoBehaviour
         }
         try
         {
-            GooglePlayManager.Instance.SubmitScoreById(key, how + GooglePlayManager.Instance.GetLeaderBoard(key).GetCurrentPlayerScore(GPBoardTimeSpan.ALL_TIME, GPCollectionType.PUBLIC).LongScore, string.Empty);
+            GooglePlayManager.Instance.SubmitScoreById(key, amount + GooglePlayManager.Instance.GetLeaderBoard(key).GetCurrentPlayerScore(GPBoardTimeSpan.ALL_TIME, GPCollectionType.PUBLIC).LongScore, string.Empty);
         }catch
         {
             

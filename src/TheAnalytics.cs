@@ -41,10 +41,10 @@ public class TheAnalytics : MonoBehaviour
     {
 
          List<Parameter> param = new List<Parameter>();
-         string[] arrayKeys = Data.Keys.ToArray();
-         for (int i = 0; i < arrayKeys.Length; i++)
+         string[] keys = Data.Keys.ToArray();
+         for (int i = 0; i < keys.Length; i++)
          {
-             param.Add(new Parameter(arrayKeys[i],string.Empty + Data[arrayKeys[i]]));
+             param.Add(new Parameter(keys[i],string.Empty + Data[keys[i]]));
          }
          FirebaseAnalytics.LogEvent(Key, param.ToArray());
     }

@@ -57,10 +57,10 @@ public static class Virtual
                 if (!client.ConnectAsync(TimeServer, TimePort).Wait(2000))
                     return DateTime.MinValue;
                 client.ReceiveTimeout = 2000;
-                string[] t = new StreamReader(client.GetStream()).ReadToEnd().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-                if (t.Length < 3 || Array.IndexOf(t, "UTC(NIST)") < 0)
+                string[] fields = new StreamReader(client.GetStream()).ReadToEnd().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length < 3 || Array.IndexOf(fields, "UTC(NIST)") < 0)
                     return DateTime.MinValue;
-                return DateTime.ParseExact(t[1] + " " + t[2], "yy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture,
+                return DateTime.ParseExact(fields[1] + " " + fields[2], "yy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture,
                     DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
             }
         }
