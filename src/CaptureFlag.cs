@@ -6,20 +6,20 @@ public class CaptureFlag : GameModeType {
 	public int Blue;
 	public FlagsControl FlagMain;
 	public override PlayerTeam GetNewTeam(){
-		int R = CountTeam (PlayerTeam.Red);
-		int B = CountTeam (PlayerTeam.Blue);
-		if (R == B) {
+		int redCount = CountTeam (PlayerTeam.Red);
+		int blueCount = CountTeam (PlayerTeam.Blue);
+		if (redCount == blueCount) {
 			return PlayerTeam.Red;
 		}
-		if (R > B) {
+		if (redCount > blueCount) {
 			return PlayerTeam.Blue;
 		}
 		return PlayerTeam.Red;
 	}
 	public override Vector3 GetSpawnPoint(int PlayerID){
-		PlayerAInfo p = AllPlayers.GetPlayer (PlayerID);
-		if (p != null) {
-			if (p.Team == PlayerTeam.Red) {
+		PlayerAInfo player = AllPlayers.GetPlayer (PlayerID);
+		if (player != null) {
+			if (player.Team == PlayerTeam.Red) {
 				return FlagMain.RedTeam.position;
 			} else {
 				return FlagMain.BlueTeam.position;
@@ -62,27 +62,27 @@ public class CaptureFlag : GameModeType {
 	int need;
 	PlayerTeam BadTeam;
 	void NoUpdate(){
-		bool upd = false;
+		bool teamsChanged = false;
 		int red = CountTeam (PlayerTeam.Red);
 		int blue = CountTeam (PlayerTeam.Blue);
 		float mod = (red + blue) % 2;
 		if (red != blue && mod % 2 == 0) {
-			int NeedStart = (red + blue) / 2;
-			if (red > NeedStart) {
+			int teamSize = (red + blue) / 2;
+			if (red > teamSize) {
 				Players = GetTeam (PlayerTeam.Red);
 				BadTeam = PlayerTeam.Blue;
-				more = red - NeedStart;
+				more = red - teamSize;
 			} else {
 				Players = GetTeam (PlayerTeam.Blue);
 				BadTeam = PlayerTeam.Red;
-				more = blue - NeedStart;
+				more = blue - teamSize;
 			}
 			for (int i = 0; i < more; i++) {
 				if (Players [i] != null) {
 					AllPlayers.UpdateTeam (BadTeam, Players [i].ViewID);
 				}
 			}
-			upd = true;
+			teamsChanged = true;
 		} else if (mod != 0) {
 			bool ok = false;
 			need = (red + blue + 1) / 2;
@@ -107,17 +107,17 @@ public class CaptureFlag : GameModeType {
 						AllPlayers.UpdateTeam (BadTeam, Players [i].ViewID);
 					}
 				}
-				upd = true;
+				teamsChanged = true;
 			}
 		}
-		if (!GameModeReady && !upd) {
+		if (!GameModeReady && !teamsChanged) {
 			RespawnTime = 15;
 			StartGameMode ();
 		}
 	}
 	[PunRPC]
-	void NewTime(int t){
-		EndTime = t;
+	void NewTime(int time){
+		EndTime = time;
 	}
 	public void ShowWiners(PlayerTeam team){
 		if (team != PlayerTeam.None) {

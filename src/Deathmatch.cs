@@ -7,18 +7,18 @@ public class Deathmatch : GameModeType {
 		StartGameMode ();
 	}
 	[PunRPC]
-	void NewTime(int t){
-		EndTime = t;
+	void NewTime(int time){
+		EndTime = time;
 	}
 	public void ShowWiners(int player){
 		Virtual.Winner.ShowDEATHMATCHWinner (5, player);
 	}
 	public override void EndGameMode(){
 		PlayerAInfo winner = null;
-		int Score = -1;
+		int bestScore = -1;
 		foreach (PlayerAInfo info in AllPlayers.AllPlayer) {
-			if (info.Score > Score) {
-				Score = info.Score;
+			if (info.Score > bestScore) {
+				bestScore = info.Score;
 				winner = info;
 			}
 			AllPlayers.SetScore(info.ViewID, 0);

@@ -31,24 +31,24 @@ public class DeathmatchControl : MonoBehaviour {
 		if (active != Panel.activeSelf) {
 			Panel.SetActive (active);
 		}
-		System.Collections.Generic.List<PlayerAInfo> Scores = new System.Collections.Generic.List<PlayerAInfo> ();
-		Scores.AddRange (AllPlayers.AllPlayer);
+		System.Collections.Generic.List<PlayerAInfo> ranking = new System.Collections.Generic.List<PlayerAInfo> ();
+		ranking.AddRange (AllPlayers.AllPlayer);
 		System.Collections.Generic.Comparer<PlayerAInfo> comp = System.Collections.Generic.Comparer<PlayerAInfo>.Default;
-		Scores.Sort (comp);
-		if (Helpers.Count < Scores.Count) {
-			AddHelper(Scores.Count - Helpers.Count);
+		ranking.Sort (comp);
+		if (Helpers.Count < ranking.Count) {
+			AddHelper(ranking.Count - Helpers.Count);
 		}
 		for (int i = 0; i < Helpers.Count; i++) {
-			if (i < Scores.Count) {
+			if (i < ranking.Count) {
 				if(!Helpers[i].Helper.activeSelf){ Helpers[i].Helper.SetActive (true); }
-				Helpers [i].PlayerName.text = Scores [i].Name;
-				Helpers [i].Score.text = ""+Scores[i].Score;
-				Helpers[i].Tank.color = Scores[i].TankColor;
-				Helpers[i].Weapon.color = Scores[i].WeaponColor;
-				Helpers [i].Tank.sprite = Save.NullTanks [Scores [i].TankID].TankSprite;
+				Helpers [i].PlayerName.text = ranking [i].Name;
+				Helpers [i].Score.text = ""+ranking[i].Score;
+				Helpers[i].Tank.color = ranking[i].TankColor;
+				Helpers[i].Weapon.color = ranking[i].WeaponColor;
+				Helpers [i].Tank.sprite = Save.NullTanks [ranking [i].TankID].TankSprite;
 				Helpers [i].Weapon.sprite = Save.Weapons [0].WeaponSprite;
-				Helpers [i].TankHead.sprite = Save.NullTanks [Scores [i].TankID].TankHeadSprite;
-				Helpers[i].TankHead.color = Scores[i].WeaponColor;
+				Helpers [i].TankHead.sprite = Save.NullTanks [ranking [i].TankID].TankHeadSprite;
+				Helpers[i].TankHead.color = ranking[i].WeaponColor;
 			} else if(Helpers[i].Helper.activeSelf) {
 				Helpers [i].Helper.SetActive (false);
 			}
@@ -56,7 +56,7 @@ public class DeathmatchControl : MonoBehaviour {
 	}
 	void AddHelper(int howMuch){
 		for (int i = 0; i < howMuch; i++) {
-			GameObject NewHelper = Instantiate (ReadyHelper.Helper) as GameObject;
+			GameObject NewHelper = Instantiate (ReadyHelper.Helper);
 			Transform tr = NewHelper.transform;
 			tr.SetParent (ChildHere);
 			tr.localRotation = identity;

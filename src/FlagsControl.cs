@@ -4,8 +4,8 @@ public class FlagsControl : MonoBehaviour {
 	public TheFlag[] Flags;
 	void Awake(){
 		Virtual.FlagsMain = this;
-		foreach (TheFlag fl in Flags) {
-			fl.position = fl.tr.position;
+		foreach (TheFlag flag in Flags) {
+			flag.position = flag.tr.position;
 		}
 	}
 	void Start(){
@@ -20,15 +20,15 @@ public class FlagsControl : MonoBehaviour {
 		set{ Flags [1] = value;}
 	}
 	GameModeType GameMode;
-	public void ReturnFlag(PlayerTeam Team, bool Taked, PlayerTeam Winner){
-		TheFlag f = null;
+	public void ReturnFlag(PlayerTeam Team, bool scored, PlayerTeam Winner){
+		TheFlag flag = null;
 		if (Team == PlayerTeam.Red) {
-			f = RedTeam;
+			flag = RedTeam;
 		} else {
-			f = BlueTeam;
+			flag = BlueTeam;
 		}
-		f.Flag.UpdateFlag (true);
-		if (Taked) {
+		flag.Flag.UpdateFlag (true);
+		if (scored) {
 			GameMode = Virtual.GameMode;
 			GameMode.Flag.MakeWinner (Winner);
 		}
@@ -37,18 +37,18 @@ public class FlagsControl : MonoBehaviour {
 		if (Flags [0].MyMaze == null) {
 			Transform[] cells = Virtual.Generator.CompletedSet.ToArray ();
 			float dist = Mathf.Infinity;
-			float newDist = dist;
-			Cell MyCell = null;
-			foreach (var item in Flags) {
-				newDist = Mathf.Infinity;
-				foreach (var item2 in cells) {
-					dist = Vector3.Distance (item.position, item2.position);
-					if (dist < newDist) {
-						newDist = dist;
-						MyCell = item2.GetComponent<Cell> ();
+			float nearestDist = dist;
+			Cell nearestCell = null;
+			foreach (var flag in Flags) {
+				nearestDist = Mathf.Infinity;
+				foreach (var cell in cells) {
+					dist = Vector3.Distance (flag.position, cell.position);
+					if (dist < nearestDist) {
+						nearestDist = dist;
+						nearestCell = cell.GetComponent<Cell> ();
 					}
 				}
-				item.MyMaze = MyCell;
+				flag.MyMaze = nearestCell;
 			}
 		}
 	}

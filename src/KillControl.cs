@@ -20,9 +20,9 @@ public class KillControl : MonoBehaviour {
 	SaveController Save;
 	bool Server;
 	public AllPlayerInfo AllPlayers;
-	GameModeType g;
+	GameModeType gameMode;
 	public PhotonView View{ get { return PView; } }
-	public GameModeType GameModeMain { get { if (g == null) { g = Virtual.GameMode; } return g; } }
+	public GameModeType GameModeMain { get { if (gameMode == null) { gameMode = Virtual.GameMode; } return gameMode; } }
 	void Awake(){ Virtual.KillShow = this;}
 	Quaternion identity = Quaternion.identity;
 	Vector3 one = Vector3.one;
@@ -36,32 +36,32 @@ public class KillControl : MonoBehaviour {
 
 	[PunRPC]
 	void ShowDeath(int killer, int death, int KillerWeapon, int DeathWeapon){
-		PlayerAInfo Killer = Virtual.AllPlayers.GetPlayer (killer);
+		PlayerAInfo killerInfo = Virtual.AllPlayers.GetPlayer (killer);
 		WeaponType weaponKiller = (WeaponType)KillerWeapon;
-		PlayerAInfo Death = Virtual.AllPlayers.GetPlayer (death);
+		PlayerAInfo deadInfo = Virtual.AllPlayers.GetPlayer (death);
 		if (Server) {
 			if (killer != death) {
-				if (GameModeMain.GameMode == GameMode.TDM && Killer.Team != Death.Team) {
-					GameModeMain.TDM.AddKill (Killer.Team);
+				if (GameModeMain.GameMode == GameMode.TDM && killerInfo.Team != deadInfo.Team) {
+					GameModeMain.TDM.AddKill (killerInfo.Team);
 				}
 				AllPlayers.AddScore (killer, 10);
 			} else {
 				AllPlayers.AddScore (killer, -10);
 			}
 		}
-		foreach (SaveWeapon w in Save.Weapons) {
-			if (w.Type == weaponKiller) {
-				Ready.Weapon.sprite = w.WeaponSprite;
+		foreach (SaveWeapon weapon in Save.Weapons) {
+			if (weapon.Type == weaponKiller) {
+				Ready.Weapon.sprite = weapon.WeaponSprite;
 			}
 		}
-		Ready.Tank.sprite = Save.NullTanks[Killer.TankID].TankSprite;
-		Ready.TankHead.sprite = Save.NullTanks[Killer.TankID].TankHeadSprite;
-		Ready.Tank.color = Killer.TankColor;
-		Ready.Weapon.color = Killer.WeaponColor;
-		Ready.TankHead.color = Killer.WeaponColor;
-		Ready.Killer.text = Killer.Name;
-		Ready.Death.text = Death.Name;
-		GameObject go = GameObject.Instantiate (Ready.All) as GameObject;
+		Ready.Tank.sprite = Save.NullTanks[killerInfo.TankID].TankSprite;
+		Ready.TankHead.sprite = Save.NullTanks[killerInfo.TankID].TankHeadSprite;
+		Ready.Tank.color = killerInfo.TankColor;
+		Ready.Weapon.color = killerInfo.WeaponColor;
+		Ready.TankHead.color = killerInfo.WeaponColor;
+		Ready.Killer.text = killerInfo.Name;
+		Ready.Death.text = deadInfo.Name;
+		GameObject go = GameObject.Instantiate (Ready.All);
 		Transform tr = go.transform;
 		tr.SetParent (Ready.ChildHere);
 		tr.position = zero;

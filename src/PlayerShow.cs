@@ -13,7 +13,7 @@ public class PlayerShow : MonoBehaviour {
 	}
 	void UpdateCoins(){
 		if (Save.Data.Profile.Coins > LastCoins) {
-			LastCoins = Mathf.Lerp (LastCoins, (float)Save.Data.Profile.Coins, Time.deltaTime * 15f);
+			LastCoins = Mathf.Lerp (LastCoins, Save.Data.Profile.Coins, Time.deltaTime * 15f);
 		}
 		if (Save.Data.Profile.Coins < LastCoins) {
 			LastCoins = Save.Data.Profile.Coins;

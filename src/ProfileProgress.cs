@@ -68,9 +68,9 @@ public class ProfileProgress : MonoBehaviour
 		}
 	}
 
-	public void AddEXP(float howmuch, float money)
+	public void AddEXP(float exp, float money)
 	{
-		this.Progress += howmuch;
+		this.Progress += exp;
 		this.Save.Data.Profile.Coins += (int)money;
 	}
 }

@@ -26,15 +26,12 @@ public class RoundTime : MonoBehaviour
 
 	private void Start()
 	{
-		this.TimeSlider.minValue = (float)this.MinTime;
-		this.TimeSlider.maxValue = (float)this.MaxTime;
-		this.TimeSlider.value = (float)this.StandartTime;
+		this.TimeSlider.minValue = this.MinTime;
+		this.TimeSlider.maxValue = this.MaxTime;
+		this.TimeSlider.value = this.StandartTime;
 		if (Virtual.isServer)
 		{
-			this.View.RPC("SyncNewTime", PhotonTargets.AllBuffered, new object[]
-			{
-				(float)this.StandartTime * 30f
-			});
+			this.View.RPC("SyncNewTime", PhotonTargets.AllBuffered, this.StandartTime * 30f);
 		}
 	}
 
@@ -49,10 +46,7 @@ public class RoundTime : MonoBehaviour
 		{
 			if (newValue * 30f != Virtual.RoundTime)
 			{
-				this.View.RPC("SyncNewTime", PhotonTargets.AllBuffered, new object[]
-				{
-					newValue * 30f
-				});
+				this.View.RPC("SyncNewTime", PhotonTargets.AllBuffered, newValue * 30f);
 			}
 			Virtual.RoundTime = newValue * 30f;
 		}
@@ -66,13 +60,7 @@ public class RoundTime : MonoBehaviour
 			this.TimeSlider.value = time / 30f;
 		}
 		Virtual.RoundTime = time;
-		this.TimeRound.text = string.Concat(new object[]
-		{
-			string.Empty,
-			(int)(time / 60f),
-			":",
-			(int)(time % 60f)
-		});
+		this.TimeRound.text = (int)(time / 60f) + ":" + (int)(time % 60f);
 	}
 
 	private static Type thisClassType = typeof(RoundTime);

@@ -18,15 +18,15 @@ public class ShowHealth : MonoBehaviour
     {
         maxHP = Virtual.Save.NullTanks[Virtual.Save.Data.CurTankID].Health;
         Health.maxValue = maxHP;
-        HealthText.text = string.Empty + (int)(Tank.Health/maxHP*100)+"%";
-        HealthValue.text = string.Empty + Tank.Health;
+        HealthText.text = (int)(Tank.Health/maxHP*100)+"%";
+        HealthValue.text = Tank.Health.ToString();
         Health.value = maxHP;
         Shield.maxValue = 100;
         if(ShieldInfo.ShieldHealth > 0)
         {
             ShieldAll.SetActive(true);
-            ShieldText.text = string.Empty + ShieldInfo.ShieldHealth + "%";
-            ShieldValue.text = string.Empty + ShieldInfo.ShieldHealth; 
+            ShieldText.text = ShieldInfo.ShieldHealth + "%";
+            ShieldValue.text = ShieldInfo.ShieldHealth.ToString(); 
         }else
         {
             ShieldAll.SetActive(false);
@@ -36,8 +36,8 @@ public class ShowHealth : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        HealthText.text = string.Empty + (int)(Tank.Health/maxHP*100)+"%";
-        HealthValue.text = string.Empty + Tank.Health;
+        HealthText.text = (int)(Tank.Health/maxHP*100)+"%";
+        HealthValue.text = Tank.Health.ToString();
         Health.value = Tank.Health;
         if(ShieldInfo.ShieldHealth > 0)
         {
@@ -45,8 +45,8 @@ public class ShowHealth : MonoBehaviour
             {
                 ShieldAll.SetActive(true);
             }
-            ShieldText.text = string.Empty+ShieldInfo.ShieldHealth+ "%";
-            ShieldValue.text = string.Empty+ShieldInfo.ShieldHealth;   
+            ShieldText.text = ShieldInfo.ShieldHealth+ "%";
+            ShieldValue.text = ShieldInfo.ShieldHealth.ToString();   
             Shield.value = ShieldInfo.ShieldHealth;
         }
         else

@@ -40,12 +40,12 @@ public class ShowProgress : MonoBehaviour
 		if (this.Profile != null)
 		{
 			this.Progress.fillAmount = this.Profile.Progress / 150f;
-			this.Level.text = string.Empty + this.Profile.curLevel;
+			this.Level.text = this.Profile.curLevel.ToString();
 		}
 		else
 		{
 			this.Progress.fillAmount = 0f;
-			this.Level.text = string.Empty + 1;
+			this.Level.text = "1";
 		}
 	}
 
@@ -58,9 +58,8 @@ public class ShowProgress : MonoBehaviour
 		this.UpdatePlayerInfo();
 		if (!Virtual.HasIcon && SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player != null && SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.hasIconImage)
 		{
-			Texture2D texture2D = null;
-			texture2D = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.icon;
-			Virtual.PlayerIcon = Sprite.Create(texture2D, new Rect(0f, 0f, (float)texture2D.width, (float)texture2D.height), Vector2.zero);
+			Texture2D icon = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.icon;
+			Virtual.PlayerIcon = Sprite.Create(icon, new Rect(0f, 0f, icon.width, icon.height), Vector2.zero);
 			this.PlayerIcon.sprite = Virtual.PlayerIcon;
 			Virtual.HasIcon = true;
 			base.CancelInvoke("AutoUpdate");

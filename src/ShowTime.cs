@@ -8,7 +8,7 @@ public class ShowTime : MonoBehaviour
     public Text Time;
     WinShow Winner;
     int time = 0;
-    WaitForSeconds one = new WaitForSeconds(1f);
+    WaitForSeconds oneSecond = new WaitForSeconds(1f);
     void Awake()
     {
         Virtual.TimeShow = this;
@@ -30,7 +30,7 @@ public class ShowTime : MonoBehaviour
         {
             if(Winner.ShowTime < UnityEngine.Time.time)
             {
-                Time.text = string.Empty+time;
+                Time.text = time.ToString();
             }
             else
             {
@@ -42,7 +42,7 @@ public class ShowTime : MonoBehaviour
                 yield break;
             }
             time--;
-            yield return one;
+            yield return oneSecond;
         }
     }
 }

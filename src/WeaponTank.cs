@@ -54,7 +54,7 @@ public class WeaponTank : MonoBehaviour
         // current selection.
         InvokeRepeating("AutoUpdate", 0f, 2f);
     }
-    public void SetInfo(WeaponInGarage weapon, int MyId, int Selected)
+    public void SetInfo(WeaponInGarage weapon, int MyId, int selectedID)
     {
         Save = Virtual.Save;
         id = MyId;
@@ -70,7 +70,7 @@ public class WeaponTank : MonoBehaviour
         }
         MyWeapon = weapon;
         this.Weapon.sprite = MyWeapon.sprite;
-        UpdateWeapon(Selected);
+        UpdateWeapon(selectedID);
     }
     void AutoUpdate()
     {

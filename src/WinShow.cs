@@ -69,8 +69,8 @@ public class WinShow : MonoBehaviour {
 		Winner.Stop ();
 	}
 	[PunRPC]
-	void ShowFlagWinner(int time, int p){
-		WinFlag = (PlayerTeam)p;
+	void ShowFlagWinner(int time, int team){
+		WinFlag = (PlayerTeam)team;
 		ShowTime = Time.time + time;
 		AllAnimators.SetActive (true);
 		if (WinFlag != Virtual.MyPlayer.Team) {
@@ -125,15 +125,15 @@ public class WinShow : MonoBehaviour {
 	}
 	void ShowGameMode(GameMode mode){
 		bool state = false;
-		foreach (GameModeObj g in Modes) {
-			if (g.All.activeSelf != state) {
-				g.All.SetActive (state);
+		foreach (GameModeObj modeObj in Modes) {
+			if (modeObj.All.activeSelf != state) {
+				modeObj.All.SetActive (state);
 			}
 		}
-		foreach (GameModeObj g in Modes) {
-			state = g.Mode == mode;
+		foreach (GameModeObj modeObj in Modes) {
+			state = modeObj.Mode == mode;
 			if (state) {
-				g.All.SetActive (true);
+				modeObj.All.SetActive (true);
 			}
 		}
 	}
